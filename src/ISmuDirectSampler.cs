@@ -1,0 +1,17 @@
+using Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives;
+using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
+
+namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
+{
+  /// <summary>
+  /// Combines setting, buffer and operation for direct sampling on one SMU unit.
+  /// </summary>
+  public interface ISmuDirectSampler :
+    IInstrumentalSetting,
+    ISmuDirectSamplerSetting,
+    ISmuDirectSamplerBuffer<double, double>,
+    ISmuDirectSamplerOperation
+  {
+    void Assign(Smu unit);
+  }
+}
