@@ -1,5 +1,5 @@
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives.ServiceInterface;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives.ServiceInterface;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {

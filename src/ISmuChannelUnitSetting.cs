@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Intrinsics;
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives;
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives.ServiceInterface;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
 using Agilent.B1500.Instrumentation.Models.Spa.Primitives;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 

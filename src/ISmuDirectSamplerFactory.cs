@@ -1,4 +1,4 @@
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {

@@ -1,5 +1,5 @@
 using System;
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Intrinsics;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {

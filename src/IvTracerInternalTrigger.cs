@@ -1,6 +1,6 @@
 using System;
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives;
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Intrinsics;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using System.Collections;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo

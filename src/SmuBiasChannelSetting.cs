@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 
 using Agilent.B1500.DataModels;
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Intrinsics;
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using Agilent.B1500.Instrumentation.Models.Spa.Primitives;
 using Agilent.B1500.Library;
 using Agilent.B1500.Library.Collections;
@@ -11,10 +11,10 @@ using Agilent.B1500.Transport;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {
-    using Channel = Agilent.B1500.Instrumentation.Models.AgB2900A.Intrinsics.Channel;
-    using ChannelDataDecoder = Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives.ChannelDataDecoder;
+    using Channel = Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics.Channel;
+    using ChannelDataDecoder = Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ChannelDataDecoder;
     using ChannelDataGenerator = Agilent.B1500.Instrumentation.Models.Spa.Primitives.ChannelDataGenerator;
-    using ISetupContext = Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives.ISetupContext;
+    using ISetupContext = Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ISetupContext;
     using ISetReader = Agilent.B1500.Transport.ISetReader;
     using ISetWriter = Agilent.B1500.Transport.ISetWriter;
     using ISmuBiasChannelSetting = TracerTest.ServiceInterface.ISmuBiasChannelSetting;
@@ -23,8 +23,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     using IPolarityFilter = TracerTest.ServiceInterface.IPolarityFilter;
     using ISmuDirectSamplerBuffer = TracerTest.ServiceInterface.ISmuDirectSamplerBuffer<double, double>;
     using LimitationByPolarity = TracerTest.ServiceInterface.LimitationByPolarity;
-    using Smu = Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives.Smu;
-    using SmuPrimarySweepCommonSetting = TracerTest.AgB2900A.SmuPrimarySweepCommonSetting;
+    using Smu = Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.Smu;
+    using SmuPrimarySweepCommonSetting = TracerTest.TelbeTo.SmuPrimarySweepCommonSetting;
 
     public abstract class SmuBiasChannelSetting : ChannelSetting<Smu>, ISmuBiasChannelSetting,
         ISmuOperationRangePredicate, IOutputOrderPredicate, ISmuDirectSamplingOperator, ISmuDirectSampling, IPolarityFilter

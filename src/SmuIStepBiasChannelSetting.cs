@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using Agilent.B1500.DataModels;
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Intrinsics;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {

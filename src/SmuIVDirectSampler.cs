@@ -2,7 +2,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {
    using System.Collections.Generic;
    using Agilent.B1500.DataModels;
-   using Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives;
+   using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
    using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 
    /// <summary>

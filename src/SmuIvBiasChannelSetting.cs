@@ -3,9 +3,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
    using System;
    using System.Collections.Generic;
    using Agilent.B1500.DataModels;
-   using Agilent.B1500.Instrumentation.Models.AgB2900A.Intrinsics;
-   using Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives;
-   using Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives.ServiceInterface;
+   using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
+   using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
+   using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
    using Agilent.B1500.Instrumentation.Models.Spa.Primitives.ServiceInterface;
    using Agilent.B1500.Transport;
    using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;

@@ -1,10 +1,10 @@
 using System;
-using IO = Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives;
-using Service = Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives.ServiceInterface;
+using IO = Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
+using Service = Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 using Agilent.B1500.Transport;
 using System.Collections.Generic;
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Intrinsics;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using Agilent.B1500.DataModels;
 using Agilent.B1500.Instrumentation.Models.Spa.Primitives;
 

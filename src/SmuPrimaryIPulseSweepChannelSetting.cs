@@ -6,8 +6,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     using static System.Math;
     using I = Instrumentation.Models.TelbeTo.Intrinsics;
     using P = Instrumentation.Models.TelbeTo.Primitives;
-    using Si = P.SetupIntrinsic;
-    using St = P.SmuTraits;
+    using Si = Instrumentation.Models.TelbeTo.Primitives.SetupIntrinsic;
+    using St = Instrumentation.Models.TelbeTo.Primitives.SmuTraits;
 
     /// <summary>
     /// Expresses the primary 2-terminal SMU setting in the I-Pulse sweep TRACER measurement.

@@ -4,8 +4,8 @@ using System.Linq;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {
-    using Agilent.B1500.Instrumentation.Models.AgB2900A.Intrinsics;
-    using Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives;
+    using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
+    using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
     using Agilent.B1500.DataModels;
 
     public class SmuPrimaryIStaircaseSweepChannelSetting : SmuPrimaryISweepChannelSetting

@@ -4,9 +4,9 @@ using System.Linq;
 
 using Agilent.B1500.Transport;
 
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives; // ISetupContext
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Intrinsics;
-using command = Agilent.B1500.Instrumentation.Models.AgB2900A.Intrinsics;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives; // ISetupContext
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
+using command = Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {

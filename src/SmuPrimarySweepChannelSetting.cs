@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Agilent.B1500.InterOpModels;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 using DataModelsInterop = Agilent.B1500.DataModels;
-using AgB2900AInterop = Agilent.B1500.Instrumentation.Models.AgB2900A;
+using AgB2900AInterop = Agilent.B1500.Instrumentation.Models.TelbeTo;
 using SpaInterop = Agilent.B1500.Instrumentation.Models.Spa;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
@@ -525,7 +525,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         /// </summary>
         protected Agilent.B1500.DataModels.IQualifiedDouble GetOutputVoltageComparison()
         {
-            Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives.SmuTraits Traits = Unit.Traits;
+            Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.SmuTraits Traits = Unit.Traits;
             DataModelsInterop.IQualifiedDouble value = Traits.CreateAutoRangingVsValue(0.0f);
             return value;
         }
@@ -804,11 +804,11 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
         protected abstract DataModelsInterop.IQualifiedDouble[] GetPowerCompliances();
 
-        protected abstract Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives.ChannelDataDecoder[] CreateDecoders(
+        protected abstract Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ChannelDataDecoder[] CreateDecoders(
             Agilent.B1500.DataModels.DatumDescriptor vDatum,
             Agilent.B1500.DataModels.DatumDescriptor iDatum);
 
-        protected abstract Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives.ChannelDataDecoder[] CreateDecoders(
+        protected abstract Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ChannelDataDecoder[] CreateDecoders(
             Agilent.B1500.DataModels.DatumDescriptor vDatum,
             Agilent.B1500.DataModels.DatumDescriptor iDatum,
             out Agilent.B1500.Instrumentation.Models.Spa.Primitives.ChannelDataGenerator source);

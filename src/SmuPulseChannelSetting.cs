@@ -2,8 +2,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {
     using System.Collections.Generic;
     using DataModels;
-    using Instrumentation.Models.AgB2900A.Intrinsics;
-    using Instrumentation.Models.AgB2900A.Primitives;
+    using Instrumentation.Models.TelbeTo.Intrinsics;
+    using Instrumentation.Models.TelbeTo.Primitives;
     using ServiceInterface;
     using Transport;
 

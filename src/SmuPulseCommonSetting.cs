@@ -9,8 +9,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
 	using DataModels = Agilent.B1500.DataModels;
 	using ServiceInterface = Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
-	using Instrumentation = Agilent.B1500.Instrumentation.Models.AgB2900A;
-	using Agilent.B1500.Instrumentation.Models.AgB2900A.Intrinsics;
+	using Instrumentation = Agilent.B1500.Instrumentation.Models.TelbeTo;
+	using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 
 	/// <summary>
 	/// Common setting of SMU pulsed measurement.

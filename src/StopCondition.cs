@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Primitives;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo

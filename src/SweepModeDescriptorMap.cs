@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Agilent.B1500.DataModels;
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Intrinsics;
-using KvpSweepMode = System.Collections.Generic.KeyValuePair<Agilent.B1500.DataModels.IDescriptor, Agilent.B1500.Instrumentation.Models.AgB2900A.Intrinsics.SweepMode>;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
+using KvpSweepMode = System.Collections.Generic.KeyValuePair<Agilent.B1500.DataModels.IDescriptor, Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics.SweepMode>;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {

@@ -1,5 +1,5 @@
 using Agilent.B1500.DataModels;
-using Agilent.B1500.Instrumentation.Models.AgB2900A.Intrinsics;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using Agilent.B1500.Transport;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo

@@ -6,7 +6,7 @@ using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {
-  internal class Typesafe
+  internal static class Typesafe
   {
     // クラス：null通過型キャスト
     public static T Cast<T>(T x)
@@ -15,7 +15,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     }
 
     // クラス：nullチェック
-    public static T ThrowForNull<T>(T x)
+    public static T ThrowForNull<T>(this T x)
     {
       // Throws without naming the parameter.
       if (x == null) throw new ArgumentNullException();
@@ -40,7 +40,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     }
 
     // クラス：クローン
-    public static T Clone<T>(T x) where T : ICloneable
+    public static T Clone<T>(this T x) where T : ICloneable
     {
       return (T)x.Clone();
     }

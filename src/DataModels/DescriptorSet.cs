@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace Agilent.B1500.DataModels
+{
+  public class DescriptorSet : List<IDescriptor>, IDescriptorSet
+  {
+  }
+}
