@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+
+namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives
+{
+  /// <summary>
+  /// What the host hands the tracer: the control unit of frame 0, those of all frames by index, and the SMUs
+  /// installed.
+  /// </summary>
+  public interface ISetupContext
+  {
+    IControlUnitIO Cuio { get; }
+
+    ControlUnitIOCollection Cuios { get; }
+
+    IList<Smu> Smus { get; }
+  }
+}
