@@ -13,5 +13,15 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives
     ControlUnitIOCollection Cuios { get; }
 
     IList<Smu> Smus { get; }
+
+    /// <summary>
+    /// The high-voltage status each setting published for its channel's port.
+    /// </summary>
+    IDictionary<ChannelUnitPort, bool> HighVoltagePorts { get; }
+
+    /// <summary>
+    /// The high-voltage indicator: lit while any port is at high voltage.
+    /// </summary>
+    bool HighVoltageLamp { get; set; }
   }
 }
