@@ -1,10 +1,12 @@
 namespace Agilent.B1500.DataModels
 {
   /// <summary>
-  /// A double with the qualification (resolution, scale) it was entered or measured with.
+  /// A double with the resolution it was entered or measured with (0: unrounded).
   /// </summary>
   public interface IQualifiedDouble
   {
     double Value { get; set; }
+
+    double Resolution { get; }
   }
 }
