@@ -28,6 +28,20 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics
       return value.ToString("R", CultureInfo.InvariantCulture);
     }
 
+    /// <summary>
+    /// The text of a channel-addressed command: Render(":SOUR:VOLT:STAR", "1.5") on slot 2 is ":SOUR2:VOLT:STAR 1.5".
+    /// </summary>
+    protected string Render(string header, string parameter)
+    {
+      int i = header.IndexOf(':', 1);
+      return header.Substring(0, i) + Suffix + header.Substring(i) + " " + parameter;
+    }
+
+    protected string Render(string header, double value)
+    {
+      return Render(header, Format(value));
+    }
+
     public ScpiCommand Copy()
     {
       return (ScpiCommand)MemberwiseClone();
