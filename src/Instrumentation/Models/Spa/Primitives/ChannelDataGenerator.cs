@@ -1,3 +1,5 @@
+using Agilent.B1500.DataModels;
+
 namespace Agilent.B1500.Instrumentation.Models.Spa.Primitives
 {
   /// <summary>
@@ -5,5 +7,16 @@ namespace Agilent.B1500.Instrumentation.Models.Spa.Primitives
   /// </summary>
   public abstract class ChannelDataGenerator
   {
+    protected ChannelDataGenerator(DatumDescriptor datum)
+    {
+      Datum = datum;
+    }
+
+    public DatumDescriptor Datum { get; private set; }
+
+    /// <summary>
+    /// The series of count points.
+    /// </summary>
+    public abstract double[] Generate(int count);
   }
 }

@@ -1,0 +1,90 @@
+using System.Linq;
+using Agilent.B1500.DataModels;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
+using Agilent.B1500.Test.Methods.TracerTest.TelbeTo;
+using TracerTest.Stubs;
+using Xunit;
+
+namespace TracerTest.Tests
+{
+  public class TriggerSequenceTests
+  {
+    private readonly Mainframe instrument = new Mainframe(2);
+    private readonly SetupContext context;
+    private readonly IvTracerInternalTrigger trigger;
+
+    public TriggerSequenceTests()
+    {
+      context = new SetupContext(instrument.Frames.Select(x => new ControlUnitIO(x)), new Smu[0]);
+      trigger = new IvTracerInternalTrigger(context);
+    }
+
+    private static ChannelCollection Channels(params Channel[] channels)
+    {
+      return new ChannelCollection(channels);
+    }
+
+    [Fact]
+    public void ChannelsOnOneFrameArmFromTheInternalTrigger()
+    {
+      trigger.ApplyTriggerSequence(Channels(new Channel(1, 2)), Channels(new Channel(1, 2), new Channel(1, 3)));
+      Frame frame = instrument.Frames[1];
+      Assert.Equal(new[] { "AINT", "TIM", "OFF" }, new[] { ":ARM:TRAN:SOUR", ":TRIG:TRAN:SOUR", ":SOUR:TOUT:STAT" }.Select(x => frame.Setting(2, x)));
+      Assert.Equal(new[] { "AINT", "TIM", "OFF" }, new[] { ":ARM:ACQ:SOUR", ":TRIG:ACQ:SOUR", ":SENS:TOUT:STAT" }.Select(x => frame.Setting(3, x)));
+      Assert.Empty(instrument.Frames[0].Lines);
+      Assert.DoesNotContain(frame.Lines, x => x.StartsWith(":SOUR:DIG"));
+    }
+
+    [Fact]
+    public void ChannelsOverTwoFramesArmFromTheDioLine()
+    {
+      trigger.ApplyTriggerSequence(Channels(new Channel(0, 2)), Channels(new Channel(1, 3)));
+      Assert.Equal("EXT2", instrument.Frames[0].Setting(2, ":ARM:TRAN:SOUR"));
+      Assert.Equal("EXT2", instrument.Frames[1].Setting(3, ":ARM:ACQ:SOUR"));
+      Assert.Equal("DIO", instrument.Frames[0].Setting(0, ":SOUR:DIG:EXT1:FUNC"));
+      Assert.All(instrument.Frames, x => Assert.Equal("TINP", x.Setting(0, ":SOUR:DIG:EXT2:FUNC")));
+      Assert.Null(instrument.Frames[1].Setting(0, ":SOUR:DIG:EXT1:FUNC"));
+    }
+
+    [Fact]
+    public void AnEmptySetSendsNothing()
+    {
+      trigger.ApplyTriggerSequence(Channels(), Channels(new Channel(0, 2)));
+      Assert.All(instrument.Frames, x => Assert.Empty(x.Lines));
+    }
+
+    [Fact]
+    public void ADioTriggerRunsTheSweepsWhoseBlocksTheReaderDecodes()
+    {
+      Frame frame = instrument.Frames[1];
+      foreach (string x in new[] { ":SOUR3:VOLT:MODE SWE", ":SOUR3:VOLT:STAR 0", ":SOUR3:VOLT:STOP 2", ":SOUR3:VOLT:POIN 5", ":TRIG3:TRAN:COUN 5", ":SENS3:CURR:PROT 0.0015" }) frame.WriteLine(x);
+      ChannelCollection bias = Channels(new Channel(0, 2)), monitor = Channels(new Channel(1, 3));
+      trigger.ApplyTriggerSequence(bias, monitor);
+      trigger.Trigger(true, bias, monitor);
+      Assert.Throws<Agilent.B1500.Instrumentation.Bus.ServiceInterface.TimeoutException>(() => context.Cuios[1].QueryAsString(new OpcQ(), 100));
+      trigger.AssertDioTrigger();
+      OpcQR.Parse(context.Cuios[1].QueryAsString(new OpcQ(), 100));
+
+      Smu smu = new Smu(new SmuDescriptor("SMU3"), new Channel(1, 3), new SmuTraits());
+      DataFmtIEEE754Reader reader = new DataFmtIEEE754Reader(context.Cuios.ToArray(), context.Cuios.ToArray(),
+        new[] { smu.CreateVmDataDecoder(new DatumDescriptor("V3")), smu.CreateImDataDecoder(new DatumDescriptor("I3")) });
+      double[][] values = reader.Read(100);
+      Assert.Equal(new[] { 0, 0.5, 1, 1.5, 1.5 }, values[0]);
+      Assert.Equal(new[] { 0, 0.0005, 0.001, 0.0015, 0.0015 }, values[1]);
+      reader.IsAborted = () => true;
+      Assert.Null(reader.Read(100));
+    }
+
+    [Fact]
+    public void OfflineTheControlUnitRefusesOnlineWorkAndWritesPass()
+    {
+      ControlUnitIO unit = new ControlUnitIO(null);
+      Assert.Throws<Agilent.B1500.Instrumentation.Models.Spa.Primitives.ServiceInterface.OfflineOperationException>(unit.AssertOnline);
+      using (unit.LockContext()) unit.Write(new Abor());
+      OpcQR.Parse(unit.QueryAsString(new OpcQ(), 10));
+      Assert.Empty(unit.QueryAsDoubles(new FetcArrQ("VOLT"), 10));
+    }
+  }
+}
