@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 
 namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives
 {
@@ -23,5 +24,10 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives
     /// The high-voltage indicator: lit while any port is at high voltage.
     /// </summary>
     bool HighVoltageLamp { get; set; }
+
+    /// <summary>
+    /// The integration time of the high-speed ADC, as the measurement setting in use keeps it.
+    /// </summary>
+    IntegTime HsAdcSetting { get; set; }
   }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 
 namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives
 {
@@ -23,5 +24,7 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives
     public IDictionary<ChannelUnitPort, bool> HighVoltagePorts { get; private set; }
 
     public bool HighVoltageLamp { get; set; }
+
+    public IntegTime HsAdcSetting { get; set; }
   }
 }
