@@ -405,7 +405,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             }
             // A polarity limit of None is not written, and Read accepts the missing entry, so
             // files without the entry load with the filter unchanged.
-            if (GetLimitationByPolarity() != LimitationByPolarity.None)
+            if (GetLimitationByPolarity() != LimitationByPolarity.NotLimited)
             {
                 IElementWriter<LimitationByPolarity> ewLimitationByPolarity = null;
                 swChannel.Get(xfer.Entry.LimitationByPolarity.ToString(), ref ewLimitationByPolarity);

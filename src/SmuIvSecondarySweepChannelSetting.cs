@@ -18,7 +18,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
         public SmuIvSecondarySweepChannelSetting(
             IO.ISetupContext context, IStepSetting stepping, ISmuPulseTimingConformable pulseTiming
         ) :
-            this(context, IO.ServiceInterface.SmuDescriptor.CreateVirtual(), SmuOutputMode.V, stepping, pulseTiming) {
+            this(context, IO.ServiceInterface.SmuDescriptor.CreateVirtual(), SmuOutputMode.Voltage, stepping, pulseTiming) {
         }
 
         public SmuIvSecondarySweepChannelSetting(
@@ -249,10 +249,10 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
         /// </summary>
         private void SwitchTo(SmuOutputMode mode) {
             switch (mode) {
-            case SmuOutputMode.V:
+            case SmuOutputMode.Voltage:
                 this.SwitchToV();
                 break;
-            case SmuOutputMode.I:
+            case SmuOutputMode.Current:
                 this.SwitchToI();
                 break;
             case SmuOutputMode.VPulse:
@@ -290,10 +290,10 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 
         private static void CreateFor(SmuOutputMode mode, IO.ISetupContext context, IO.Smu smu, IStepSetting stepping, ISmuPulseTimingConformable pulseTiming, out SmuSecondarySweepChannelSetting function, out SmuPulseChannelSetting pulse) {
             switch (mode) {
-            case SmuOutputMode.V:
+            case SmuOutputMode.Voltage:
                 CreateForVStaircase(context, smu, stepping, null, out function, out pulse);
                 break;
-            case SmuOutputMode.I:
+            case SmuOutputMode.Current:
                 CreateForIStaircase(context, smu, stepping, null, out function, out pulse);
                 break;
             case SmuOutputMode.VPulse:

@@ -510,7 +510,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
                 outputVoltageComparison.Write(new QualifiedDoubleValueTextizer(), GetOutputVoltageComparison());
             }
 
-            if (GetLimitationByPolarity() != LimitationByPolarity.Null)
+            if (GetLimitationByPolarity() != LimitationByPolarity.NotLimited)
             {
                 Transport.IElementWriter<LimitationByPolarity> limitationByPolarity = null;
                 set.Get(xfer.Entry.LimitationByPolarity.ToString(), ref limitationByPolarity);

@@ -6,7 +6,6 @@ using ag=Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using dm=Agilent.B1500.DataModels;
 using prm=Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using ifs=Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
-using inv=Agilent.B1500.InterOpModels;
 using ivt=Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo

@@ -7,6 +7,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 
     using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
+    using Agilent.B1500.Transport;
 
     /// <summary>
     /// Step count and hold time shared by the secondary sweep, plus the counters that walk through

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
+
+namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
+{
+  /// <summary>
+  /// The sampler of a unit without direct sampling: no commands, never data, an empty buffer.
+  /// </summary>
+  public class NullSmuDirectSampler : ISmuDirectSampler
+  {
+    public int Collect(List<ICommandCache> commands)
+    {
+      return 0;
+    }
+
+    public bool Flush()
+    {
+      return false;
+    }
+
+    public void Feed()
+    {
+    }
+
+    public void Assign(Smu unit)
+    {
+    }
+  }
+}
