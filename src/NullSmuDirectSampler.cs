@@ -4,7 +4,7 @@ using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {
   /// <summary>
-  /// The sampler of a unit without direct sampling: no commands, never data, an empty buffer.
+  /// The sampler of a unit that cannot sample directly: no commands, nothing to feed.
   /// </summary>
   public class NullSmuDirectSampler : ISmuDirectSampler
   {
@@ -13,16 +13,16 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
       return 0;
     }
 
+    public void Assign(Smu unit)
+    {
+    }
+
     public bool Flush()
     {
       return false;
     }
 
     public void Feed()
-    {
-    }
-
-    public void Assign(Smu unit)
     {
     }
   }

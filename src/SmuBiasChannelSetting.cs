@@ -6,7 +6,6 @@ using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using Agilent.B1500.Instrumentation.Models.Spa.Primitives;
 using Agilent.B1500.Library;
-using Agilent.B1500.Library.Collections;
 using Agilent.B1500.Transport;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
@@ -24,7 +23,6 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     using ISmuDirectSamplerBuffer = TracerTest.ServiceInterface.ISmuDirectSamplerBuffer<double, double>;
     using LimitationByPolarity = TracerTest.ServiceInterface.LimitationByPolarity;
     using Smu = Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.Smu;
-    using SmuPrimarySweepCommonSetting = TracerTest.TelbeTo.SmuPrimarySweepCommonSetting;
 
     public abstract class SmuBiasChannelSetting : ChannelSetting<Smu>, ISmuBiasChannelSetting,
         ISmuOperationRangePredicate, IOutputOrderPredicate, ISmuDirectSamplingOperator, ISmuDirectSampling, IPolarityFilter

@@ -6,10 +6,8 @@ using Agilent.B1500.Instrumentation.Models.TelbeTo;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
-using Agilent.B1500.Instrumentation.Models.Generic.Primitives.ServiceInterface;
 using Agilent.B1500.Instrumentation.Models.Spa.Primitives.ServiceInterface;
 using Agilent.B1500.Library;
-using Agilent.B1500.Test.Methods.ServiceInterface;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 using Agilent.B1500.Transport;
 

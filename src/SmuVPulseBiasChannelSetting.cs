@@ -4,7 +4,6 @@ using Agilent.B1500.Instrumentation.Models.TelbeTo;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using Agilent.B1500.Instrumentation.Models.Spa.Primitives;
-using Agilent.B1500.Instrumentation.Models.Generic.Primitives;
 using Agilent.B1500.Library;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo

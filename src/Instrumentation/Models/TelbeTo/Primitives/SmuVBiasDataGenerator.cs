@@ -14,9 +14,13 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives
     private readonly double value;
 
     public SmuVBiasDataGenerator(DatumDescriptor vDatum, SmuTraits traits, SmuVsRanging range, double source)
-      : base(vDatum)
+      : this(vDatum, source, traits.GetVsRange(range, source).Resolution)
     {
-      double resolution = traits.GetVsRange(range, source).Resolution;
+    }
+
+    protected SmuVBiasDataGenerator(DatumDescriptor datum, double source, double resolution)
+      : base(datum)
+    {
       value = Math.Round(source / resolution) * resolution;
     }
 
