@@ -158,6 +158,16 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     }
 
     /// <summary>
+    /// Widens [minimum, maximum] to the signed range of a sweep from start to stop: from 0 to the end of the
+    /// larger magnitude when both ends share a sign, else both polarities.
+    /// </summary>
+    public static void MapSweep(double start, double stop, double range, ref double minimum, ref double maximum)
+    {
+      double eminent = AbsMax(start, stop);
+      Map(start * stop >= 0 ? 0 : Math.Sign(AbsMin(start, stop)) * range, Math.Sign(eminent) * range, ref minimum, ref maximum);
+    }
+
+    /// <summary>
     /// The step of a linear staircase of count points; 0 below two points.
     /// </summary>
     public static double GetLinearStep(double start, double stop, int count)

@@ -4,13 +4,10 @@ using Agilent.B1500.Instrumentation.Bus.ServiceInterface;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
-using Agilent.B1500.Instrumentation.Models.Generic.Primitives.ServiceInterface;
 using Agilent.B1500.Instrumentation.Models.Spa.Primitives;
 using Agilent.B1500.Instrumentation.Models.Spa.Primitives.ServiceInterface;
-using Agilent.B1500.Library.Common;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 using Agilent.B1500.Transport;
-using Agilent.B1500.InterOpModels;
 using Agilent.B1500.DataModels;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo

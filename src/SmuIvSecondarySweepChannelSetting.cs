@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using Agilent.B1500.DataModels;
 using Agilent.B1500.Instrumentation.Models.Spa.Primitives;
+using ChannelDataDecoder = Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ChannelDataDecoder;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
     public class SmuIvSecondarySweepChannelSetting : SmuChannelSetting<ISmuSecondarySweepChannelSetting>, ISmuChannelSetting<ISmuSecondarySweepChannelSetting> {

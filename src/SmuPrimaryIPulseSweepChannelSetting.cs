@@ -5,6 +5,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     using EventHandler = System.EventHandler;
     using static System.Math;
     using I = Instrumentation.Models.TelbeTo.Intrinsics;
+    using Instrumentation.Models.TelbeTo.Intrinsics;
     using P = Instrumentation.Models.TelbeTo.Primitives;
     using Si = Instrumentation.Models.TelbeTo.Primitives.SetupIntrinsic;
     using St = Instrumentation.Models.TelbeTo.Primitives.SmuTraits;

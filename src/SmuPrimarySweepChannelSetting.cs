@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Agilent.B1500.InterOpModels;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 using DataModelsInterop = Agilent.B1500.DataModels;
 using AgB2900AInterop = Agilent.B1500.Instrumentation.Models.TelbeTo;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using SpaInterop = Agilent.B1500.Instrumentation.Models.Spa;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
@@ -580,6 +580,17 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         protected AgB2900AInterop.Primitives.ChannelDataDecoder CreateImDataDecoder(DataModelsInterop.DatumDescriptor iDatum)
         {
             return Unit.CreateImDataDecoder(iDatum);
+        }
+
+        /// <summary>
+        /// The forced series of the pass being sent: its start and stop, its mode and its step count.
+        /// </summary>
+        protected SpaInterop.Primitives.ChannelDataGenerator CreateSweepDataGenerator(DataModelsInterop.DatumDescriptor datum)
+        {
+            Double start, stop;
+            PredicateInterlacedSweepRange(out start, out stop);
+            ISweepSetting value = stepping.PredicateSweepSetting();
+            return new AgB2900AInterop.Primitives.SmuSweepDataGenerator(datum, value.Mode, value.InterlacedStepCount, start, stop);
         }
 
         /// <summary>

@@ -14,8 +14,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 	/// setting that share the same channel setting.
 	/// </summary>
 	public class SmuPrimarySweepSetting : InstrumentalSetting, ISmuPrimarySweepSetting
-		, IRangePredicate<Sample<string, string>, Range<double, double>, Sample<PhysicalUnit
-		, PhysicalUnit>>, ISmuSweepPredicate, ISmuSweepModeSurrogate, ISweepSetting, ISweepTiming
+		, IRangePredicate<Sample<string, string>, double, double>, ISmuSweepPredicate, ISmuSweepModeSurrogate, ISweepSetting, ISweepTiming
 	{
 		public SmuPrimarySweepSetting(ISetupContext context, ISmuPulseTimingConformable
 			 pulseTiming)

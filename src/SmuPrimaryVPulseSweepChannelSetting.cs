@@ -4,7 +4,7 @@ using System.Linq;
 using Agilent.B1500.DataModels;
 using Agilent.B1500.Instrumentation.Bus.ServiceInterface;
 using Intr = Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
-using Agilent.B1500.Instrumentation.Models.TelbeTo.ServiceInterface;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {

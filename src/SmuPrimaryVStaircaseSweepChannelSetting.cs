@@ -346,7 +346,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         protected override IDescriptorSet GetSweepRanges()
         {
             // Auto-ranging is the only option available when sweeping is performed.
-            return Agilent.B1500.DataModels.InstrumentalSetting.CreateDescriptorSet(SmuVsRanging.VsAuto.Name);
+            return InstrumentalSetting.CreateDescriptorSet(SmuVsRanging.VsAuto.Name);
         }
         #endregion
 
@@ -358,7 +358,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         /// <returns>An <see cref="IQualifiedDouble"/> value in Volts.<para/></returns>
         protected override IQualifiedDouble GetStart()
         {
-            return Agilent.B1500.DataModels.InstrumentalSetting.Qualify(StartSetting, this.PredicateVsRange(StartSetting).Resolution);
+            return InstrumentalSetting.Qualify(StartSetting, this.PredicateVsRange(StartSetting).Resolution);
         }
 
         /// <summary>
@@ -389,7 +389,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         /// <returns>An <see cref="IQualifiedDouble"/> value in Volts.<para/></returns>
         protected override IQualifiedDouble GetStop()
         {
-            return Agilent.B1500.DataModels.InstrumentalSetting.Qualify(StopSetting, this.PredicateVsRange(StopSetting).Resolution);
+            return InstrumentalSetting.Qualify(StopSetting, this.PredicateVsRange(StopSetting).Resolution);
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 	using System.Collections.Generic;
 	using System.Linq;
 
-	using Agilent.B1500.InterOpModels.Write.Test.Methods;
 	using Agilent.B1500.Transport;
 
 	using DataModels = Agilent.B1500.DataModels;
@@ -18,7 +17,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 	public class SmuPulseCommonSetting : InstrumentalSetting,
 		ServiceInterface.ISmuPulseCommonSetting,
 		ISmuPulseTimingConformable,
-		ISmuDirectSamplingTiming
+		ISmuDirectSamplingTiming, ISmuMeasurementCommonSetting
 	{
 		private const double periodicDelay = 0.00011;
 

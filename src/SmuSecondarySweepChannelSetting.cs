@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Trans = Agilent.B1500.Transport;
 using AgS = Agilent.B1500.Instrumentation.Models.TelbeTo;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using AKI = Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 using DataModel = Agilent.B1500.DataModels;
 using Library = Agilent.B1500.Library;

@@ -8,6 +8,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 	using Agilent.B1500.Transport;
 
 	using Intrinsics = Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
+	using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 	using Primitives = Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 
 	using SmuPulseTimingTraits = Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics.SmuPulseTimingTraits;

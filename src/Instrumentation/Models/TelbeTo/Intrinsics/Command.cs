@@ -1,7 +1,7 @@
 using System;
-using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
+using Agilent.B1500.Test.Methods.TracerTest.TelbeTo;
 
-namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
+namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics
 {
   /// <summary>
   /// A command buffer with its cache: Cached is true while the buffer equals what the last Cache() marked as sent.
@@ -26,10 +26,18 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
     public bool Cached { get { return buffer.ContentEquals(sent); } }
 
-    public ICommand Cache()
+    /// <summary>
+    /// Marks the buffer as sent.
+    /// </summary>
+    public Command<T> Cache()
     {
       sent = (T)buffer.Copy();
-      return sent;
+      return this;
+    }
+
+    ICommand ICommandCache.Cache()
+    {
+      return Cache().sent;
     }
 
     public Command<T> ClearCache()
