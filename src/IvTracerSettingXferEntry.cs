@@ -11,6 +11,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     public SecondarySweepEntry Secondary { get; } = new SecondarySweepEntry();
     public StepCommonEntry StepCommon { get; } = new StepCommonEntry();
     public PulseCommonEntry PulseCommon { get; } = new PulseCommonEntry();
+    public ScopeEntry Scope { get; } = new ScopeEntry();
+    public SamplingEntry Sampling { get; } = new SamplingEntry();
 
     public override string ToString()
     {
@@ -123,6 +125,34 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
       public Entry MeasurementTime { get; } = new Entry(nameof(MeasurementTime));
       public Entry PulsePeriod { get; } = new Entry(nameof(PulsePeriod));
       public Entry MeasurementDelay { get; } = new Entry(nameof(MeasurementDelay));
+    }
+
+    /// <summary>
+    /// The display scope: the data on X and Y, the range's corners and the units.
+    /// </summary>
+    public class ScopeEntry : Entry
+    {
+      public SampleEntry Datum { get; } = new SampleEntry(nameof(Datum));
+      public SampleEntry Minimum { get; } = new SampleEntry(nameof(Minimum));
+      public SampleEntry Maximum { get; } = new SampleEntry(nameof(Maximum));
+      public SampleEntry Unit { get; } = new SampleEntry(nameof(Unit));
+    }
+
+    /// <summary>
+    /// An X, Y pair.
+    /// </summary>
+    public class SampleEntry : Entry
+    {
+      public SampleEntry(string name) : base(name) { }
+      public Entry X { get; } = new Entry(nameof(X));
+      public Entry Y { get; } = new Entry(nameof(Y));
+    }
+
+    /// <summary>
+    /// The direct-sampling traits image, as Base64 text.
+    /// </summary>
+    public class SamplingEntry : Entry
+    {
     }
   }
 }
