@@ -82,6 +82,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             this.trigCond.atc = new Command<ArmTranCoun>();
             this.trigCond.tac = new Command<TrigAcqCoun>();
             this.trigCond.ttc = new Command<TrigTranCoun>();
+            this.trigCond.trigContOn.Buffer.Channel = this.trigCond.aac.Buffer.Channel = this.trigCond.atc.Buffer.Channel =
+                this.trigCond.tac.Buffer.Channel = this.trigCond.ttc.Buffer.Channel = smu.Channel;
 
             this.bMeasVIFlag = true;
         }
@@ -423,8 +425,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             commands.Add(this.flOff);
             // Only one measurement range pair is sent: the current range when SetImRange was
-            // called last, the voltage range when SetVmRange was called last. A new setting starts
-            // with the current range.
+            // called last, the voltage range when SetVmRange was called last.
             if (bMeasVIFlag)
             {
                 commands.Add(this.riFixed);

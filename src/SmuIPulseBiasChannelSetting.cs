@@ -44,6 +44,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			this.pwnxI.trig.Buffer.Source = default(double);
 			// The voltage limit starts at 1 while base and peak start at zero.
 			this.pwnxI.comp.Buffer.Protection = 1;
+			SetVmRange(ComplianceSetting);
 			this.iFrameIndex = smu.Channel.FrameIndex;
 			this.iSlotNum = smu.Channel.SlotNumber;
 			// Publishes the initial base, peak and limit for this frame and slot so pulse timing

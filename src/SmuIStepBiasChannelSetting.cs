@@ -30,6 +30,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             this.wnxI.imm.Buffer.Source = 0.0;
             this.wnxI.trig.Buffer.Source = 0.0;
             this.wnxI.comp.Buffer.Protection = 1.0;
+            SetVmRange(ComplianceSetting);
         }
 
         public SmuIStepBiasChannelSetting(SmuIBiasChannelSetting x)

@@ -62,6 +62,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
       #region ISmuSetting Members...
       public Boolean TestStillness ()
       {
+         if (Nullified)  return true;
          switch (OutputMode)
          {
             case SmuOutputMode.VoltagePulsing:

@@ -52,6 +52,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             pwnxI.start.Buffer.Start = 0.0;
             pwnxI.stop.Buffer.Stop = 0.0;
             pwnxI.comp.Buffer.Protection = 1.0;
+            SetVmRange(ComplianceSetting);
 
             // The interlaced set starts as a copy of the direct set, so the first OnPulseSet
             // comparison sees no difference.

@@ -40,6 +40,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             this.wnxI.start.Buffer.Start = 0;
             this.wnxI.stop.Buffer.Stop = 0;
             this.wnxI.comp.Buffer.Protection = 1.0;
+            SetVmRange(ComplianceSetting);
             // The interlaced set starts as a copy of the base commands. The lower-limit command
             // gets only the channel, not the buffer contents.
             this.interlaced = new WnxIParam();
@@ -421,7 +422,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             return ComplianceSetting;
         }
 
-        double StartSetting { get { return this.wnxI.start.Buffer.Start; } set { this.wnxI.start.Buffer.Start = value; } }
+        double StartSetting { get { return this.wnxI.start.Buffer.Start; } set { this.wnxI.start.Buffer.Start = this.wnxI.imm.Buffer.Source = value; } }
 
         double StopSetting { get { return this.wnxI.stop.Buffer.Stop; } set { this.wnxI.stop.Buffer.Stop = value; } }
 

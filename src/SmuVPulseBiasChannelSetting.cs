@@ -42,6 +42,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			this.pwnxV.imm.Buffer.Source = 0.0;
 			this.pwnxV.trig.Buffer.Source = 0.0;
 			this.pwnxV.comp.Buffer.Protection = 0.1e-3;
+			SetImRange(ComplianceSetting);
 
 			// 펄스 타이밍 체크용 데이터 세팅
 			this.iFrameIndex = smu.Channel.FrameIndex;

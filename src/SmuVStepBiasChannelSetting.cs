@@ -47,6 +47,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
       // Default compliance is 1e-4, i.e. 100 µA.
       this.wnxV.comp.Buffer.Protection = 1e-4;
+      SetImRange(ComplianceSetting);
     }
 
     /// <summary>
