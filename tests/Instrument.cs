@@ -3,6 +3,10 @@ using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
 using TracerTest.Stubs;
+using Xunit;
+
+// The pulse-timing check table is one instance for the program, as it is for the host: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace TracerTest.Tests
 {
