@@ -11,6 +11,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     public SecondarySweepEntry Secondary { get; } = new SecondarySweepEntry();
     public StepCommonEntry StepCommon { get; } = new StepCommonEntry();
     public PulseCommonEntry PulseCommon { get; } = new PulseCommonEntry();
+    public CommonEntry Common { get; } = new CommonEntry();
 
     public override string ToString()
     {
@@ -110,6 +111,13 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     {
       public SweepChannelEntry Sweep { get; } = new SweepChannelEntry();
       public PulseChannelEntry Pulse { get; } = new PulseChannelEntry();
+    }
+
+    /// <summary>
+    /// The measurement composite's own section.
+    /// </summary>
+    public class CommonEntry : Entry
+    {
     }
 
     public class StepCommonEntry : Entry

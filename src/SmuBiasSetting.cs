@@ -104,7 +104,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
         }
 
         public void Clear() {
-            this.channels.Clear();
+            // mended: emptied the list alone, leaving the pulse-timing check's entries behind
+            while (this.channels.Count > 0) RemoveAt(0);
         }
 
         public SmuIvBiasChannelSetting Add(SmuDescriptor unit, SmuOutputMode mode) {
@@ -119,28 +120,40 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 
             this.channels.Add(channel);
 
-            // Once there are two or more channels, every slot in the pulse-timing check is
-            // renumbered from list position. With channels A, B, C, for example, slots 0, 1, 2 get
-            // the frame and slot numbers of A, B and C.
-            if (channels.Count > 1) {
-                for (int i = 0; i < channels.Count; i++) {
-                    PulseTimingCheckParams.Inst().SwapConstCh(
-                        i,
-                        channels[i].GetChNumInfo().FrameIndex,
-                        channels[i].GetChNumInfo().SlotNumber);
-                }
-            }
+            // Every slot in the pulse-timing check is renumbered from list position. With channels
+            // A, B, C, for example, slots 0, 1, 2 get the frame and slot numbers of A, B and C.
+            // (Mended: skipped for a single channel, which an entry left before it then displaced.)
+            AlignPulseTimingChecks();
 
             return channel;
+        }
+
+        /// <summary>
+        /// Puts the pulse-timing check entry of bias[i] at constant index i. (Mended: Add alone did this, so
+        /// Insert and Swap left bias channels checked against another channel's values.)
+        /// </summary>
+        private void AlignPulseTimingChecks() {
+            for (int i = 0; i < channels.Count; i++) {
+                PulseTimingCheckParams.Inst().SwapConstCh(
+                    i,
+                    channels[i].GetChNumInfo().FrameIndex,
+                    channels[i].GetChNumInfo().SlotNumber);
+            }
         }
 
         public SmuIvBiasChannelSetting Insert(int index, SmuDescriptor unit, SmuOutputMode mode) {
             // Index equal to Count is allowed and appends.
             if (index < 0 || index > this.channels.Count) throw new ArgumentOutOfRangeException();
 
+            // mended: Insert neither refused a unit already listed nor registered the channel, as Add does
+            Channel registered = SecureSmu(Context, unit.ThrowForNull()).Channel;
+            if (Find(unit) != null) throw new ArgumentException();
+            PulseTimingCheckParams.Inst().AddConstCh(registered.FrameIndex, registered.SlotNumber);
+
             var channel = new SmuIvBiasChannelSetting(Context, unit.ThrowForNull(), mode, pulseTiming);
 
             this.channels.Insert(index, channel);
+            AlignPulseTimingChecks();
 
             return channel;
         }
@@ -162,6 +175,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 
             this.channels.RemoveAt(bIndex);
             this.channels.Insert(bIndex, aChannel);
+            AlignPulseTimingChecks();
         }
 
         public SmuIvBiasChannelSetting RemoveAt(int index) {
@@ -170,6 +184,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
             var channel = this.channels[index];
 
             this.channels.RemoveAt(index);
+            PulseTimingCheckParams.Inst().RemoveConstCh(index); // mended: the check kept the removed channel's entry at this index
 
             return channel;
         }

@@ -111,10 +111,12 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             {
                 case ServiceInterface.SmuOutputMode.Voltage:
                 case ServiceInterface.SmuOutputMode.VoltageMonitorCurrent:
+                case ServiceInterface.SmuOutputMode.VPulse: // mended: a pulsed primary channel reports VPulse/IPulse, which sent no points at all
                     commands.Add(mcpws.vStep);
                     break;
                 case ServiceInterface.SmuOutputMode.Current:
                 case ServiceInterface.SmuOutputMode.CurrentMonitorVoltage:
+                case ServiceInterface.SmuOutputMode.IPulse:
                     commands.Add(mcpws.iStep);
                     break;
             }
@@ -178,7 +180,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
                 {
                     // Later interlaced passes sweep one point fewer than the first. With the
                     // default 21 points, pass 0 sends 21 and each later pass sends 20.
-                    int stepCount = mcpws.vStep.Buffer.Points - 1;
+                    int stepCount = GetInterlacedStepCount(); // mended: was Points - 1, which sent 0 points with one step
                     {
                         interlaced.vStep.Buffer.Points = interlaced.iStep.Buffer.Points = stepCount;
                     }
@@ -218,9 +220,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         protected override bool TestSettingStillness()
         {
             // Stillness depends only on the caches of 'mcpws' and checks the step command that
-            // matches the output mode. Voltage checks vStep. Every other mode checks iStep,
-            // including VoltageMonitorCurrent, which CommandsAddMcpws sends as vStep.
-            return outpMode == ServiceInterface.SmuOutputMode.Voltage ?
+            // CommandsAddMcpws sends for the output mode (mended: VPulse and VoltageMonitorCurrent
+            // checked iStep, which is not sent for them, so the sweep never counted as still).
+            return outpMode == ServiceInterface.SmuOutputMode.Voltage || outpMode == ServiceInterface.SmuOutputMode.VoltageMonitorCurrent || outpMode == ServiceInterface.SmuOutputMode.VPulse ?
                 mcpws.trigContOn.Cached &&
                 mcpws.aac.Cached &&
                 mcpws.atc.Cached &&

@@ -233,7 +233,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 					//
 					// Optimization for interlaced sweep
 					//
-					int step = mcws.vStep.Buffer.Points - 1;
+					int step = GetInterlacedStepCount(); // mended: was Points - 1, which sent 0 points with one step
 					// Both points commands are kept alike so either output mode sees the reduced
 					// count.
 					this.interlaced.vStep.Buffer.Points = step;
