@@ -13,6 +13,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     public PulseCommonEntry PulseCommon { get; } = new PulseCommonEntry();
     public ScopeEntry Scope { get; } = new ScopeEntry();
     public SamplingEntry Sampling { get; } = new SamplingEntry();
+    public CommonEntry Common { get; } = new CommonEntry();
 
     public override string ToString()
     {
@@ -112,6 +113,13 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     {
       public SweepChannelEntry Sweep { get; } = new SweepChannelEntry();
       public PulseChannelEntry Pulse { get; } = new PulseChannelEntry();
+    }
+
+    /// <summary>
+    /// The measurement composite's own section.
+    /// </summary>
+    public class CommonEntry : Entry
+    {
     }
 
     public class StepCommonEntry : Entry
