@@ -6,6 +6,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
   /// </summary>
   public class IvTracerSettingXferEntry
   {
+    public ChannelEntry Channel { get; } = new ChannelEntry();
     public BiasEntry Bias { get; } = new BiasEntry();
     public PrimarySweepEntry Primary { get; } = new PrimarySweepEntry();
     public SecondarySweepEntry Secondary { get; } = new SecondarySweepEntry();
@@ -35,6 +36,23 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
       {
         return name;
       }
+    }
+
+    /// <summary>
+    /// The channel configuration, one item per assignment.
+    /// </summary>
+    public class ChannelEntry : Entry
+    {
+      public AssignmentEntry Assignment { get; } = new AssignmentEntry();
+    }
+
+    public class AssignmentEntry : Entry
+    {
+      public Entry Unit { get; } = new Entry(nameof(Unit));
+      public Entry VName { get; } = new Entry(nameof(VName));
+      public Entry IName { get; } = new Entry(nameof(IName));
+      public Entry Mode { get; } = new Entry(nameof(Mode));
+      public Entry Function { get; } = new Entry(nameof(Function));
     }
 
     /// <summary>
