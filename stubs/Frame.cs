@@ -54,7 +54,7 @@ namespace TracerTest.Stubs
         Match m = Regex.Match(line, @"^(:?[A-Z*]+)(\d*)(\S*)\s*(.*)$");
         int slot = int.TryParse(m.Groups[2].Value, out int n) ? n : 0;
         string header = m.Groups[1].Value + m.Groups[3].Value, argument = m.Groups[4].Value.Trim();
-        int[] list = Regex.Matches(argument, @"\d+").Select(x => int.Parse(x.Value)).ToArray();
+        int[] list = !argument.StartsWith("(@") ? new int[0] : Regex.Matches(argument, @"\d+").Select(x => int.Parse(x.Value)).ToArray();
         switch (header)
         {
           case "*OPC?":
