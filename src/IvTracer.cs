@@ -5,17 +5,12 @@ using System.Diagnostics;
 using System.Threading;
 
 using Agilent.B1500.DataModels;
-using Agilent.B1500.DataServices;
-using Agilent.B1500.InstrumentationServices;
-using Agilent.B1500.OnlineHelpInformation;
 using Agilent.B1500.Library;
 using Agilent.B1500.Transport;
-using Agilent.B1500.HardcopyServices;
 
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 
-using Agilent.B1500.Test.Methods.ServiceInterface;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo

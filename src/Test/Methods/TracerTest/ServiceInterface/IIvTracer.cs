@@ -5,6 +5,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.ServiceInterface
   /// </summary>
   public interface IIvTracer<TX, TY> : ITracer<TX, TY>
   {
+    ISmuChannelConfiguration ChannelConfiguration { get; }
+
     ISmuPrimarySweepSetting PrimarySweep { get; }
 
     ISmuSecondarySweepSetting SecondarySweep { get; }
