@@ -1,16 +1,47 @@
 using System.Collections.Generic;
+using System.Linq;
+using Agilent.B1500.DataModels;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
+using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
+using Agilent.B1500.Transport;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {
   /// <summary>
-  /// The arithmetic operations on the directly sampled waveforms.
+  /// The arithmetic operations on the directly sampled waveforms, in the order they are evaluated, and the
+  /// result buffers of the enabled ones from the last step.
   /// </summary>
-  public class ArithmeticOperationSetting : InstrumentalSetting
+  public class ArithmeticOperationSetting : InstrumentalSetting, IArithmeticOperationSetting
   {
+    private readonly List<ArithmeticBinomialOperation> operations = new List<ArithmeticBinomialOperation>();
+    private readonly HashSet<string> enableds = new HashSet<string>();
+    private IList<KeyValuePair<ArithmeticBinomialOperation, ArithmeticSamplerBuffer>> samplers = new List<KeyValuePair<ArithmeticBinomialOperation, ArithmeticSamplerBuffer>>();
+
     public ArithmeticOperationSetting(ISetupContext context)
       : base(context)
     {
+    }
+
+    public void Add(ArithmeticBinomialOperation operation)
+    {
+      lock (sync)
+      {
+        int index = operations.FindIndex(x => x.ID == operation.ID);
+        if (index < 0) operations.Add(operation); else operations[index] = operation;
+      }
+    }
+
+    public void Enable(string id, bool enabled)
+    {
+      lock (sync)
+      {
+        if (enabled) enableds.Add(id); else enableds.Remove(id);
+      }
+    }
+
+    public int CountEnabled()
+    {
+      lock (sync) return EnumerateEnabled().Count();
     }
 
     /// <summary>
@@ -18,11 +49,131 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     /// </summary>
     public IList<string> EnumerateOperands()
     {
-      return new List<string>();
+      lock (sync) return EnumerateEnabled().SelectMany(x => new[] { x.Left, x.Right }).Distinct().ToList();
+    }
+
+    /// <summary>
+    /// A fresh, empty result buffer for each enabled operation, for the window from delay for duration (s).
+    /// </summary>
+    public IList<KeyValuePair<ArithmeticBinomialOperation, ArithmeticSamplerBuffer>> ResetSamplers(double delay, double duration)
+    {
+      lock (sync) return samplers = EnumerateEnabled().Select(x => new KeyValuePair<ArithmeticBinomialOperation, ArithmeticSamplerBuffer>(x, new ArithmeticSamplerBuffer())).ToList();
+    }
+
+    /// <summary>
+    /// One stack per operation of the last ResetSamplers whose two operands are named in operands; its result is
+    /// the operand named by its ID.
+    /// </summary>
+    public void Compose(IList<KeyValuePair<string, IArithmeticOperand>> operands, IList<IList<IArithmeticOperator>> stacks)
+    {
+      lock (sync)
+      {
+        foreach (ArithmeticBinomialOperation x in samplers.Select(x => x.Key))
+        {
+          IArithmeticOperand left = Find(operands, x.Left), right = Find(operands, x.Right);
+          if (left != null && right != null) stacks.Add(new List<IArithmeticOperator> { new ArithmeticBinomial(x, left, right, Find(operands, x.ID)) });
+        }
+      }
+    }
+
+    public IList<KeyValuePair<ArithmeticBinomialOperation, IArithmeticSamplerBuffer<double, double>>> GetSamplers()
+    {
+      lock (sync) return samplers.Select(x => new KeyValuePair<ArithmeticBinomialOperation, IArithmeticSamplerBuffer<double, double>>(x.Key, x.Value)).ToList();
+    }
+
+    /// <summary>
+    /// Claims each axis whose datum is an operation's ID: its range is widened to the operation's last results, its
+    /// unit is none.
+    /// </summary>
+    public bool Predicate(Sample<string, string> data, ref Range<double, double> range, ref Sample<PhysicalUnit, PhysicalUnit> unit)
+    {
+      double xMin = range.Minimum.X, xMax = range.Maximum.X, yMin = range.Minimum.Y, yMax = range.Maximum.Y;
+      bool x, y;
+      lock (sync)
+      {
+        x = PredicateAxis(data.X, ref xMin, ref xMax);
+        y = PredicateAxis(data.Y, ref yMin, ref yMax);
+      }
+      if (!(x | y)) return false;
+      range = new Range<double, double>(new Sample<double, double>(xMin, yMin), new Sample<double, double>(xMax, yMax));
+      unit = new Sample<PhysicalUnit, PhysicalUnit>(x ? PhysicalUnit.None : unit.X, y ? PhysicalUnit.None : unit.Y);
+      return true;
+    }
+
+    public void Read(XferArgs<ISetReader, IvTracerSettingXferEntry.ArithmeticsEntry> xfer)
+    {
+      ICollectionReader items = null;
+      xfer.IO.Get(xfer.Entry.ToString(), ref items);
+      if (items == null) return;
+      IvTracerSettingXferEntry.ArithmeticOperationEntry entry = xfer.Entry.Operation;
+      lock (sync)
+      {
+        operations.Clear();
+        enableds.Clear();
+        for (int i = 0; i < items.ItemCount; i++)
+        {
+          ISetReader item = null;
+          items.Get(i, ref item);
+          operations.Add(new ArithmeticBinomialOperation(Take(item, entry.ID), Take(item, entry.Left), Take(item, entry.Operator), Take(item, entry.Right)));
+          if (bool.Parse(Take(item, entry.Enabled))) enableds.Add(operations[i].ID);
+        }
+      }
+    }
+
+    public void Write(XferArgs<ISetWriter, IvTracerSettingXferEntry.ArithmeticsEntry> xfer)
+    {
+      ICollectionWriter items = null;
+      xfer.IO.Get(xfer.Entry.ToString(), ref items);
+      IvTracerSettingXferEntry.ArithmeticOperationEntry entry = xfer.Entry.Operation;
+      lock (sync)
+      {
+        foreach (ArithmeticBinomialOperation x in operations)
+        {
+          ISetWriter item = null;
+          items.Get(entry.ToString(), ref item);
+          Put(item, entry.ID, x.ID);
+          Put(item, entry.Left, x.Left);
+          Put(item, entry.Operator, x.Operator);
+          Put(item, entry.Right, x.Right);
+          Put(item, entry.Enabled, enableds.Contains(x.ID).ToString());
+        }
+      }
     }
 
     protected override void CollectSetting(List<ICommandCache> commands)
     {
+    }
+
+    private IEnumerable<ArithmeticBinomialOperation> EnumerateEnabled()
+    {
+      return operations.Where(x => enableds.Contains(x.ID));
+    }
+
+    private bool PredicateAxis(string name, ref double minimum, ref double maximum)
+    {
+      if (!operations.Any(x => x.ID == name)) return false;
+      foreach (KeyValuePair<ArithmeticBinomialOperation, ArithmeticSamplerBuffer> x in samplers.Where(x => x.Key.ID == name))
+        foreach (Sample<double, double> sample in x.Value.Samples) Map(sample.Y, sample.Y, ref minimum, ref maximum);
+      return true;
+    }
+
+    private static IArithmeticOperand Find(IList<KeyValuePair<string, IArithmeticOperand>> operands, string name)
+    {
+      return operands.FirstOrDefault(x => x.Key == name).Value;
+    }
+
+    private static string Take(ISetReader set, IvTracerSettingXferEntry.Entry name)
+    {
+      IElementReader<string> element = null;
+      set.Get(name.ToString(), ref element);
+      return element.Read(new StringParser());
+    }
+
+    private static void Put(ISetWriter set, IvTracerSettingXferEntry.Entry name, string value)
+    {
+      IElementWriter<string> element = null;
+      set.Get(name.ToString(), ref element);
+      element.Write(new StringTextizer(), value);
     }
   }
 }

@@ -13,5 +13,10 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     ISmuDirectSamplerOperation
   {
     void Assign(Smu unit);
+
+    /// <summary>
+    /// Whether the unit records on its trigger.
+    /// </summary>
+    void Switch(bool on);
   }
 }

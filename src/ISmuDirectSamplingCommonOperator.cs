@@ -7,6 +7,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
   /// </summary>
   public interface ISmuDirectSamplingCommonOperator : ISmuDirectSamplingCommonSetting
   {
+    ISmuDirectSamplingCommonOperator PresetArming(SmuDirectSamplingTriggerOperator trigger);
+    ISmuDirectSamplingCommonOperator Charge(SmuDirectSamplingEnumeration enumeration);
     ISmuDirectSamplingCommonOperator Resume();
     ISmuDirectSamplingCommonOperator Suspend();
     ISmuDirectSamplingCommonOperator Sync();

@@ -6,6 +6,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
   /// </summary>
   public class IvTracerSettingXferEntry
   {
+    public ArithmeticsEntry Arithmetics { get; } = new ArithmeticsEntry();
     public BiasEntry Bias { get; } = new BiasEntry();
     public PrimarySweepEntry Primary { get; } = new PrimarySweepEntry();
     public SecondarySweepEntry Secondary { get; } = new SecondarySweepEntry();
@@ -32,6 +33,23 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
       {
         return name;
       }
+    }
+
+    /// <summary>
+    /// The arithmetic operations, one item each.
+    /// </summary>
+    public class ArithmeticsEntry : Entry
+    {
+      public ArithmeticOperationEntry Operation { get; } = new ArithmeticOperationEntry();
+    }
+
+    public class ArithmeticOperationEntry : Entry
+    {
+      public Entry ID { get; } = new Entry(nameof(ID));
+      public Entry Left { get; } = new Entry(nameof(Left));
+      public Entry Operator { get; } = new Entry(nameof(Operator));
+      public Entry Right { get; } = new Entry(nameof(Right));
+      public Entry Enabled { get; } = new Entry(nameof(Enabled));
     }
 
     /// <summary>

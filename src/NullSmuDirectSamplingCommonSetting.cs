@@ -12,6 +12,10 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
     public IQualifiedDouble Duration { get { return new FullScaleQualifiedDouble(0); } }
 
+    public ISmuDirectSamplingCommonOperator PresetArming(SmuDirectSamplingTriggerOperator trigger) { return this; }
+
+    public ISmuDirectSamplingCommonOperator Charge(SmuDirectSamplingEnumeration enumeration) { return this; }
+
     public ISmuDirectSamplingCommonOperator Resume() { return this; }
 
     public ISmuDirectSamplingCommonOperator Suspend() { return this; }

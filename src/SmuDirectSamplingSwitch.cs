@@ -3,12 +3,13 @@ using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {
   /// <summary>
-  /// A channel's sampler with the user's switch. Suspend and Resume pause and restore sampling without
-  /// changing Enabled.
+  /// A channel's sampler with the user's switch: the sampler records while Enabled and not suspended. Suspend and
+  /// Resume pause and restore sampling without changing Enabled; it starts suspended, until the tracer resumes it.
   /// </summary>
   public class SmuDirectSamplingSwitch
   {
-    private bool suspended;
+    private bool suspended = true;
+    private bool enabled;
 
     public SmuDirectSamplingSwitch(ISmuDirectSampler sampler)
     {
@@ -19,7 +20,11 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
     public bool Operable { get { return !(Sampler is NullSmuDirectSampler); } }
 
-    public bool Enabled { get; set; }
+    public bool Enabled
+    {
+      get { return enabled; }
+      set { enabled = value; Apply(); }
+    }
 
     public void Assign(Smu unit)
     {
@@ -29,11 +34,18 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     public void Suspend()
     {
       suspended = true;
+      Apply();
     }
 
     public void Resume()
     {
       suspended = false;
+      Apply();
+    }
+
+    private void Apply()
+    {
+      Sampler.Switch(enabled && !suspended);
     }
   }
 }

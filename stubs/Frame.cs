@@ -13,15 +13,17 @@ namespace TracerTest.Stubs
 {
   /// <summary>
   /// A simulated frame. It keeps per channel (slot; 0 for the frame itself) the last value of every header it
-  /// knows, runs a channel's programmed sweep into the load resistor when the channel is triggered, and answers
-  /// *OPC?, :SYST:ERR? and :FETC:ARR:VOLT|CURR? (@n). A header it does not know is queued as an error.
+  /// knows, runs a channel's programmed sweep into the load resistor when the channel is triggered (with
+  /// :SENS:SAMP:STAT ON also recording the channel's level against time during the step), and answers *OPC?,
+  /// :SYST:ERR?, :FETC:ARR:VOLT|CURR? (@n) and :FETC:ARR:SAMP:VOLT|CURR? (@n). A header it does not know is queued
+  /// as an error.
   /// </summary>
   public class Frame : IBus
   {
     private static readonly Regex Known = new Regex(
       @"^(:SOUR:(FUNC:(MODE|SHAP|TRIG:CONT)|(VOLT|CURR):(MODE|IMM|TRIG|STAR|STOP|POIN|RANG(:AUTO(:LLIM)?)?)|SWE:(STA|SPAC)"
       + @"|PULS:(DEL|WIDT)|WAIT:(STAT|AUTO|OFFS)|TOUT:STAT|DIG:(EXT\d+:FUNC|DATA))"
-      + @"|:SENS:((VOLT|CURR):(PROT|RANG(:AUTO|:UPP)?|NPLC(:AUTO)?|APER)|WAIT:(STAT|AUTO|OFFS)|TOUT:STAT)"
+      + @"|:SENS:((VOLT|CURR):(PROT|RANG(:AUTO|:UPP)?|NPLC(:AUTO)?|APER)|WAIT:(STAT|AUTO|OFFS)|TOUT:STAT|SAMP:(STAT|DEL|TIM|POIN))"
       + @"|:(ARM|TRIG):(TRAN|ACQ):(SOUR|COUN|DEL|TIM)|:OUTP(:STAT|:FILT:LPAS:STAT)?|:FORM:DATA)$");
 
     private readonly Mainframe mainframe;
@@ -29,6 +31,7 @@ namespace TracerTest.Stubs
     private readonly Queue<string> errors = new Queue<string>();
     private readonly HashSet<int> waiting = new HashSet<int>();
     private readonly Dictionary<int, double[][]> data = new Dictionary<int, double[][]>();
+    private readonly Dictionary<int, double[][]> records = new Dictionary<int, double[][]>();
 
     internal Frame(Mainframe mainframe)
     {
@@ -54,7 +57,7 @@ namespace TracerTest.Stubs
         Match m = Regex.Match(line, @"^(:?[A-Z*]+)(\d*)(\S*)\s*(.*)$");
         int slot = int.TryParse(m.Groups[2].Value, out int n) ? n : 0;
         string header = m.Groups[1].Value + m.Groups[3].Value, argument = m.Groups[4].Value.Trim();
-        int[] list = Regex.Matches(argument, @"\d+").Select(x => int.Parse(x.Value)).ToArray();
+        int[] list = Regex.Matches(argument.StartsWith("(@") ? argument : "", @"\d+").Select(x => int.Parse(x.Value)).ToArray();
         switch (header)
         {
           case "*OPC?":
@@ -71,7 +74,10 @@ namespace TracerTest.Stubs
             break;
           case ":FETC:ARR:VOLT?":
           case ":FETC:ARR:CURR?":
-            replies.Enqueue(Block(list.Length > 0 && data.TryGetValue(list[0], out var d) ? d[header.Contains("VOLT") ? 0 : 1] : new double[0]));
+          case ":FETC:ARR:SAMP:VOLT?":
+          case ":FETC:ARR:SAMP:CURR?":
+            var source = header.Contains("SAMP") ? records : data;
+            replies.Enqueue(Block(list.Length > 0 && source.TryGetValue(list[0], out var d) ? d[header.Contains("VOLT") ? 0 : 1] : new double[0]));
             break;
           default:
             if (!Known.IsMatch(header))
@@ -133,24 +139,47 @@ namespace TracerTest.Stubs
       else Run(slot);
     }
 
-    // One point per trigger: the forced level into the load, the other quantity clipped at the protection.
+    // One point per trigger, and the record of the level every :SENS:SAMP:TIM from :SENS:SAMP:DEL after the trigger.
     private void Run(int slot)
+    {
+      string node = Setting(slot, ":SOUR:FUNC:MODE", "VOLT") == "VOLT" ? ":SOUR:VOLT" : ":SOUR:CURR";
+      int count = Math.Max(0, (int)Number(slot, ":TRIG:TRAN:COUN", 1));
+      data[slot] = Load(slot, Enumerable.Range(0, count).Select(k => Level(slot, node, k)).ToArray());
+      if (Setting(slot, ":SENS:SAMP:STAT") != "ON") return;
+      double delay = Number(slot, ":SENS:SAMP:DEL", 0), interval = Number(slot, ":SENS:SAMP:TIM", 0);
+      records[slot] = Load(slot, Enumerable.Range(0, Math.Max(0, (int)Number(slot, ":SENS:SAMP:POIN", 1))).Select(j => Waveform(slot, node, count, delay + j * interval)).ToArray());
+    }
+
+    // The forced levels into the load, the other quantity clipped at the protection: { voltages, currents }.
+    private double[][] Load(int slot, double[] levels)
     {
       bool voltage = Setting(slot, ":SOUR:FUNC:MODE", "VOLT") == "VOLT";
       double r = mainframe.LoadResistance;
       double limit = Number(slot, voltage ? ":SENS:CURR:PROT" : ":SENS:VOLT:PROT", voltage ? 0.1 : 20);
-      int count = Math.Max(0, (int)Number(slot, ":TRIG:TRAN:COUN", 1));
+      int count = levels.Length;
       double[][] vi = { new double[count], new double[count] };
       for (int k = 0; k < count; k++)
       {
-        double level = Level(slot, voltage ? ":SOUR:VOLT" : ":SOUR:CURR", k);
+        double level = levels[k];
         double other = voltage ? level / r : level * r;
         double clipped = Math.Max(-limit, Math.Min(limit, other));
         double forced = clipped == other ? level : voltage ? clipped * r : clipped / r;
         vi[0][k] = voltage ? forced : clipped;
         vi[1][k] = voltage ? clipped : forced;
       }
-      data[slot] = vi;
+      return vi;
+    }
+
+    // The level t s after the trigger: point k holds for a period (:TRIG:TRAN:TIM) from k periods on; a pulse
+    // (:SOUR:FUNC:SHAP PULS) is at the point's level from :SOUR:PULS:DEL for :SOUR:PULS:WIDT, else at its base (IMM),
+    // as is every channel after its last point.
+    private double Waveform(int slot, string node, int count, double t)
+    {
+      double period = Number(slot, ":TRIG:TRAN:TIM", 0), delay = Number(slot, ":SOUR:PULS:DEL", 0);
+      int k = period > 0 ? (int)Math.Floor(t / period) : 0;
+      double phase = t - k * period;
+      bool peak = Setting(slot, ":SOUR:FUNC:SHAP", "DC") != "PULS" || (phase >= delay && phase < delay + Number(slot, ":SOUR:PULS:WIDT", 0));
+      return k < count && peak ? Level(slot, node, k) : Number(slot, node + ":IMM", 0);
     }
 
     private double Level(int slot, string node, int k)

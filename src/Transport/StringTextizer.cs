@@ -1,0 +1,10 @@
+namespace Agilent.B1500.Transport
+{
+  public class StringTextizer : ITextizer<string>
+  {
+    public string Textize(string value)
+    {
+      return value;
+    }
+  }
+}
