@@ -7,11 +7,15 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
   public class IvTracerSettingXferEntry
   {
     public ArithmeticsEntry Arithmetics { get; } = new ArithmeticsEntry();
+    public ChannelEntry Channel { get; } = new ChannelEntry();
     public BiasEntry Bias { get; } = new BiasEntry();
     public PrimarySweepEntry Primary { get; } = new PrimarySweepEntry();
     public SecondarySweepEntry Secondary { get; } = new SecondarySweepEntry();
     public StepCommonEntry StepCommon { get; } = new StepCommonEntry();
     public PulseCommonEntry PulseCommon { get; } = new PulseCommonEntry();
+    public ScopeEntry Scope { get; } = new ScopeEntry();
+    public SamplingEntry Sampling { get; } = new SamplingEntry();
+    public CommonEntry Common { get; } = new CommonEntry();
 
     public override string ToString()
     {
@@ -50,6 +54,23 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
       public Entry Operator { get; } = new Entry(nameof(Operator));
       public Entry Right { get; } = new Entry(nameof(Right));
       public Entry Enabled { get; } = new Entry(nameof(Enabled));
+    }
+
+    /// <summary>
+    /// The channel configuration, one item per assignment.
+    /// </summary>
+    public class ChannelEntry : Entry
+    {
+      public AssignmentEntry Assignment { get; } = new AssignmentEntry();
+    }
+
+    public class AssignmentEntry : Entry
+    {
+      public Entry Unit { get; } = new Entry(nameof(Unit));
+      public Entry VName { get; } = new Entry(nameof(VName));
+      public Entry IName { get; } = new Entry(nameof(IName));
+      public Entry Mode { get; } = new Entry(nameof(Mode));
+      public Entry Function { get; } = new Entry(nameof(Function));
     }
 
     /// <summary>
@@ -130,6 +151,13 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
       public PulseChannelEntry Pulse { get; } = new PulseChannelEntry();
     }
 
+    /// <summary>
+    /// The measurement composite's own section.
+    /// </summary>
+    public class CommonEntry : Entry
+    {
+    }
+
     public class StepCommonEntry : Entry
     {
       public Entry MeasurementTime { get; } = new Entry(nameof(MeasurementTime));
@@ -141,6 +169,34 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
       public Entry MeasurementTime { get; } = new Entry(nameof(MeasurementTime));
       public Entry PulsePeriod { get; } = new Entry(nameof(PulsePeriod));
       public Entry MeasurementDelay { get; } = new Entry(nameof(MeasurementDelay));
+    }
+
+    /// <summary>
+    /// The display scope: the data on X and Y, the range's corners and the units.
+    /// </summary>
+    public class ScopeEntry : Entry
+    {
+      public SampleEntry Datum { get; } = new SampleEntry(nameof(Datum));
+      public SampleEntry Minimum { get; } = new SampleEntry(nameof(Minimum));
+      public SampleEntry Maximum { get; } = new SampleEntry(nameof(Maximum));
+      public SampleEntry Unit { get; } = new SampleEntry(nameof(Unit));
+    }
+
+    /// <summary>
+    /// An X, Y pair.
+    /// </summary>
+    public class SampleEntry : Entry
+    {
+      public SampleEntry(string name) : base(name) { }
+      public Entry X { get; } = new Entry(nameof(X));
+      public Entry Y { get; } = new Entry(nameof(Y));
+    }
+
+    /// <summary>
+    /// The direct-sampling traits image, as Base64 text.
+    /// </summary>
+    public class SamplingEntry : Entry
+    {
     }
   }
 }
