@@ -125,8 +125,6 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
             this.trig = new IvTracerInternalTrigger(context);
 
-            this.bias.SetBiasFlag(true);
-
             this.commonUpdateFlag = false;
 
             try

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Agilent.B1500.Test.Methods.TracerTest.ServiceInterface
 {
   /// <summary>
@@ -25,5 +27,10 @@ namespace Agilent.B1500.Test.Methods.TracerTest.ServiceInterface
     byte[] RecallDirectSamplingTraits();
 
     void StoreDirectSamplingTraits(byte[] image);
+
+    /// <summary>
+    /// Each arithmetic operation with the buffer of its results.
+    /// </summary>
+    IList<KeyValuePair<ArithmeticBinomialOperation, IArithmeticSamplerBuffer<TX, TY>>> QueryArithmeticSamplers();
   }
 }
