@@ -166,15 +166,19 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         throw new ArgumentException("Assigned already: " + a.Unit.Name);
     }
 
+    /// <summary>
+    /// Applied follows the call also offline, where the outputs cannot be switched: the run then goes on with
+    /// simulated data instead of setting the configuration up again at every step.
+    /// </summary>
     private void Output(bool on)
     {
+      applied = on;
       context.Cuio.AssertOnline();
       foreach (SmuChannelAssignment x in assignments)
       {
         Channel channel = InstrumentalSetting.SecureSmu(context, x.Unit).Channel;
         context.Cuios[channel.FrameIndex].Write(new OutpStat { Channel = channel, State = on });
       }
-      applied = on;
     }
 
     private static T Get<T>(ISetReader set, object entry, IParser<T> parser)
