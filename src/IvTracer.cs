@@ -167,7 +167,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             lock (this.sync)
             {
-                this.common.Measurement.DirectSampling
+                // The pulse measurement's sampling, the only one that samples, is switched whichever measurement is
+                // in use: charging the step one (a null object) lost the switch when the primary became pulsed later.
+                ((ISmuMeasurementCommonSetting)this.common.Pulse).DirectSampling
                        .PresetArming(new SmuDirectSamplingTriggerOperator(this.primarySweep, this.secondarySweep))
                        .Charge(this.sampling = this.EnumerateDirectSampling).Resume().Sync();
             }
@@ -177,7 +179,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             lock (this.sync)
             {
-                this.common.Measurement.DirectSampling.Suspend()
+                ((ISmuMeasurementCommonSetting)this.common.Pulse).DirectSampling.Suspend()
                        .Charge(this.sampling = this.EnumerateNoDirectSampling);
             }
         }
