@@ -978,6 +978,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
             var x = this.ConfineUpdates();
             var updates = x.Value;
+            // A change restarts the steps; the re-collect after a common-setting change finds all still
+            // and must not make the old step traces traceable again.
+            bool traceable = x.Key;
 
 
             // A change in common settings must reach every assigned channel, so the collected
@@ -1026,6 +1029,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
                 x = this.ConfineUpdates();
                 updates = x.Value;
+                traceable &= x.Key;
             }
 
             for (int count = 0; count < updates.Count; count++)
@@ -1055,7 +1059,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
             this.secondarySweep.Confine();
 
-            return new RetrievalSetting(this.primarySweep, this.secondarySweep, this.PredicateScoping(), x.Key);
+            return new RetrievalSetting(this.primarySweep, this.secondarySweep, this.PredicateScoping(), traceable);
            
              #endregion
         }
@@ -1133,8 +1137,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         }
 
         /// <summary>
-        /// Offline, set-down fails and is ignored; callback unregistration is skipped if an earlier
-        /// step throws.
+        /// Offline, set-down of the channel configuration fails and is ignored; the rest runs all the
+        /// same, or the callbacks each set-up registers would pile up run after run.
         /// </summary>
         private void SetDown()
         {
@@ -1143,14 +1147,16 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
                 this.WaitForCompletion();
 
                 this.channelConfiguration.SetDown();
-
+            }
+            catch (Instrumentation.Models.Spa.Primitives.ServiceInterface.OfflineOperationException)
+            {
+            }
+            finally
+            {
                 this.common.Measurement.DirectSampling.Unindex();
 
                 this.secondarySweep.UnregisterTriggerCountChangedCallbacks(this.primarySweep.Common);
                 this.bias.UnregisterTriggerCountChangedCallbacks(this.primarySweep.Common);
-            }
-            catch (Instrumentation.Models.Spa.Primitives.ServiceInterface.OfflineOperationException)
-            {
             }
         }
 
@@ -1257,7 +1263,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
             scoping = this.PredicateScoping();
 
-            int count = this.primarySweep.StepCount;
+            // As many samples as the retrieval arranges: a double sweep's return leg and an interlace pass
+            // differ from the primary's step count.
+            int count = this.retrieval.SampleCount;
 
             // With no primary channel, all points sit at the middle of the X range.
             double xmin = this.primarySweep.Channel.IsNull ? 

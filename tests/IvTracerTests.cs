@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Agilent.B1500.DataModels;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
+using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
+using Agilent.B1500.Test.Methods.TracerTest.TelbeTo;
+using Agilent.B1500.Transport;
+using Xunit;
+
+namespace TracerTest.Tests
+{
+  public class IvTracerTests
+  {
+    private readonly Instrument instrument = new Instrument();
+
+    private static IQualifiedDouble Q(double x)
+    {
+      return new FullScaleQualifiedDouble(x);
+    }
+
+    // As the example host sets it up: SMU1 sweeps V 0 → 1 V in 11 points, SMU2 steps I 0 → 1 mA in 3 steps, SMU3
+    // holds 0.5 V; the scope shows SMU1's I against its V.
+    private IIvTracer<double, double> Tracer(bool offline = false, string mode = "LIN-SGL")
+    {
+      IIvTracer<double, double> tracer = new IvTracer(offline ? new SetupContext(new[] { new ControlUnitIO(null) }, instrument.Context.Smus) : instrument.Context);
+      tracer.ChannelConfiguration.Insert(0, Instrument.Unit(1), "V1", "I1", SmuOutputMode.Voltage, SmuOutputFunction.Staircase);
+      tracer.ChannelConfiguration.Insert(1, Instrument.Unit(2), "V2", "I2", SmuOutputMode.Current, SmuOutputFunction.Sweep);
+      tracer.ChannelConfiguration.Insert(2, Instrument.Unit(3), "V3", "I3", SmuOutputMode.Voltage, SmuOutputFunction.Vforce);
+      tracer.PrimarySweep.Channel.Function.Compliance = Q(0.01);
+      tracer.PrimarySweep.Channel.Function.Stop = Q(1);
+      tracer.PrimarySweep.Common.Mode = new Descriptor(mode);
+      tracer.PrimarySweep.Common.StepCount = Q(11);
+      tracer.SecondarySweep.Channel.Function.Stop = Q(1e-3);
+      tracer.SecondarySweep.Common.StepCount = Q(3);
+      tracer.Bias[0].Function.Source = Q(0.5);
+      tracer.ScopeSetting.Datum = new Sample<IDescriptor, IDescriptor>(new Descriptor("V1"), new Descriptor("I1"));
+      return tracer;
+    }
+
+    // The traces of one run, up to the empty trace that ends it.
+    private static List<ITrace<double, double>> Run(ITracer<double, double> tracer, Action<ITrace<double, double>> each = null)
+    {
+      List<ITrace<double, double>> traces = new List<ITrace<double, double>>();
+      for (ITrace<double, double> trace = tracer.Trace(); trace.Samples.Length > 0; trace = tracer.Trace())
+      {
+        traces.Add(trace);
+        each?.Invoke(trace);
+      }
+      return traces;
+    }
+
+    private static double[] X(ITrace<double, double> trace)
+    {
+      return trace.Samples.Select(x => Math.Round(x.X, 9)).ToArray();
+    }
+
+    private static double[] Line(int count, Func<int, double> x)
+    {
+      return Enumerable.Range(0, count).Select(k => Math.Round(x(k), 9)).ToArray();
+    }
+
+    [Fact]
+    public void RunGivesOneTraceOfTheLoadCurrentsPerSecondaryStepThenTheEmptyTrace()
+    {
+      List<ITrace<double, double>> traces = Run(Tracer());
+      Assert.Equal(new[] { 0, 1, 2 }, traces.Select(x => x.StepIndex));
+      foreach (ITrace<double, double> trace in traces)
+      {
+        Assert.Equal(Line(11, k => k / 10d), X(trace));
+        Assert.All(trace.Samples, x => Assert.Equal(x.X / instrument.Mainframe.LoadResistance, x.Y, 12));
+      }
+      Assert.Equal("0.5", instrument.Mainframe.Frames[0].Setting(3, ":SOUR:VOLT:IMM"));
+    }
+
+    [Fact]
+    public void DoubleLogAndInterlacedSweepsComeBackInSweepOrder()
+    {
+      Assert.All(Run(Tracer(mode: "LIN-DBL")), x => Assert.Equal(Line(11, k => k / 10d).Concat(Line(11, k => 1 - k / 10d)), X(x)));
+
+      IIvTracer<double, double> log = Tracer(mode: "LOG-SGL");
+      log.PrimarySweep.Channel.Function.Start = Q(0.01);
+      Assert.All(Run(log), x => Assert.Equal(Line(11, k => Math.Pow(10, k / 5d - 2)), X(x)));
+
+      IIvTracer<double, double> interlaced = Tracer();
+      interlaced.PrimarySweep.Common.InterlacingCount = Q(2);
+      List<ITrace<double, double>> traces = Run(interlaced);
+      Assert.Equal(new[] { 0, 1, 2, 0, 1, 2 }, traces.Select(x => x.StepIndex));
+      Assert.All(traces.Skip(3), x => Assert.Equal(Line(21, k => k / 20d), X(x)));
+    }
+
+    [Fact]
+    public void OfflineRunGivesSimulatedTracesOfEveryPoint()
+    {
+      Assert.Equal(new[] { 11, 11, 11 }, Run(Tracer(true)).Select(x => x.Samples.Length));
+      Assert.Equal(new[] { 22, 22, 22 }, Run(Tracer(true, "LIN-DBL")).Select(x => x.Samples.Length));
+    }
+
+    [Fact]
+    public void AbortOrAReachedStopRangeEndsTheRunAfterTheStepUnderWay()
+    {
+      IIvTracer<double, double> tracer = Tracer();
+      Assert.Equal(new[] { 0 }, Run(tracer, x => tracer.Abort()).Select(x => x.StepIndex));
+      Assert.Single(instrument.Mainframe.Frames[0].Lines, ":ABOR");
+      tracer.StopCondition.StopRange = new Range<double, double>(new Sample<double, double>(0.45, 0), new Sample<double, double>(0.55, 1));
+      Assert.Equal(new[] { 0 }, Run(tracer).Select(x => x.StepIndex));
+    }
+
+    private static ISmuStepCommonSetting StepCommon(IIvTracer<double, double> tracer)
+    {
+      return (ISmuStepCommonSetting)((SmuCommonSetting)tracer.Common).Measurement;
+    }
+
+    private static string Saved(ITracer<double, double> tracer)
+    {
+      XmlSetWriter writer = new XmlSetWriter();
+      tracer.WriteSetting(writer);
+      string path = Path.GetTempFileName();
+      writer.Save(path);
+      return path;
+    }
+
+    [Fact]
+    public void SettingsSavedToTheFileLoadIntoANewTracerTheSame()
+    {
+      IIvTracer<double, double> saved = Tracer(mode: "LIN-DBL"), loaded = new IvTracer(instrument.Context);
+      StepCommon(saved).ApertureTime = Q(2);
+      string path = Saved(saved);
+      loaded.ReadSetting(XmlSetReader.Load(path));
+      string again = Saved(loaded);
+      Assert.Equal(File.ReadAllText(path), File.ReadAllText(again));
+      File.Delete(path);
+      File.Delete(again);
+      Assert.Equal(0.5, loaded.Bias[0].Function.Source.Value);
+      Assert.Equal(2, StepCommon(loaded).ApertureTime.Value);
+    }
+
+    [Fact]
+    public void ScopeRangeAndUnitFollowTheSweptDatum()
+    {
+      IIvTracer<double, double> tracer = Tracer();
+      Assert.Equal(new[] { 0, -0.01, 2, 0.01 }, Corners(tracer.ScopeSetting.Range));
+      Assert.Equal((PhysicalUnit.Volt, PhysicalUnit.Ampere), (tracer.ScopeSetting.Unit.X, tracer.ScopeSetting.Unit.Y));
+      tracer.PrimarySweep.Channel.Function.Stop = Q(10);
+      tracer.PrimarySweep.Channel.Function.Compliance = Q(0.1);
+      Assert.Equal(new[] { 0, -0.1, 20, 0.1 }, Corners(tracer.Trace().Scoping));
+      tracer.Abort();
+      Run(tracer);
+    }
+
+    private static double[] Corners(Range<double, double> range)
+    {
+      return new[] { range.Minimum.X, range.Minimum.Y, range.Maximum.X, range.Maximum.Y };
+    }
+
+    [Fact]
+    public void LastRunIsTrackedAndAnotherTrackCanBeSelected()
+    {
+      IIvTracer<double, double> tracer = Tracer(), other = Tracer();
+      List<ITrace<double, double>> traces = Run(tracer);
+      KeyValuePair<TraceTrackKey, ExtendedSample<IQualifiedDouble>[][]> tracked = tracer.Tracking.Tracker.Tracked;
+      Assert.Equal(traces.Select(x => x.Samples.Select(s => s.Y)), tracked.Value.Select(x => x.Select(s => s.Y.Value)));
+      Assert.Same(tracked.Key, tracer.Tracking.Recorder.LastTrack.Key);
+
+      tracer.SwitchTracking(other.Tracking);
+      Assert.Same(TraceTrackKey.Empty, tracer.Tracking.Tracker.Tracked.Key);
+      tracer.TrackOn(tracked);
+      Assert.Same(tracked.Key, tracer.Tracking.Tracker.Tracked.Key);
+      Assert.Same(tracked.Key, tracer.Tracking.Recorder.LastTrack.Key);
+    }
+
+    [Fact]
+    public void CommonSettingChangedDuringARunEmptiesTheOldStepTracesAndSweepsAllStepsAgain()
+    {
+      IIvTracer<double, double> tracer = Tracer();
+      tracer.Trace();
+      StepCommon(tracer).ApertureTime = Q(2);
+      Assert.Equal(1, tracer.Trace().StepIndex);
+      Assert.Equal(2, tracer.Trace().StepIndex);
+      Assert.Equal(new[] { 0, 0, 11 }, tracer.Tracking.Recorder.LastTrack.Value.Select(x => x.Length));
+      Assert.Equal(new[] { 0, 1 }, Run(tracer).Select(x => x.StepIndex));
+    }
+  }
+}
