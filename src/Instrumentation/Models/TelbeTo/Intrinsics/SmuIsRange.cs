@@ -3,17 +3,8 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics
   /// <summary>
   /// A current source range of an SMU.
   /// </summary>
-  public class SmuIsRange
+  public class SmuIsRange : SmuRange
   {
-    public SmuIsRange(double nominalValue, double absMaxValue, double resolution)
-    {
-      NominalValue = nominalValue;
-      AbsMaxValue = absMaxValue;
-      Resolution = resolution;
-    }
-
-    public double NominalValue { get; private set; }
-    public double AbsMaxValue { get; private set; }
-    public double Resolution { get; private set; }
+    public SmuIsRange(double nominalValue, double absMaxValue, double resolution) : base(nominalValue, absMaxValue, resolution) { }
   }
 }
