@@ -5,7 +5,7 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics
 {
   /// <summary>
   /// A command buffer with its cache: Cached is true while the buffer equals what the last Cache() marked as sent.
-  /// Copies are independent and start uncached.
+  /// A copy has its own buffer and starts with the cache state of its source.
   /// </summary>
   public class Command<T> : ICommandCache, ICloneable where T : ScpiCommand, new()
   {
@@ -20,6 +20,7 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics
     public Command(Command<T> source)
     {
       buffer = (T)source.buffer.Copy();
+      sent = source.sent;
     }
 
     public T Buffer { get { return buffer; } }
