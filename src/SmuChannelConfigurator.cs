@@ -1,4 +1,3 @@
-using System.Linq;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
@@ -18,12 +17,11 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     }
 
     /// <summary>
-    /// Removes the assignments of units the context does not have.
+    /// Applies the test options to the configuration.
     /// </summary>
     public void ApplyOption()
     {
-      for (int i = configuration.Count - 1; i >= 0; i--)
-        if (!context.Smus.Any(x => x.Descriptor.Equals(configuration[i].Unit))) configuration.RemoveAt(i);
+      // The test options (ITracerTestOptions) name nothing to fit.
     }
   }
 }
