@@ -120,10 +120,17 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 
             this.channels.Add(channel);
 
-            // Every slot in the pulse-timing check is renumbered from list position. With channels
-            // A, B, C, for example, slots 0, 1, 2 get the frame and slot numbers of A, B and C.
-            // (Mended: skipped for a single channel, which an entry left before it then displaced.)
-            AlignPulseTimingChecks();
+            // Once there are two or more channels, every slot in the pulse-timing check is
+            // renumbered from list position. With channels A, B, C, for example, slots 0, 1, 2 get
+            // the frame and slot numbers of A, B and C.
+            if (channels.Count > 1) {
+                for (int i = 0; i < channels.Count; i++) {
+                    PulseTimingCheckParams.Inst().SwapConstCh(
+                        i,
+                        channels[i].GetChNumInfo().FrameIndex,
+                        channels[i].GetChNumInfo().SlotNumber);
+                }
+            }
 
             return channel;
         }
@@ -134,10 +141,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
         /// </summary>
         private void AlignPulseTimingChecks() {
             for (int i = 0; i < channels.Count; i++) {
-                PulseTimingCheckParams.Inst().SwapConstCh(
-                    i,
-                    channels[i].GetChNumInfo().FrameIndex,
-                    channels[i].GetChNumInfo().SlotNumber);
+                Channel ch = channels[i].GetChNumInfo();
+                PulseTimingCheckParams.Inst().SwapConstCh(i, ch.FrameIndex, ch.SlotNumber);
             }
         }
 
