@@ -84,7 +84,6 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 			// The default compliance of 0.0001 must match the value seeded in
 			// InitPulseTimingCheckParams.
 			pwnxV.comp.Buffer.Protection = 0.0001;
-			SetImRange(ComplianceSetting);
 			//
 			interlaced = new PwnxVParam();
 			// interlaced starts as copies of the primary commands, but srcRangingLlim is built new

@@ -65,7 +65,6 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             this.wnxV.start.Buffer.Start = 0d;
             this.wnxV.stop.Buffer.Stop = 0d;
             this.wnxV.comp.Buffer.Protection = .0001d;
-            SetImRange(ComplianceSetting);
 
             // The interlaced set starts as a copy of wnxV, so an unscaled first run sends the same
             // buffers.
