@@ -39,6 +39,19 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
       }
     }
 
+    /// <summary>
+    /// Renames the operand released to assigned in every operation.
+    /// </summary>
+    public void Rename(string released, string assigned)
+    {
+      lock (sync)
+        foreach (ArithmeticBinomialOperation x in operations)
+        {
+          if (x.Left == released) x.Left = assigned;
+          if (x.Right == released) x.Right = assigned;
+        }
+    }
+
     public int CountEnabled()
     {
       lock (sync) return EnumerateEnabled().Count();

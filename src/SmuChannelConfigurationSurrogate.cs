@@ -51,10 +51,11 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     }
 
     /// <summary>
-    /// Renames the scope's datum of that name, and names every channel as its assignment does.
+    /// Renames the scope's datum and the arithmetic operands of that name, and names every channel as its assignment does.
     /// </summary>
     public void ActForDataNameSwap(string assigned, string released)
     {
+      arithmetics.Rename(released, assigned);
       IDescriptor name = new DatumDescriptor(released);
       Sample<IDescriptor, IDescriptor> datum = scope.Datum;
       if (name.Equals(datum.X)) datum.X = new DatumDescriptor(assigned);
@@ -116,10 +117,12 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     }
 
     /// <summary>
-    /// Takes the unit off its function: a sweep is left with the virtual unit and no data names, a bias channel is removed.
+    /// Takes the unit off its function: a sweep is left with the virtual unit and no data names (the primary unpulsed), a
+    /// bias channel is removed.
     /// </summary>
     private void Release(SmuDescriptor unit, SmuOutputFunction function)
     {
+      if (function == SmuOutputFunction.Staircase) primary.Pulsed = common.Pulsed = false;
       if (function == SmuOutputFunction.Vforce)
       {
         bias.RemoveAt(bias.IndexOf(unit));

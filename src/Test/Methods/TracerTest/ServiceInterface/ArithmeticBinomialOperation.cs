@@ -24,9 +24,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.ServiceInterface
     }
 
     public string ID { get; private set; }
-    public string Left { get; private set; }
+    public string Left { get; internal set; }
     public string Operator { get; private set; }
-    public string Right { get; private set; }
+    public string Right { get; internal set; }
 
     public double Apply(double left, double right)
     {
