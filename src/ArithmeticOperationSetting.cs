@@ -119,6 +119,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
       xfer.IO.Get(xfer.Entry.ToString(), ref items);
       if (items == null) return;
       IvTracerSettingXferEntry.ArithmeticOperationEntry entry = xfer.Entry.Operation;
+      StringParser text = new StringParser();
       lock (sync)
       {
         operations.Clear();
@@ -127,8 +128,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
           ISetReader item = null;
           items.Get(i, ref item);
-          operations.Add(new ArithmeticBinomialOperation(Take(item, entry.ID), Take(item, entry.Left), Take(item, entry.Operator), Take(item, entry.Right)));
-          if (bool.Parse(Take(item, entry.Enabled))) enableds.Add(operations[i].ID);
+          operations.Add(new ArithmeticBinomialOperation(item.Read(entry.ID, text), item.Read(entry.Left, text), item.Read(entry.Operator, text), item.Read(entry.Right, text)));
+          if (bool.Parse(item.Read(entry.Enabled, text))) enableds.Add(operations[i].ID);
         }
       }
     }
@@ -138,17 +139,18 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
       ICollectionWriter items = null;
       xfer.IO.Get(xfer.Entry.ToString(), ref items);
       IvTracerSettingXferEntry.ArithmeticOperationEntry entry = xfer.Entry.Operation;
+      StringTextizer text = new StringTextizer();
       lock (sync)
       {
         foreach (ArithmeticBinomialOperation x in operations)
         {
           ISetWriter item = null;
           items.Get(entry.ToString(), ref item);
-          Put(item, entry.ID, x.ID);
-          Put(item, entry.Left, x.Left);
-          Put(item, entry.Operator, x.Operator);
-          Put(item, entry.Right, x.Right);
-          Put(item, entry.Enabled, enableds.Contains(x.ID).ToString());
+          item.Write(entry.ID, text, x.ID);
+          item.Write(entry.Left, text, x.Left);
+          item.Write(entry.Operator, text, x.Operator);
+          item.Write(entry.Right, text, x.Right);
+          item.Write(entry.Enabled, text, enableds.Contains(x.ID).ToString());
         }
       }
     }
@@ -173,20 +175,6 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     private static IArithmeticOperand Find(IList<KeyValuePair<string, IArithmeticOperand>> operands, string name)
     {
       return operands.FirstOrDefault(x => x.Key == name).Value;
-    }
-
-    private static string Take(ISetReader set, IvTracerSettingXferEntry.Entry name)
-    {
-      IElementReader<string> element = null;
-      set.Get(name.ToString(), ref element);
-      return element.Read(new StringParser());
-    }
-
-    private static void Put(ISetWriter set, IvTracerSettingXferEntry.Entry name, string value)
-    {
-      IElementWriter<string> element = null;
-      set.Get(name.ToString(), ref element);
-      element.Write(new StringTextizer(), value);
     }
   }
 }

@@ -9,16 +9,12 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
   {
     public void Read(XferArgs<ISetReader, IvTracerSettingXferEntry.SamplingEntry> xfer, ref byte[] traits)
     {
-      IElementReader<byte[]> image = null;
-      xfer.IO.Get(xfer.Entry.ToString(), ref image);
-      traits = image.Read(new Base64Parser());
+      traits = xfer.IO.Read(xfer.Entry, new Base64Parser());
     }
 
     public void Write(XferArgs<ISetWriter, IvTracerSettingXferEntry.SamplingEntry> xfer, byte[] traits)
     {
-      IElementWriter<byte[]> image = null;
-      xfer.IO.Get(xfer.Entry.ToString(), ref image);
-      image.Write(new Base64Textizer(), traits);
+      xfer.IO.Write(xfer.Entry, new Base64Textizer(), traits);
     }
   }
 }

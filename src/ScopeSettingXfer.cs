@@ -32,22 +32,16 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     private static Sample<T, T> Read<T>(ISetReader set, IvTracerSettingXferEntry.SampleEntry entry, IParser<T> parser)
     {
       ISetReader pair = null;
-      IElementReader<T> x = null, y = null;
       set.Get(entry.ToString(), ref pair);
-      pair.Get(entry.X.ToString(), ref x);
-      pair.Get(entry.Y.ToString(), ref y);
-      return new Sample<T, T>(x.Read(parser), y.Read(parser));
+      return new Sample<T, T>(pair.Read(entry.X, parser), pair.Read(entry.Y, parser));
     }
 
     private static void Write<T>(ISetWriter set, IvTracerSettingXferEntry.SampleEntry entry, ITextizer<T> textizer, Sample<T, T> value)
     {
       ISetWriter pair = null;
-      IElementWriter<T> x = null, y = null;
       set.Get(entry.ToString(), ref pair);
-      pair.Get(entry.X.ToString(), ref x);
-      pair.Get(entry.Y.ToString(), ref y);
-      x.Write(textizer, value.X);
-      y.Write(textizer, value.Y);
+      pair.Write(entry.X, textizer, value.X);
+      pair.Write(entry.Y, textizer, value.Y);
     }
   }
 }

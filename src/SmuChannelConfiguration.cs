@@ -15,8 +15,6 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
   /// </summary>
   public class SmuChannelConfiguration : ISmuChannelConfiguration, ISmuChannelAssignmentSurrogate
   {
-    private static readonly Verbatim Text = new Verbatim();
-
     private readonly ISetupContext context;
     private readonly ISmuChannelConfigurationSurrogate surrogate;
     private readonly List<SmuChannelAssignment> assignments = new List<SmuChannelAssignment>();
@@ -90,13 +88,14 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
       ICollectionReader items = null;
       xfer.IO.Get(xfer.Entry.ToString(), ref items);
       IvTracerSettingXferEntry.AssignmentEntry entry = xfer.Entry.Assignment;
+      StringParser text = new StringParser();
       while (Count > 0) RemoveAt(Count - 1);
       for (int i = 0; i < items.ItemCount; i++)
       {
         ISetReader item = null;
         items.Get(i, ref item);
-        Insert(Count, new SmuDescriptor(Get(item, entry.Unit, Text)), Get(item, entry.VName, Text), Get(item, entry.IName, Text),
-          Get(item, entry.Mode, new EnumParser<SmuOutputMode>()), Get(item, entry.Function, new EnumParser<SmuOutputFunction>()));
+        Insert(Count, new SmuDescriptor(item.Read(entry.Unit, text)), item.Read(entry.VName, text), item.Read(entry.IName, text),
+          item.Read(entry.Mode, new EnumParser<SmuOutputMode>()), item.Read(entry.Function, new EnumParser<SmuOutputFunction>()));
       }
     }
 
@@ -105,15 +104,16 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
       ICollectionWriter items = null;
       xfer.IO.Get(xfer.Entry.ToString(), ref items);
       IvTracerSettingXferEntry.AssignmentEntry entry = xfer.Entry.Assignment;
+      StringTextizer text = new StringTextizer();
       foreach (SmuChannelAssignment x in assignments)
       {
         ISetWriter item = null;
         items.Get(entry.ToString(), ref item);
-        Put(item, entry.Unit, Text, x.Unit.Name);
-        Put(item, entry.VName, Text, x.VName);
-        Put(item, entry.IName, Text, x.IName);
-        Put(item, entry.Mode, new EnumTextizer<SmuOutputMode>(), x.OutputMode);
-        Put(item, entry.Function, new EnumTextizer<SmuOutputFunction>(), x.Function);
+        item.Write(entry.Unit, text, x.Unit.Name);
+        item.Write(entry.VName, text, x.VName);
+        item.Write(entry.IName, text, x.IName);
+        item.Write(entry.Mode, new EnumTextizer<SmuOutputMode>(), x.OutputMode);
+        item.Write(entry.Function, new EnumTextizer<SmuOutputFunction>(), x.Function);
       }
     }
 
@@ -179,31 +179,6 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         Channel channel = InstrumentalSetting.SecureSmu(context, x.Unit).Channel;
         context.Cuios[channel.FrameIndex].Write(new OutpStat { Channel = channel, State = on });
       }
-    }
-
-    private static T Get<T>(ISetReader set, object entry, IParser<T> parser)
-    {
-      IElementReader<T> element = null;
-      set.Get(entry.ToString(), ref element);
-      return element == null ? default(T) : element.Read(parser);
-    }
-
-    /// <summary>
-    /// Writes the value unless it is null (a data name not given).
-    /// </summary>
-    private static void Put<T>(ISetWriter set, object entry, ITextizer<T> textizer, T value)
-    {
-      if (value == null) return;
-      IElementWriter<T> element = null;
-      set.Get(entry.ToString(), ref element);
-      element.Write(textizer, value);
-    }
-
-    private class Verbatim : IParser<string>, ITextizer<string>
-    {
-      public string Parse(string value) { return value; }
-
-      public string Textize(string value) { return value; }
     }
   }
 }
