@@ -66,7 +66,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     }
 
     /// <summary>
-    /// A fresh, empty result buffer for each enabled operation, for the window from delay for duration (s).
+    /// Gives each enabled operation a fresh, empty result buffer and returns them; delay and duration (s), the
+    /// sampling window, are taken as the caller passes them and not used.
     /// </summary>
     public IList<KeyValuePair<ArithmeticBinomialOperation, ArithmeticSamplerBuffer>> ResetSamplers(double delay, double duration)
     {
@@ -117,7 +118,6 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     {
       ICollectionReader items = null;
       xfer.IO.Get(xfer.Entry.ToString(), ref items);
-      if (items == null) return;
       IvTracerSettingXferEntry.ArithmeticOperationEntry entry = xfer.Entry.Operation;
       StringParser text = new StringParser();
       lock (sync)

@@ -16,7 +16,6 @@ namespace Agilent.B1500.Test.Methods.TracerTest.ServiceInterface
 
     public ArithmeticBinomialOperation(string id, string left, string @operator, string right)
     {
-      if (!operators.ContainsKey(@operator)) throw new ArgumentException("No such operator: " + @operator);
       ID = id;
       Left = left;
       Operator = @operator;
