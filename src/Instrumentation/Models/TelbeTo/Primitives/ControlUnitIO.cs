@@ -19,13 +19,13 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives
     private readonly IBus bus;
     private readonly object context = new object();
 
-    public ControlUnitIO(IBus bus, double lineFrequency = 50)
+    public ControlUnitIO(IBus bus)
     {
       this.bus = bus;
-      LineFrequency = lineFrequency;
     }
 
-    public double LineFrequency { get; private set; }
+    // The stand-in's mains frequency (Hz), a stated choice.
+    public double LineFrequency { get { return 50; } }
 
     public void AssertOnline()
     {
