@@ -3,8 +3,10 @@ using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {
   /// <summary>
-  /// A copy, taken when a step is triggered, of what it will deliver; the sweeps move on before it is read.
-  /// RetrievalSetting(0) delivers nothing: the sweep is complete.
+  /// A copy, taken when a step is triggered, of what it will deliver; the sweeps move on before it is read:
+  /// SampleCount samples in SampleDivision sweep legs, for secondary step StepIndex of StepCount, in the scope
+  /// Scoping. Not Traceable when the settings changed since the last step, so the step traces taken before no
+  /// longer match. RetrievalSetting(0) delivers nothing: the sweep is complete.
   /// </summary>
   public class RetrievalSetting : IRetrievalSetting
   {
@@ -36,6 +38,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
     public int SampleDivision { get; private set; }
 
+    /// <summary>
+    /// The number of interlace passes: the stride of one pass's samples in the step's trace.
+    /// </summary>
     public int SampleIndexGain { get; private set; }
 
     /// <summary>

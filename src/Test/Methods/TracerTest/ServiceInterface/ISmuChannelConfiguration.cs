@@ -8,8 +8,6 @@ namespace Agilent.B1500.Test.Methods.TracerTest.ServiceInterface
   /// </summary>
   public interface ISmuChannelConfiguration
   {
-    int Count { get; }
-
     SmuChannelAssignment this[int index] { get; }
 
     SmuChannelAssignment Insert(int index, SmuDescriptor unit, string vName, string iName, SmuOutputMode mode, SmuOutputFunction function);
