@@ -1,5 +1,6 @@
 // Stand-in for the instrument, a device that cannot be had here: one frame of the simulated mainframe,
-// behind the bus interface of its control unit.
+// behind the bus interface of its control unit. A channel sent no :SENS:CURR:PROT / :SENS:VOLT:PROT has the
+// stand-in's power-on compliance: 0.1 A when forcing voltage, 20 V when forcing current.
 using System;
 using System.Buffers.Binary;
 using System.Collections.Generic;
@@ -42,7 +43,7 @@ namespace TracerTest.Stubs
     public List<string> Lines { get; } = new List<string>();
 
     /// <summary>Per slot (0: the frame), the last value per header, suffix dropped (":ARM:TRAN:SOUR").</summary>
-    public Dictionary<int, Dictionary<string, string>> Settings { get; } = new Dictionary<int, Dictionary<string, string>>();
+    private Dictionary<int, Dictionary<string, string>> Settings { get; } = new Dictionary<int, Dictionary<string, string>>();
 
     public string Setting(int slot, string header, string fallback = null)
     {
