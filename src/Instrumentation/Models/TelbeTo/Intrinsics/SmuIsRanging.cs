@@ -11,12 +11,4 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics
 
     protected SmuIsRanging(string name) : base(name) { }
   }
-
-  /// <summary>
-  /// The smallest range that covers the value.
-  /// </summary>
-  public class SmuIsAutoRanging : SmuIsRanging
-  {
-    public SmuIsAutoRanging() : base("AUTO") { }
-  }
 }

@@ -11,12 +11,4 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics
 
     protected SmuVsRanging(string name) : base(name) { }
   }
-
-  /// <summary>
-  /// The smallest range that covers the value.
-  /// </summary>
-  public class SmuVsAutoRanging : SmuVsRanging
-  {
-    public SmuVsAutoRanging() : base("AUTO") { }
-  }
 }

@@ -38,24 +38,4 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics
       throw new ArgumentException();
     }
   }
-
-  public class LinearSweepMode : SweepMode
-  {
-    protected internal LinearSweepMode(int code, int locus) : base(code, locus) { }
-  }
-
-  public class LogSweepMode : SweepMode
-  {
-    protected internal LogSweepMode(int code, int locus) : base(code, locus) { }
-  }
-
-  public class LinearDoubleSweepMode : LinearSweepMode
-  {
-    internal LinearDoubleSweepMode(int code) : base(code, DoubleLocus) { }
-  }
-
-  public class LogDoubleSweepMode : LogSweepMode
-  {
-    internal LogDoubleSweepMode(int code) : base(code, DoubleLocus) { }
-  }
 }

@@ -1,0 +1,10 @@
+namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics
+{
+  /// <summary>
+  /// The smallest range that covers the value.
+  /// </summary>
+  public class SmuVsAutoRanging : SmuVsRanging
+  {
+    public SmuVsAutoRanging() : base("AUTO") { }
+  }
+}
