@@ -9,4 +9,10 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics
   /// <summary>:ARM2:TRAN|ACQ:DEL &lt;Delay&gt; (s): the hold time</summary>
   public class ArmTranDel : ScpiCommand { public double Delay { get; set; } public override string Text => Render(":ARM:TRAN:DEL", Delay); }
   public class ArmAcqDel : ScpiCommand { public double Delay { get; set; } public override string Text => Render(":ARM:ACQ:DEL", Delay); }
+
+  /// <summary>:ARM2:TRAN|ACQ:SOUR AINT: the channel arms itself; EXT2: it is armed from the DIO pin 2</summary>
+  public class ArmTranSourAint : WordCommand { public ArmTranSourAint() : base(":ARM:TRAN:SOUR", "AINT") { } }
+  public class ArmAcqSourAint : WordCommand { public ArmAcqSourAint() : base(":ARM:ACQ:SOUR", "AINT") { } }
+  public class ArmTranSourDio2 : WordCommand { public ArmTranSourDio2() : base(":ARM:TRAN:SOUR", "EXT2") { } }
+  public class ArmAcqSourDio2 : WordCommand { public ArmAcqSourDio2() : base(":ARM:ACQ:SOUR", "EXT2") { } }
 }

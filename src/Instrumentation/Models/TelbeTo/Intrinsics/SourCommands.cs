@@ -1,7 +1,7 @@
 namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics
 {
   // The :SOURce commands of a channel (slot 2 shown): output function, shape and trigger, voltage and current
-  // levels, sweep, pulse timing and source wait.
+  // levels, sweep, pulse timing, source wait and trigger output.
 
   /// <summary>:SOUR2:FUNC:MODE VOLT / CURR</summary>
   public class SourFuncModeVolt : WordCommand { public SourFuncModeVolt() : base(":SOUR:FUNC:MODE", "VOLT") { } }
@@ -67,4 +67,7 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics
   public abstract class SourWaitAuto : WordCommand { protected SourWaitAuto(string state) : base(":SOUR:WAIT:AUTO", state) { } }
   public class SourWaitAutoOff : SourWaitAuto { public SourWaitAutoOff() : base("OFF") { } }
   public class SourWaitOffs : WordCommand { public SourWaitOffs() : base(":SOUR:WAIT:OFFS", "0") { } }
+
+  /// <summary>:SOUR2:TOUT:STAT OFF: the channel's source sends no trigger output</summary>
+  public class SourToutStatOff : WordCommand { public SourToutStatOff() : base(":SOUR:TOUT:STAT", "OFF") { } }
 }

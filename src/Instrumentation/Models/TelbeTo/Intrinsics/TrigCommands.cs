@@ -12,9 +12,11 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics
   public class TrigTranTim : ScpiCommand { public double Period { get; set; } public override string Text => Render(":TRIG:TRAN:TIM", Period); }
   public class TrigAcqTim : ScpiCommand { public double Period { get; set; } public override string Text => Render(":TRIG:ACQ:TIM", Period); }
 
-  /// <summary>:TRIG2:TRAN|ACQ:SOUR &lt;source&gt;; AINT: the automatic internal trigger</summary>
+  /// <summary>:TRIG2:TRAN|ACQ:SOUR &lt;source&gt;; AINT: the automatic internal trigger, TIM: the channel's timer</summary>
   public abstract class TrigTranSour : WordCommand { protected TrigTranSour(string source) : base(":TRIG:TRAN:SOUR", source) { } }
   public class TrigTranSourAint : TrigTranSour { public TrigTranSourAint() : base("AINT") { } }
+  public class TrigTranSourTimer : TrigTranSour { public TrigTranSourTimer() : base("TIM") { } }
   public abstract class TrigAcqSour : WordCommand { protected TrigAcqSour(string source) : base(":TRIG:ACQ:SOUR", source) { } }
   public class TrigAcqSourAint : TrigAcqSour { public TrigAcqSourAint() : base("AINT") { } }
+  public class TrigAcqSourTimer : TrigAcqSour { public TrigAcqSourTimer() : base("TIM") { } }
 }
