@@ -1,14 +1,12 @@
-using System;
 using Agilent.B1500.DataModels;
-using Agilent.B1500.Instrumentation.Models.Spa.Primitives;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 
 namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives
 {
   /// <summary>
-  /// The current series of a current bias channel, the twin of SmuVBiasDataGenerator.
+  /// The current series of a current bias channel, at the resolution of the range the ranging picks for it.
   /// </summary>
-  public class SmuIBiasDataGenerator : SmuVBiasDataGenerator
+  public class SmuIBiasDataGenerator : SmuBiasDataGenerator
   {
     public SmuIBiasDataGenerator(DatumDescriptor iDatum, SmuTraits traits, SmuIsRanging range, double source)
       : base(iDatum, source, traits.GetIsRange(range, source).Resolution)
