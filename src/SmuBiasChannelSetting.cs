@@ -403,7 +403,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
                 swChannel.Get(xfer.Entry.OutputVoltageComparison.ToString(), ref ewOutputVoltageComparison);
                 ewOutputVoltageComparison.Write(new QualifiedDoubleValueTextizer(), GetOutputVoltageComparison());
             }
-            // A polarity limit of None is not written, and Read accepts the missing entry, so
+            // A polarity limit of NotLimited is not written, and Read accepts the missing entry, so
             // files without the entry load with the filter unchanged.
             if (GetLimitationByPolarity() != LimitationByPolarity.NotLimited)
             {

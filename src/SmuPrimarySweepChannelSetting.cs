@@ -473,7 +473,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
         /// <summary>
         /// The optional entries are written only when they differ from their defaults, a zero
-        /// voltage comparison and LimitationByPolarity.Null. This matches Read, which accepts
+        /// voltage comparison and LimitationByPolarity.NotLimited. This matches Read, which accepts
         /// either one as absent.
         /// </summary>
         public void Write(XferArgs<Transport.ISetWriter, IvTracerSettingXferEntry.SweepChannelEntry> xfer)
