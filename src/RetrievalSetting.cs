@@ -18,7 +18,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     {
     }
 
-    internal RetrievalSetting(int sampleCount, int sampleDivision, int sampleIndexGain, int sampleIndexOffset, int sweepStepCount, int duplexIndex, int stepIndex, int stepCount, Range<double, double> scoping, bool traceable)
+    private RetrievalSetting(int sampleCount, int sampleDivision, int sampleIndexGain, int sampleIndexOffset, int sweepStepCount, int duplexIndex, int stepIndex, int stepCount, Range<double, double> scoping, bool traceable)
     {
       SampleCount = sampleCount;
       SampleDivision = sampleDivision;

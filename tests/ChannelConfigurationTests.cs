@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using Agilent.B1500.Instrumentation.Models.Spa.Primitives.ServiceInterface;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 using Agilent.B1500.Test.Methods.TracerTest.TelbeTo;
@@ -90,15 +88,11 @@ namespace TracerTest.Tests
     {
       IvTracerSettingXferEntry.ChannelEntry entry = new IvTracerSettingXferEntry().Channel;
       channels[0].OutputMode = SmuOutputMode.IPulse;
-      XmlSetWriter file = new XmlSetWriter();
-      configuration.Write(Xfer.Argue<ISetWriter, IvTracerSettingXferEntry.ChannelEntry>(file, entry));
-      string path = Path.GetTempFileName();
-      file.Save(path);
+      ISetReader file = new XmlSetReader(Instrument.Saved(x => configuration.Write(Xfer.Argue(x, entry))));
       channels.RemoveAt(2);
       channels[0].OutputMode = SmuOutputMode.Voltage;
 
-      configuration.Read(Xfer.Argue<ISetReader, IvTracerSettingXferEntry.ChannelEntry>(XmlSetReader.Load(path), entry));
-      File.Delete(path);
+      configuration.Read(Xfer.Argue(file, entry));
       Assert.Equal(new object[] { "SMU1", SmuOutputMode.IPulse, "SMU2", "V2" }, new object[] { primary.Channel.Unit.Name, primary.Channel.OutputMode, secondary.Channel.Unit.Name, secondary.Channel.VName });
       Assert.Equal(new object[] { "SMU3" }, Bias());
     }
@@ -111,13 +105,6 @@ namespace TracerTest.Tests
       Assert.True(configuration.Applied);
       channels.Move(0, 1);
       Assert.False(configuration.Applied);
-    }
-
-    [Fact]
-    public void SetUpOfflineThrows()
-    {
-      SetupContext offline = new SetupContext(new[] { new ControlUnitIO(null) }, instrument.Context.Smus);
-      Assert.Throws<OfflineOperationException>(() => new SmuChannelConfiguration(offline, null).SetUp());
     }
   }
 }

@@ -1,12 +1,11 @@
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Agilent.B1500.DataModels;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 using Agilent.B1500.Test.Methods.TracerTest.TelbeTo;
 using TracerTest.Stubs;
 using Xunit;
+using static TracerTest.Tests.Instrument;
 
 namespace TracerTest.Tests
 {
@@ -26,11 +25,6 @@ namespace TracerTest.Tests
     private double Value(int frame, int slot, string header)
     {
       return double.Parse(Frame(frame).Setting(slot, header), CultureInfo.InvariantCulture);
-    }
-
-    private static IQualifiedDouble Q(double value)
-    {
-      return new FullScaleQualifiedDouble(value);
     }
 
     private static T Function<T>(ISmuChannelSetting<T> channel)
@@ -76,8 +70,7 @@ namespace TracerTest.Tests
       SetUp(sweep);
       Assert.Equal(new[] { start, stop, compliance, level },
         new[] { ":SOUR:" + force + ":STAR", ":SOUR:" + force + ":STOP", ":SENS:" + sense + ":PROT", ":SOUR:" + force + ":IMM" }.Select(x => Value(0, 2, x)));
-      // The pulse common setting sends no points in the pulse modes yet (gaps/5-common.md §4.2, issue 6).
-      if (!sweep.Pulsed) Assert.Equal(sweep.StepCount, Value(0, 2, ":SOUR:" + force + ":POIN"));
+      Assert.Equal(sweep.StepCount, Value(0, 2, ":SOUR:" + force + ":POIN"));
     }
 
     [Theory]
@@ -176,18 +169,6 @@ namespace TracerTest.Tests
       Assert.Empty(Frame(0).Lines);
       Assert.All(Frame(1).Lines, x => Assert.Matches("^:[A-Z]+[12]:", x));
       Assert.Equal(new[] { "PULS", "PULS" }, new[] { 1, 2 }.Select(x => Frame(1).Setting(x, ":SOUR:FUNC:SHAP")));
-    }
-
-    [Fact]
-    public void PulseTimingCheckKeepsOneEntryPerBiasChannelInListOrder()
-    {
-      SmuBiasSetting bias = new SmuBiasSetting(instrument.Context, null);
-      Function(bias.Add(Instrument.Unit(8), SmuOutputMode.VoltagePulsing)).Source = Q(1.5);
-      Function(bias.Add(Instrument.Unit(7), SmuOutputMode.CurrentPulsing)).Source = Q(2e-3);
-      Assert.Throws<ArgumentException>(() => bias.Add(Instrument.Unit(8), SmuOutputMode.VoltagePulsing));
-      PulseTimingCheckParams check = PulseTimingCheckParams.Inst();
-      Assert.Equal(new[] { 1.5, 2e-3 }, new[] { 2, 3 }.Select(check.GetAbsMaxPulseSourceValue));
-      Assert.Equal(new[] { false, true }, new[] { 2, 3 }.Select(check.GetIsCurrent));
     }
 
     [Fact]

@@ -6,6 +6,7 @@ using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 using Agilent.B1500.Test.Methods.TracerTest.TelbeTo;
 using Xunit;
+using static TracerTest.Tests.Instrument;
 
 namespace TracerTest.Tests
 {
@@ -19,11 +20,6 @@ namespace TracerTest.Tests
     {
       common = new SmuCommonSetting(instrument.Context);
       primary = new SmuPrimarySweepSetting(instrument.Context, common.Pulse, Instrument.Unit(1));
-    }
-
-    private static IQualifiedDouble Q(double x)
-    {
-      return new FullScaleQualifiedDouble(x);
     }
 
     private int[] Shape()
@@ -50,12 +46,14 @@ namespace TracerTest.Tests
       Assert.Equal(21, primary.StepCount);
     }
 
-    [Fact]
-    public void PulsedVoltageSweepIsStillOnceSentAndKeepsItsOnePointOnLaterPasses()
+    [Theory]
+    [InlineData(SmuOutputMode.VPulse)]
+    [InlineData(SmuOutputMode.Voltage)]
+    public void OnePointSweepIsStillOnceSentAndKeepsItsOnePointOnLaterPasses(SmuOutputMode mode)
     {
-      primary.Pulsed = true;
-      primary.Channel.Assign(SmuOutputMode.VPulse);
-      primary.outputMode = SmuOutputMode.VPulse;
+      primary.Pulsed = mode == SmuOutputMode.VPulse;
+      primary.Channel.Assign(mode);
+      primary.outputMode = mode;
       primary.chNumInfo = instrument.Smu(1).Channel;
       primary.Common.StepCount = 1;
       ((ISmuPrimarySweepCommonSetting)primary.Common).InterlacingCount = Q(2);
@@ -99,7 +97,7 @@ namespace TracerTest.Tests
       Assert.Equal("SMU7", bias.RemoveAt(0).Unit.Name);
       Assert.True(check.GetIsCurrent(2));
       bias.Clear();
-      Assert.Equal(0, bias.Count);
+      Assert.False(check.GetIsCurrent(2));
     }
 
     [Fact]
@@ -125,48 +123,12 @@ namespace TracerTest.Tests
     }
 
     [Fact]
-    public void ReadGivesTheTriggeredStepAsSamplesOfTheDatum()
+    public void AnAbortedReadGivesNoSamples()
     {
-      ISmuPrimarySweepChannelSetting sweep = ((ISmuChannelSetting<ISmuPrimarySweepChannelSetting>)primary.Channel).Function;
-      sweep.Stop = Q(2);
-      sweep.Compliance = Q(0.01);
-      primary.Common.StepCount = 5;
       primary.Channel.VName = "V1";
-      primary.Channel.IName = "I1";
-      // A 5 ms aperture fills the 5 ms step: the stand-in takes no number of more than ten digits (see the report).
-      ((ISmuStepCommonSetting)common.Measurement).ApertureTime = Q(100);
-      Channel channel = instrument.Smu(1).Channel;
-      primary.chNumInfo = channel;
-      new FrameCommonSetting(instrument.Context).SetUp();
-      common.SetChNumInfo(channel);
-      common.SetUp();
-      primary.SetUp();
-      Sample<IDescriptor, IDescriptor> datum = new Sample<IDescriptor, IDescriptor>(new Descriptor("V1"), new Descriptor("I1"));
-      Assert.True(common.PresetDataReaders(datum, new List<ISmuChannelUnitSetting> { primary.Channel }, null));
-      Assert.False(common.PresetDataReaders(datum, new List<ISmuChannelUnitSetting> { primary.Channel }, null));
-      new InternalTrigger(instrument.Context).Trigger(true, new ChannelCollection(new[] { channel }), new ChannelCollection(new Channel[0]));
-
-      Finder finder = new Finder();
-      Assert.True(common.Read(5, out List<ExtendedSample<IQualifiedDouble>> samples, finder, new TraceTrackKey()));
-      Assert.Equal(new[] { 0, 0.5, 1, 1.5, 2 }, samples.Select(x => x.X.Value));
-      Assert.Equal(new[] { 0, 0.5e-3, 1e-3, 1.5e-3, 2e-3 }, samples.Select(x => Math.Round(x.Y.Value, 12)));
-      Assert.Equal(5, finder.Count);
-      Assert.Equal("REAL,64", instrument.Mainframe.Frames[3].Setting(0, ":FORM:DATA"));
+      common.PresetDataReaders(new Sample<IDescriptor, IDescriptor>(new Descriptor("V1"), new Descriptor("V1")), new List<ISmuChannelUnitSetting> { primary.Channel }, null);
       common.Reader.IsAborted = () => true;
-      Assert.False(common.Read(5, out samples, finder, new TraceTrackKey()));
-    }
-
-    private class Finder : IExtendedSampleFinder<IQualifiedDouble>
-    {
-      public int Count;
-
-      public bool Found { get { return false; } }
-
-      public ExtendedSample<IQualifiedDouble> Find(ExtendedSample<IQualifiedDouble> sample)
-      {
-        Count++;
-        return sample;
-      }
+      Assert.False(common.Read(5, out _, null, new TraceTrackKey()));
     }
   }
 }

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Agilent.B1500.DataModels;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 using Agilent.B1500.Test.Methods.TracerTest.TelbeTo;
 using Agilent.B1500.Transport;
 using Xunit;
+using static TracerTest.Tests.Instrument;
 
 namespace TracerTest.Tests
 {
@@ -26,10 +26,10 @@ namespace TracerTest.Tests
       tracer.ChannelConfiguration.Insert(0, Instrument.Unit(1), "V1", "I1", SmuOutputMode.Voltage, SmuOutputFunction.Staircase);
       tracer.EnableDirectSampling();
       tracer.ChannelConfiguration[0].OutputMode = SmuOutputMode.VPulse;
-      tracer.PrimarySweep.Channel.Function.Compliance = new FullScaleQualifiedDouble(0.01);
-      tracer.PrimarySweep.Channel.Function.Stop = new FullScaleQualifiedDouble(2);
-      tracer.PrimarySweep.Channel.Pulse.PulseBase = new FullScaleQualifiedDouble(0.5);
-      tracer.PrimarySweep.Common.StepCount = new FullScaleQualifiedDouble(3);
+      tracer.PrimarySweep.Channel.Function.Compliance = Q(0.01);
+      tracer.PrimarySweep.Channel.Function.Stop = Q(2);
+      tracer.PrimarySweep.Channel.Pulse.PulseBase = Q(0.5);
+      tracer.PrimarySweep.Common.StepCount = Q(3);
       tracer.ScopeSetting.Datum = new Sample<IDescriptor, IDescriptor>(new Descriptor("V1"), new Descriptor("I1"));
     }
 
@@ -82,13 +82,8 @@ namespace TracerTest.Tests
       tracer.Arithmetics.Add(new ArithmeticBinomialOperation("P1", "V1", "*", "I1"));
       tracer.Arithmetics.Add(new ArithmeticBinomialOperation("R1", "V2", "/", "I2"));
       tracer.Arithmetics.Enable("R1", true);
-      XmlSetWriter file = new XmlSetWriter();
-      tracer.WriteSetting(file);
-      string path = Path.GetTempFileName();
-      file.Save(path);
       IIvTracer<double, double> loaded = new IvTracer(instrument.Context);
-      loaded.ReadSetting(XmlSetReader.Load(path));
-      File.Delete(path);
+      loaded.ReadSetting(new XmlSetReader(Saved(tracer.WriteSetting)));
       Assert.Equal(image, tracer.RecallDirectSamplingTraits());
       Assert.Equal(image, loaded.RecallDirectSamplingTraits());
       ArithmeticOperationSetting arithmetics = (ArithmeticOperationSetting)loaded.Arithmetics;

@@ -1,7 +1,14 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using Agilent.B1500.DataModels;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
+using Agilent.B1500.Test.Methods.TracerTest.TelbeTo;
+using Agilent.B1500.Transport;
 using TracerTest.Stubs;
 using Xunit;
 
@@ -18,6 +25,8 @@ namespace TracerTest.Tests
   {
     public Instrument(int frames = 1, int smusPerFrame = 4)
     {
+      // As in a program just started, the pulse-timing check table holds no channel yet.
+      typeof(PulseTimingCheckParams).GetField("_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
       Mainframe = new Mainframe(frames);
       Context = new SetupContext(Mainframe.Frames.Select(x => new ControlUnitIO(x)),
         Enumerable.Range(0, frames * smusPerFrame).Select(i => new Smu(Unit(i + 1), new Channel(i / smusPerFrame, i % smusPerFrame + 1), new SmuTraits())));
@@ -35,6 +44,25 @@ namespace TracerTest.Tests
     public Smu Smu(int number)
     {
       return Context.Smus[number - 1];
+    }
+
+    public static IQualifiedDouble Q(double x)
+    {
+      return new FullScaleQualifiedDouble(x);
+    }
+
+    /// <summary>
+    /// What write writes, saved to a settings file and loaded back from it.
+    /// </summary>
+    public static XDocument Saved(Action<ISetWriter> write)
+    {
+      XmlSetWriter writer = new XmlSetWriter();
+      write(writer);
+      string path = Path.GetTempFileName();
+      writer.Save(path);
+      XDocument file = XDocument.Load(path);
+      File.Delete(path);
+      return file;
     }
   }
 }

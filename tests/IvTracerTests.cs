@@ -1,30 +1,26 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Agilent.B1500.DataModels;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
-using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 using Agilent.B1500.Test.Methods.TracerTest.TelbeTo;
 using Agilent.B1500.Transport;
 using Xunit;
+using static TracerTest.Tests.Instrument;
 
 namespace TracerTest.Tests
 {
   public class IvTracerTests
   {
-    private readonly Instrument instrument = new Instrument();
-
-    private static IQualifiedDouble Q(double x)
-    {
-      return new FullScaleQualifiedDouble(x);
-    }
+    private Instrument instrument = new Instrument();
 
     // As the example host sets it up: SMU1 sweeps V 0 → 1 V in 11 points, SMU2 steps I 0 → 1 mA in 3 steps, SMU3
-    // holds 0.5 V; the scope shows SMU1's I against its V.
-    private IIvTracer<double, double> Tracer(bool offline = false, string mode = "LIN-SGL")
+    // holds 0.5 V; the scope shows SMU1's I against its V. Over two frames, SMU3 is on the second.
+    private IIvTracer<double, double> Tracer(bool offline = false, string mode = "LIN-SGL", int frames = 1)
     {
+      if (frames > 1) instrument = new Instrument(frames, 2);
       IIvTracer<double, double> tracer = new IvTracer(offline ? new SetupContext(new[] { new ControlUnitIO(null) }, instrument.Context.Smus) : instrument.Context);
       tracer.ChannelConfiguration.Insert(0, Instrument.Unit(1), "V1", "I1", SmuOutputMode.Voltage, SmuOutputFunction.Staircase);
       tracer.ChannelConfiguration.Insert(1, Instrument.Unit(2), "V2", "I2", SmuOutputMode.Current, SmuOutputFunction.Sweep);
@@ -76,6 +72,15 @@ namespace TracerTest.Tests
     }
 
     [Fact]
+    public void UnitsOverTwoFramesAreTriggeredOverTheDioLineAndTraceTheSame()
+    {
+      Func<ITrace<double, double>, IEnumerable<double>> y = x => x.Samples.Select(s => s.Y);
+      List<IEnumerable<double>> one = Run(Tracer()).Select(y).ToList();
+      Assert.Equal(one, Run(Tracer(frames: 2)).Select(y));
+      Assert.Equal("DIO", instrument.Mainframe.Frames[0].Setting(0, ":SOUR:DIG:EXT1:FUNC"));
+    }
+
+    [Fact]
     public void DoubleLogAndInterlacedSweepsComeBackInSweepOrder()
     {
       Assert.All(Run(Tracer(mode: "LIN-DBL")), x => Assert.Equal(Line(11, k => k / 10d).Concat(Line(11, k => 1 - k / 10d)), X(x)));
@@ -113,26 +118,14 @@ namespace TracerTest.Tests
       return (ISmuStepCommonSetting)((SmuCommonSetting)tracer.Common).Measurement;
     }
 
-    private static string Saved(ITracer<double, double> tracer)
-    {
-      XmlSetWriter writer = new XmlSetWriter();
-      tracer.WriteSetting(writer);
-      string path = Path.GetTempFileName();
-      writer.Save(path);
-      return path;
-    }
-
     [Fact]
     public void SettingsSavedToTheFileLoadIntoANewTracerTheSame()
     {
       IIvTracer<double, double> saved = Tracer(mode: "LIN-DBL"), loaded = new IvTracer(instrument.Context);
       StepCommon(saved).ApertureTime = Q(2);
-      string path = Saved(saved);
-      loaded.ReadSetting(XmlSetReader.Load(path));
-      string again = Saved(loaded);
-      Assert.Equal(File.ReadAllText(path), File.ReadAllText(again));
-      File.Delete(path);
-      File.Delete(again);
+      XDocument file = Saved(saved.WriteSetting);
+      loaded.ReadSetting(new XmlSetReader(file));
+      Assert.Equal(file.ToString(), Saved(loaded.WriteSetting).ToString());
       Assert.Equal(0.5, loaded.Bias[0].Function.Source.Value);
       Assert.Equal(2, StepCommon(loaded).ApertureTime.Value);
     }

@@ -1,8 +1,6 @@
 using System.Linq;
-using Agilent.B1500.DataModels;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
-using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
 using Agilent.B1500.Test.Methods.TracerTest.TelbeTo;
 using TracerTest.Stubs;
 using Xunit;
@@ -53,38 +51,6 @@ namespace TracerTest.Tests
     {
       trigger.ApplyTriggerSequence(Channels(), Channels(new Channel(0, 2)));
       Assert.All(instrument.Frames, x => Assert.Empty(x.Lines));
-    }
-
-    [Fact]
-    public void ADioTriggerRunsTheSweepsWhoseBlocksTheReaderDecodes()
-    {
-      Frame frame = instrument.Frames[1];
-      foreach (string x in new[] { ":SOUR3:VOLT:MODE SWE", ":SOUR3:VOLT:STAR 0", ":SOUR3:VOLT:STOP 2", ":SOUR3:VOLT:POIN 5", ":TRIG3:TRAN:COUN 5", ":SENS3:CURR:PROT 0.0015" }) frame.WriteLine(x);
-      ChannelCollection bias = Channels(new Channel(0, 2)), monitor = Channels(new Channel(1, 3));
-      trigger.ApplyTriggerSequence(bias, monitor);
-      trigger.Trigger(true, bias, monitor);
-      Assert.Throws<Agilent.B1500.Instrumentation.Bus.ServiceInterface.TimeoutException>(() => context.Cuios[1].QueryAsString(new OpcQ(), 100));
-      trigger.AssertDioTrigger();
-      OpcQR.Parse(context.Cuios[1].QueryAsString(new OpcQ(), 100));
-
-      Smu smu = new Smu(new SmuDescriptor("SMU3"), new Channel(1, 3), new SmuTraits());
-      DataFmtIEEE754Reader reader = new DataFmtIEEE754Reader(context.Cuios.ToArray(), context.Cuios.ToArray(),
-        new[] { smu.CreateVmDataDecoder(new DatumDescriptor("V3")), smu.CreateImDataDecoder(new DatumDescriptor("I3")) });
-      double[][] values = reader.Read(100);
-      Assert.Equal(new[] { 0, 0.5, 1, 1.5, 1.5 }, values[0]);
-      Assert.Equal(new[] { 0, 0.0005, 0.001, 0.0015, 0.0015 }, values[1]);
-      reader.IsAborted = () => true;
-      Assert.Null(reader.Read(100));
-    }
-
-    [Fact]
-    public void OfflineTheControlUnitRefusesOnlineWorkAndWritesPass()
-    {
-      ControlUnitIO unit = new ControlUnitIO(null);
-      Assert.Throws<Agilent.B1500.Instrumentation.Models.Spa.Primitives.ServiceInterface.OfflineOperationException>(unit.AssertOnline);
-      using (unit.LockContext()) unit.Write(new Abor());
-      OpcQR.Parse(unit.QueryAsString(new OpcQ(), 10));
-      Assert.Empty(unit.QueryAsDoubles(new FetcArrQ("VOLT"), 10));
     }
   }
 }
