@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Agilent.B1500.DataModels;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 using Agilent.B1500.Test.Methods.TracerTest.TelbeTo;
@@ -50,6 +51,21 @@ namespace TracerTest.Tests
       channels[0].OutputMode = SmuOutputMode.VPulse;
       Assert.True(primary.Pulsed);
       Assert.Equal(SmuOutputMode.VPulse, primary.Channel.OutputMode);
+      channels.RemoveAt(0);
+      Assert.False(primary.Pulsed);
+    }
+
+    [Fact]
+    public void RenamedDataNameFollowsInTheScopeAndTheArithmetics()
+    {
+      IIvTracer<double, double> tracer = new IvTracer(instrument.Context);
+      tracer.ChannelConfiguration.Insert(0, Instrument.Unit(1), "V1", "I1", SmuOutputMode.Voltage, SmuOutputFunction.Staircase);
+      tracer.ScopeSetting.Datum = new Sample<IDescriptor, IDescriptor>(new Descriptor("V1"), new Descriptor("I1"));
+      tracer.Arithmetics.Add(new ArithmeticBinomialOperation("P1", "V1", "*", "I1"));
+      tracer.Arithmetics.Enable("P1", true);
+      tracer.ChannelConfiguration[0].IName = "IX";
+      Assert.Equal("IX", tracer.ScopeSetting.Datum.Y.Name);
+      Assert.Equal(new[] { "V1", "IX" }, ((ArithmeticOperationSetting)tracer.Arithmetics).EnumerateOperands());
     }
 
     [Fact]
