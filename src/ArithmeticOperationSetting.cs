@@ -101,17 +101,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     /// </summary>
     public bool Predicate(Sample<string, string> data, ref Range<double, double> range, ref Sample<PhysicalUnit, PhysicalUnit> unit)
     {
-      double xMin = range.Minimum.X, xMax = range.Maximum.X, yMin = range.Minimum.Y, yMax = range.Maximum.Y;
-      bool x, y;
-      lock (sync)
-      {
-        x = PredicateAxis(data.X, ref xMin, ref xMax);
-        y = PredicateAxis(data.Y, ref yMin, ref yMax);
-      }
-      if (!(x | y)) return false;
-      range = new Range<double, double>(new Sample<double, double>(xMin, yMin), new Sample<double, double>(xMax, yMax));
-      unit = new Sample<PhysicalUnit, PhysicalUnit>(x ? PhysicalUnit.None : unit.X, y ? PhysicalUnit.None : unit.Y);
-      return true;
+      lock (sync) return PredicateAxes(data, ref range, ref unit, PredicateAxis);
     }
 
     public void Read(XferArgs<ISetReader, IvTracerSettingXferEntry.ArithmeticsEntry> xfer)
@@ -164,11 +154,12 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
       return operations.Where(x => enableds.Contains(x.ID));
     }
 
-    private bool PredicateAxis(string name, ref double minimum, ref double maximum)
+    private bool PredicateAxis(string name, ref double minimum, ref double maximum, ref PhysicalUnit unit)
     {
       if (!operations.Any(x => x.ID == name)) return false;
       foreach (KeyValuePair<ArithmeticBinomialOperation, ArithmeticSamplerBuffer> x in samplers.Where(x => x.Key.ID == name))
         foreach (Sample<double, double> sample in x.Value.Samples) Map(sample.Y, sample.Y, ref minimum, ref maximum);
+      unit = PhysicalUnit.None;
       return true;
     }
 

@@ -4,6 +4,7 @@ using Agilent.B1500.DataModels;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
+using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {
@@ -165,6 +166,26 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     {
       double eminent = AbsMax(start, stop);
       Map(start * stop >= 0 ? 0 : Math.Sign(AbsMin(start, stop)) * range, Math.Sign(eminent) * range, ref minimum, ref maximum);
+    }
+
+    /// <summary>
+    /// Widens an axis whose datum name the setting owns to what it can reach and sets that axis's unit; false
+    /// for a name it does not own.
+    /// </summary>
+    protected delegate bool AxisPredicate(string name, ref double minimum, ref double maximum, ref PhysicalUnit unit);
+
+    /// <summary>
+    /// Applies the axis predicate to the X and to the Y datum; true when it claimed an axis. The range and unit are
+    /// replaced, never changed.
+    /// </summary>
+    protected static bool PredicateAxes(Sample<string, string> data, ref Range<double, double> range, ref Sample<PhysicalUnit, PhysicalUnit> unit, AxisPredicate axis)
+    {
+      double xMin = range.Minimum.X, xMax = range.Maximum.X, yMin = range.Minimum.Y, yMax = range.Maximum.Y;
+      PhysicalUnit x = unit.X, y = unit.Y;
+      if (!(axis(data.X, ref xMin, ref xMax, ref x) | axis(data.Y, ref yMin, ref yMax, ref y))) return false;
+      range = new Range<double, double>(new Sample<double, double>(xMin, yMin), new Sample<double, double>(xMax, yMax));
+      unit = new Sample<PhysicalUnit, PhysicalUnit>(x, y);
+      return true;
     }
 
     /// <summary>

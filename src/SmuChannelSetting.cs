@@ -94,16 +94,11 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
     /// <summary>
     /// Widens each axis whose datum is this channel's voltage or current to what the channel can reach, and
-    /// sets that axis's unit; true when an axis was claimed. The range and unit are replaced, never changed.
+    /// sets that axis's unit; true when an axis was claimed.
     /// </summary>
     public bool Predicate(Sample<string, string> data, ref Range<double, double> range, ref Sample<PhysicalUnit, PhysicalUnit> unit)
     {
-      double xMin = range.Minimum.X, xMax = range.Maximum.X, yMin = range.Minimum.Y, yMax = range.Maximum.Y;
-      PhysicalUnit x = unit.X, y = unit.Y;
-      if (!(PredicateAxis(data.X, ref xMin, ref xMax, ref x) | PredicateAxis(data.Y, ref yMin, ref yMax, ref y))) return false;
-      range = new Range<double, double>(new Sample<double, double>(xMin, yMin), new Sample<double, double>(xMax, yMax));
-      unit = new Sample<PhysicalUnit, PhysicalUnit>(x, y);
-      return true;
+      return PredicateAxes(data, ref range, ref unit, PredicateAxis);
     }
 
     protected Smu SecureSmu(SmuDescriptor unit)
