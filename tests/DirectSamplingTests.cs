@@ -35,7 +35,7 @@ namespace TracerTest.Tests
 
     private ISmuDirectSamplerBuffer<double, double> Run()
     {
-      for (ITrace<double, double> trace = tracer.Trace(); trace.Samples.Length > 0; trace = tracer.Trace()) { }
+      Instrument.Run(tracer);
       return tracer.PrimarySweep.Channel.DirectSampling.Buffer;
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -7,6 +8,7 @@ using Agilent.B1500.DataModels;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
+using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 using Agilent.B1500.Test.Methods.TracerTest.TelbeTo;
 using Agilent.B1500.Transport;
 using TracerTest.Stubs;
@@ -49,6 +51,20 @@ namespace TracerTest.Tests
     public static IQualifiedDouble Q(double x)
     {
       return new FullScaleQualifiedDouble(x);
+    }
+
+    /// <summary>
+    /// The traces of one run, up to the empty trace that ends it.
+    /// </summary>
+    public static List<ITrace<double, double>> Run(ITracer<double, double> tracer, Action<ITrace<double, double>> each = null)
+    {
+      List<ITrace<double, double>> traces = new List<ITrace<double, double>>();
+      for (ITrace<double, double> trace = tracer.Trace(); trace.Samples.Length > 0; trace = tracer.Trace())
+      {
+        traces.Add(trace);
+        each?.Invoke(trace);
+      }
+      return traces;
     }
 
     /// <summary>

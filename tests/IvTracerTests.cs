@@ -36,18 +36,6 @@ namespace TracerTest.Tests
       return tracer;
     }
 
-    // The traces of one run, up to the empty trace that ends it.
-    private static List<ITrace<double, double>> Run(ITracer<double, double> tracer, Action<ITrace<double, double>> each = null)
-    {
-      List<ITrace<double, double>> traces = new List<ITrace<double, double>>();
-      for (ITrace<double, double> trace = tracer.Trace(); trace.Samples.Length > 0; trace = tracer.Trace())
-      {
-        traces.Add(trace);
-        each?.Invoke(trace);
-      }
-      return traces;
-    }
-
     private static double[] X(ITrace<double, double> trace)
     {
       return trace.Samples.Select(x => Math.Round(x.X, 9)).ToArray();
