@@ -117,7 +117,7 @@ namespace TracerTest.Tests
     public void SetUpSwitchesTheOutputsOnUntilTheListChanges()
     {
       configuration.SetUp();
-      Assert.Equal(new[] { "ON", "ON", "ON", null }, new[] { 1, 2, 3, 4 }.Select(x => instrument.Mainframe.Frames[0].Setting(x, ":OUTP:STAT")));
+      Assert.Equal(new[] { "ON", "ON", "ON", null }, new[] { 1, 2, 3, 4 }.Select(x => instrument.Setting(x, ":OUTP:STAT")));
       Assert.True(configuration.Applied);
       channels.Move(0, 1);
       Assert.False(configuration.Applied);

@@ -15,7 +15,7 @@ namespace TracerTest.Tests
   /// </summary>
   public class ChannelSettingTests
   {
-    private readonly Instrument instrument = new Instrument(4, 2);
+    private readonly Instrument instrument = new Instrument(4);
 
     private Frame Frame(int index)
     {

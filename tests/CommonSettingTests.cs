@@ -12,7 +12,7 @@ namespace TracerTest.Tests
 {
   public class CommonSettingTests
   {
-    private readonly Instrument instrument = new Instrument(4, 2);
+    private readonly Instrument instrument = new Instrument(4);
     private readonly SmuCommonSetting common;
     private readonly SmuPrimarySweepSetting primary;
 

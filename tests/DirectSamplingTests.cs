@@ -17,7 +17,7 @@ namespace TracerTest.Tests
   /// </summary>
   public class DirectSamplingTests
   {
-    private readonly Instrument instrument = new Instrument(1, 2);
+    private readonly Instrument instrument = new Instrument(1);
     private readonly IIvTracer<double, double> tracer;
 
     public DirectSamplingTests()

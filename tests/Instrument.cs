@@ -20,18 +20,18 @@ using Xunit;
 namespace TracerTest.Tests
 {
   /// <summary>
-  /// A setup context over the stand-in instrument, as a host builds it: SMU1, SMU2 … in slots 1, 2 … of each
-  /// frame in turn.
+  /// A setup context over the stand-in instrument, as the example host builds it: two SMUs a frame, SMU1 and SMU2 in
+  /// slots 1 and 2 of frame 0, SMU3 and SMU4 in slots 1 and 2 of frame 1, and so on.
   /// </summary>
   public class Instrument
   {
-    public Instrument(int frames = 1, int smusPerFrame = 4)
+    public Instrument(int frames = 2)
     {
       // As in a program just started, the pulse-timing check table holds no channel yet.
       typeof(PulseTimingCheckParams).GetField("_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
       Mainframe = new Mainframe(frames);
       Context = new SetupContext(Mainframe.Frames.Select(x => new ControlUnitIO(x)),
-        Enumerable.Range(0, frames * smusPerFrame).Select(i => new Smu(Unit(i + 1), new Channel(i / smusPerFrame, i % smusPerFrame + 1), new SmuTraits())));
+        Enumerable.Range(0, frames * 2).Select(i => new Smu(Unit(i + 1), new Channel(i / 2, i % 2 + 1), new SmuTraits())));
     }
 
     public Mainframe Mainframe { get; private set; }
@@ -46,6 +46,15 @@ namespace TracerTest.Tests
     public Smu Smu(int number)
     {
       return Context.Smus[number - 1];
+    }
+
+    /// <summary>
+    /// The last value the stand-in was sent for the header on SMU n's channel.
+    /// </summary>
+    public string Setting(int smu, string header)
+    {
+      Channel channel = Smu(smu).Channel;
+      return Mainframe.Frames[channel.FrameIndex].Setting(channel.SlotNumber, header);
     }
 
     public static IQualifiedDouble Q(double x)

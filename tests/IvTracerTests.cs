@@ -14,14 +14,13 @@ namespace TracerTest.Tests
 {
   public class IvTracerTests
   {
-    private Instrument instrument = new Instrument();
+    private readonly Instrument instrument = new Instrument();
 
     // As the example host sets it up: SMU1 sweeps V 0 → 1 V in 11 points, SMU2 steps I 0 → 1 mA in 3 steps, SMU3
-    // holds 0.5 V; the scope shows SMU1's I against its V. Over two frames, SMU3 is on the second.
-    private IIvTracer<double, double> Tracer(bool offline = false, string mode = "LIN-SGL", int frames = 1)
+    // (on the second frame) holds 0.5 V; the scope shows SMU1's I against its V.
+    private IIvTracer<double, double> Tracer(bool offline = false, string mode = "LIN-SGL")
     {
-      if (frames > 1) instrument = new Instrument(frames, 2);
-      IIvTracer<double, double> tracer = new IvTracer(offline ? new SetupContext(new[] { new ControlUnitIO(null) }, instrument.Context.Smus) : instrument.Context);
+      IIvTracer<double, double> tracer = new IvTracer(offline ? new SetupContext(instrument.Mainframe.Frames.Select(x => new ControlUnitIO(null)), instrument.Context.Smus) : instrument.Context);
       tracer.ChannelConfiguration.Insert(0, Instrument.Unit(1), "V1", "I1", SmuOutputMode.Voltage, SmuOutputFunction.Staircase);
       tracer.ChannelConfiguration.Insert(1, Instrument.Unit(2), "V2", "I2", SmuOutputMode.Current, SmuOutputFunction.Sweep);
       tracer.ChannelConfiguration.Insert(2, Instrument.Unit(3), "V3", "I3", SmuOutputMode.Voltage, SmuOutputFunction.Vforce);
@@ -47,7 +46,7 @@ namespace TracerTest.Tests
     }
 
     [Fact]
-    public void RunGivesOneTraceOfTheLoadCurrentsPerSecondaryStepThenTheEmptyTrace()
+    public void RunOverTwoFramesGivesOneTraceOfTheLoadCurrentsPerSecondaryStepThenTheEmptyTrace()
     {
       List<ITrace<double, double>> traces = Run(Tracer());
       Assert.Equal(new[] { 0, 1, 2 }, traces.Select(x => x.StepIndex));
@@ -56,15 +55,7 @@ namespace TracerTest.Tests
         Assert.Equal(Line(11, k => k / 10d), X(trace));
         Assert.All(trace.Samples, x => Assert.Equal(x.X / instrument.Mainframe.LoadResistance, x.Y, 12));
       }
-      Assert.Equal("0.5", instrument.Mainframe.Frames[0].Setting(3, ":SOUR:VOLT:IMM"));
-    }
-
-    [Fact]
-    public void UnitsOverTwoFramesAreTriggeredOverTheDioLineAndTraceTheSame()
-    {
-      Func<ITrace<double, double>, IEnumerable<double>> y = x => x.Samples.Select(s => s.Y);
-      List<IEnumerable<double>> one = Run(Tracer()).Select(y).ToList();
-      Assert.Equal(one, Run(Tracer(frames: 2)).Select(y));
+      Assert.Equal("0.5", instrument.Setting(3, ":SOUR:VOLT:IMM"));
       Assert.Equal("DIO", instrument.Mainframe.Frames[0].Setting(0, ":SOUR:DIG:EXT1:FUNC"));
     }
 
@@ -116,6 +107,17 @@ namespace TracerTest.Tests
       Assert.Equal(file.ToString(), Saved(loaded.WriteSetting).ToString());
       Assert.Equal(0.5, loaded.Bias[0].Function.Source.Value);
       Assert.Equal(2, StepCommon(loaded).ApertureTime.Value);
+    }
+
+    [Fact]
+    public void HighPowerPulseOnTheSecondFrameGetsTheLongerPulsePeriod()
+    {
+      IIvTracer<double, double> tracer = Tracer();
+      tracer.ChannelConfiguration[2].Function = SmuOutputFunction.Staircase; // SMU3 takes the primary sweep
+      tracer.ChannelConfiguration[2].OutputMode = SmuOutputMode.VPulse;
+      tracer.PrimarySweep.Channel.Function.Compliance = Q(0.5);
+      tracer.PrimarySweep.Channel.Function.Stop = Q(10);
+      Assert.Equal(0.04, ((ISmuPulseCommonSetting)((SmuCommonSetting)tracer.Common).Pulse).PulsePeriod.Value, 9);
     }
 
     [Fact]
