@@ -1023,7 +1023,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
         /// <summary>
         /// Only the base, start and stop are scaled. Compliance and mode are copied unchanged, and
-        /// the scaled values are not re-qualified here.
+        /// the scaled values are not re-qualified here. The scaled commands count as not sent, so
+        /// each pass programs its own.
         /// </summary>
         static PwnxIParam Magnify(PwnxIParam pwnx, double gain)
         {
@@ -1034,9 +1035,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             interlaced.srcRanging = new Command<I.SourCurrRangAuto>(pwnx.srcRanging);
             interlaced.srcRangingLlim = new Command<I.SourCurrRangAutoLlimMin>();
             interlaced.srcRangingLlim.Buffer.Channel = pwnx.srcRangingLlim.Buffer.Channel;
-            interlaced.imm = new Command<I.SourCurrImm>(pwnx.imm);
-            interlaced.start = new Command<I.SourCurrStar>(pwnx.start);
-            interlaced.stop = new Command<I.SourCurrStop>(pwnx.stop);
+            interlaced.imm = new Command<I.SourCurrImm>(pwnx.imm).ClearCache();
+            interlaced.start = new Command<I.SourCurrStar>(pwnx.start).ClearCache();
+            interlaced.stop = new Command<I.SourCurrStop>(pwnx.stop).ClearCache();
             interlaced.comp = new Command<I.SensVoltProt>(pwnx.comp);
             interlaced.imm.Buffer.Source = pwnx.imm.Buffer.Source * gain;
             interlaced.start.Buffer.Start = pwnx.start.Buffer.Start * gain;

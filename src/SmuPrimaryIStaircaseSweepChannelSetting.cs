@@ -581,7 +581,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
         /// <summary>
         /// This copies every command, then scales start, stop and the immediate level by the gain.
-        /// The immediate level is set equal to the scaled start.
+        /// The immediate level is set equal to the scaled start. The scaled commands count as not
+        /// sent, so each pass programs its own.
         /// </summary>
         static WnxIParam Magnify(WnxIParam wnx, double gain)
         {
@@ -592,9 +593,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             magnified.srcRanging = new Command<SourCurrRangAuto>(wnx.srcRanging);
             magnified.srcRangingLlim = new Command<SourCurrRangAutoLlimMin>();
             magnified.srcRangingLlim.Buffer.Channel = wnx.srcRangingLlim.Buffer.Channel;
-            magnified.imm = new Command<SourCurrImm>(wnx.imm);
-            magnified.start = new Command<SourCurrStar>(wnx.start);
-            magnified.stop = new Command<SourCurrStop>(wnx.stop);
+            magnified.imm = new Command<SourCurrImm>(wnx.imm).ClearCache();
+            magnified.start = new Command<SourCurrStar>(wnx.start).ClearCache();
+            magnified.stop = new Command<SourCurrStop>(wnx.stop).ClearCache();
             magnified.comp = new Command<SensVoltProt>(wnx.comp);
             magnified.start.Buffer.Start = magnified.imm.Buffer.Source = wnx.start.Buffer.Start * gain;
             magnified.stop.Buffer.Stop = wnx.stop.Buffer.Stop * gain;

@@ -712,7 +712,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 		}
 		/// <summary>
 		/// Returns independent command copies with base, start and stop multiplied by gain. The
-		/// input is left unchanged. The values are not clipped or rounded here.
+		/// input is left unchanged. The values are not clipped or rounded here. The scaled commands
+		/// count as not sent, so each pass programs its own.
 		/// </summary>
 		static PwnxVParam Magnify(PwnxVParam pwnx, double gain) {
 			PwnxVParam pwnxWork = new PwnxVParam();
@@ -722,9 +723,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 			pwnxWork.srcRanging = new Command<Intr.SourVoltRangAuto>(pwnx.srcRanging);
 			pwnxWork.srcRangingLlim = new Command<Intr.SourVoltRangAutoLlimMin>();
 			pwnxWork.srcRangingLlim.Buffer.Channel = pwnx.srcRangingLlim.Buffer.Channel;
-			pwnxWork.imm = new Command<Intr.SourVoltImm>(pwnx.imm);
-			pwnxWork.start = new Command<Intr.SourVoltStar>(pwnx.start);
-			pwnxWork.stop = new Command<Intr.SourVoltStop>(pwnx.stop);
+			pwnxWork.imm = new Command<Intr.SourVoltImm>(pwnx.imm).ClearCache();
+			pwnxWork.start = new Command<Intr.SourVoltStar>(pwnx.start).ClearCache();
+			pwnxWork.stop = new Command<Intr.SourVoltStop>(pwnx.stop).ClearCache();
 			pwnxWork.comp = new Command<Intr.SensCurrProt>(pwnx.comp);
 			//
 			pwnxWork.imm.Buffer.Source = pwnx.imm.Buffer.Source * gain;

@@ -826,7 +826,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         /// <summary>
         /// The result is a new set, so wnxV is not changed. For example, start 1 V, stop 4 V and
         /// gain 0.5 give start and immediate source 0.5 V and stop 2 V. These values are not
-        /// limited or rounded here.
+        /// limited or rounded here. The scaled commands count as not sent, so each pass programs
+        /// its own.
         /// </summary>
         private static WnxVParam Magnify(WnxVParam wnx, double gain)
         {
@@ -840,9 +841,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             // carrying only the channel, the same as in the constructors and in CollectSetting.
             srcWnx.srcRangingLlim = new Command<SourVoltRangAutoLlimMin>();
             srcWnx.srcRangingLlim.Buffer.Channel = wnx.srcRangingLlim.Buffer.Channel;
-            srcWnx.imm = new Command<SourVoltImm>(wnx.imm);
-            srcWnx.start = new Command<SourVoltStar>(wnx.start);
-            srcWnx.stop = new Command<SourVoltStop>(wnx.stop);
+            srcWnx.imm = new Command<SourVoltImm>(wnx.imm).ClearCache();
+            srcWnx.start = new Command<SourVoltStar>(wnx.start).ClearCache();
+            srcWnx.stop = new Command<SourVoltStop>(wnx.stop).ClearCache();
             srcWnx.comp = new Command<SensCurrProt>(wnx.comp);
 
             // Attention below the magnification is applied

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using Agilent.B1500.DataModels;
@@ -57,6 +58,34 @@ namespace TracerTest.Tests
       }
       Assert.Equal("0.5", instrument.Setting(3, ":SOUR:VOLT:IMM"));
       Assert.Equal("DIO", instrument.Mainframe.Frames[0].Setting(0, ":SOUR:DIG:EXT1:FUNC"));
+    }
+
+    [Theory]
+    [InlineData(SmuOutputMode.Voltage, "VOLT", 2, 0.01)]
+    [InlineData(SmuOutputMode.Current, "CURR", 2e-3, 10)]
+    [InlineData(SmuOutputMode.VPulse, "VOLT", 2, 0.01)]
+    [InlineData(SmuOutputMode.IPulse, "CURR", 2e-3, 10)]
+    public void BipolarSweepProgramsEachPassWithTheSignItTraces(SmuOutputMode mode, string node, double stop, double compliance)
+    {
+      IIvTracer<double, double> tracer = Tracer();
+      tracer.ChannelConfiguration[0].OutputMode = mode;
+      tracer.PrimarySweep.Channel.Function.Compliance = Q(compliance);
+      tracer.PrimarySweep.Channel.Function.Stop = Q(stop);
+      tracer.PrimarySweep.Common.StepCount = Q(5);
+      tracer.PrimarySweep.Common.Polarity = new Descriptor("BIPOLAR");
+      tracer.SecondarySweep.Common.StepCount = Q(2);
+      List<ITrace<double, double>> traces = Run(tracer);
+      // The sign of SMU1's stop as the instrument held it at each trigger.
+      List<int> programmed = new List<int>();
+      int sign = 0;
+      foreach (string line in instrument.Mainframe.Frames[0].Lines)
+      {
+        if (line.StartsWith(":SOUR1:" + node + ":STOP ")) sign = Math.Sign(double.Parse(line.Split(' ')[1], CultureInfo.InvariantCulture));
+        if (line.StartsWith(":INIT")) programmed.Add(sign);
+      }
+      Assert.Equal(new[] { 1, -1, 1, -1 }, programmed);
+      Assert.Equal(programmed, traces.Select(x => Math.Sign(x.Samples.Last().X)));
+      Assert.All(traces, x => Assert.All(x.Samples, s => Assert.Equal(s.X / instrument.Mainframe.LoadResistance, s.Y, 12)));
     }
 
     [Fact]
