@@ -423,9 +423,10 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         /// <summary>
         /// The read order is deliberate: the polarity limit comes first so that later start and
         /// stop values are clipped against it, and the power compliance and compliance come before
-        /// stop and start. Elements that are missing in the file are skipped only for the polarity
-        /// limit and the voltage comparison. The other four readers are used without a null check
-        /// and must be present.
+        /// stop and start. The start is cleared to 0 before the stop is set, so that the stop is not
+        /// arranged against the start held before the file was read. Elements that are missing in
+        /// the file are skipped only for the polarity limit and the voltage comparison. The other
+        /// four readers are used without a null check and must be present.
         /// </summary>
         public void Read(XferArgs<Transport.ISetReader, IvTracerSettingXferEntry.SweepChannelEntry> xfer)
         {
@@ -461,6 +462,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             Transport.IElementReader<DataModelsInterop.IQualifiedDouble> stop = null;
             set.Get(xfer.Entry.Stop.ToString(), ref stop);
 
+            SetStart(CreateSource(0));
             SetStop(stop.Read(new QualifiedDoubleValueParser()));
 
             Transport.IElementReader<DataModelsInterop.IQualifiedDouble> start = null;

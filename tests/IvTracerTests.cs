@@ -139,6 +139,22 @@ namespace TracerTest.Tests
     }
 
     [Fact]
+    public void LoadedPulseSweepReplacesAPulseSweepOfTheOtherSign()
+    {
+      IIvTracer<double, double> saved = Tracer(), loaded = Tracer();
+      foreach ((IIvTracer<double, double> tracer, double start, double stop) in new[] { (saved, -5d, -20d), (loaded, 30d, 40d) })
+      {
+        tracer.ChannelConfiguration[0].OutputMode = SmuOutputMode.VPulse;
+        tracer.PrimarySweep.Channel.Function.Compliance = Q(0.1);
+        tracer.PrimarySweep.Channel.Function.Start = Q(start);
+        tracer.PrimarySweep.Channel.Function.Stop = Q(stop);
+      }
+      loaded.ReadSetting(new XmlSetReader(Saved(saved.WriteSetting)));
+      ISmuPrimarySweepChannelSetting primary = loaded.PrimarySweep.Channel.Function;
+      Assert.Equal(new[] { -5d, -20 }, new[] { primary.Start.Value, primary.Stop.Value });
+    }
+
+    [Fact]
     public void HighPowerPulseOnTheSecondFrameGetsTheLongerPulsePeriod()
     {
       IIvTracer<double, double> tracer = Tracer();
