@@ -175,14 +175,17 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     protected delegate bool AxisPredicate(string name, ref double minimum, ref double maximum, ref PhysicalUnit unit);
 
     /// <summary>
-    /// Applies the axis predicate to the X and to the Y datum; true when it claimed an axis. The range and unit are
-    /// replaced, never changed.
+    /// Applies the axis predicate to the X and to the Y datum; true when it claimed an axis. A claimed axis is
+    /// replaced by what the predicate widens the empty range (0, 0) to; an axis not claimed keeps its bounds.
     /// </summary>
     protected static bool PredicateAxes(Sample<string, string> data, ref Range<double, double> range, ref Sample<PhysicalUnit, PhysicalUnit> unit, AxisPredicate axis)
     {
-      double xMin = range.Minimum.X, xMax = range.Maximum.X, yMin = range.Minimum.Y, yMax = range.Maximum.Y;
+      double xMin = 0, xMax = 0, yMin = 0, yMax = 0;
       PhysicalUnit x = unit.X, y = unit.Y;
-      if (!(axis(data.X, ref xMin, ref xMax, ref x) | axis(data.Y, ref yMin, ref yMax, ref y))) return false;
+      bool byX = axis(data.X, ref xMin, ref xMax, ref x), byY = axis(data.Y, ref yMin, ref yMax, ref y);
+      if (!(byX || byY)) return false;
+      if (!byX) { xMin = range.Minimum.X; xMax = range.Maximum.X; }
+      if (!byY) { yMin = range.Minimum.Y; yMax = range.Maximum.Y; }
       range = new Range<double, double>(new Sample<double, double>(xMin, yMin), new Sample<double, double>(xMax, yMax));
       unit = new Sample<PhysicalUnit, PhysicalUnit>(x, y);
       return true;

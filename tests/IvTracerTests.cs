@@ -176,6 +176,12 @@ namespace TracerTest.Tests
       Assert.Equal(new[] { 0, -0.1, 20, 0.1 }, Corners(tracer.Trace().Scoping));
       tracer.Abort();
       Run(tracer);
+      tracer.PrimarySweep.Channel.Function.Compliance = Q(0.01);
+      tracer.PrimarySweep.Channel.Function.Stop = Q(1);
+      Assert.Equal(new[] { 0, -0.01, 2, 0.01 }, Corners(tracer.Trace().Scoping));
+      Assert.Equal((PhysicalUnit.Volt, PhysicalUnit.Ampere), (tracer.ScopeSetting.Unit.X, tracer.ScopeSetting.Unit.Y));
+      tracer.Abort();
+      Run(tracer);
     }
 
     private static double[] Corners(Range<double, double> range)
