@@ -104,7 +104,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
         }
 
         public void Clear() {
-            // mended: emptied the list alone, leaving the pulse-timing check's entries behind
+            // Each removal also takes the channel's entry out of the pulse-timing check.
             while (this.channels.Count > 0) RemoveAt(0);
         }
 
@@ -136,8 +136,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
         }
 
         /// <summary>
-        /// Puts the pulse-timing check entry of bias[i] at constant index i. (Mended: Add alone did this, so
-        /// Insert and Swap left bias channels checked against another channel's values.)
+        /// Puts the pulse-timing check entry of bias[i] at constant index i, so that after Insert and Swap each bias
+        /// channel is checked against its own values.
         /// </summary>
         private void AlignPulseTimingChecks() {
             for (int i = 0; i < channels.Count; i++) {
@@ -150,7 +150,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
             // Index equal to Count is allowed and appends.
             if (index < 0 || index > this.channels.Count) throw new ArgumentOutOfRangeException();
 
-            // mended: Insert neither refused a unit already listed nor registered the channel, as Add does
+            // As Add does, a unit already listed is refused and the channel is registered with the check.
             Channel registered = SecureSmu(Context, unit.ThrowForNull()).Channel;
             if (Find(unit) != null) throw new ArgumentException();
             PulseTimingCheckParams.Inst().AddConstCh(registered.FrameIndex, registered.SlotNumber);
@@ -189,7 +189,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
             var channel = this.channels[index];
 
             this.channels.RemoveAt(index);
-            PulseTimingCheckParams.Inst().RemoveConstCh(index); // mended: the check kept the removed channel's entry at this index
+            PulseTimingCheckParams.Inst().RemoveConstCh(index); // the check's entry at this index goes with the channel
 
             return channel;
         }

@@ -161,6 +161,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     /// </summary>
     private void AssertVacancy(SmuChannelAssignment a)
     {
+      if (a.Unit.IsVirtual) throw new ArgumentException("No such SMU: " + a.Unit.Name);
       InstrumentalSetting.SecureSmu(context, a.Unit);
       if (assignments.Exists(x => x != a && (x.Unit.Equals(a.Unit) || x.Function == a.Function && a.Function != SmuOutputFunction.Vforce)))
         throw new ArgumentException("Assigned already: " + a.Unit.Name);

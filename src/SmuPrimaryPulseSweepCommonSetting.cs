@@ -111,7 +111,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             {
                 case ServiceInterface.SmuOutputMode.Voltage:
                 case ServiceInterface.SmuOutputMode.VoltageMonitorCurrent:
-                case ServiceInterface.SmuOutputMode.VPulse: // mended: a pulsed primary channel reports VPulse/IPulse, which sent no points at all
+                case ServiceInterface.SmuOutputMode.VPulse: // a pulsed primary channel reports VPulse/IPulse
                     commands.Add(mcpws.vStep);
                     break;
                 case ServiceInterface.SmuOutputMode.Current:
@@ -180,7 +180,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
                 {
                     // Later interlaced passes sweep one point fewer than the first. With the
                     // default 21 points, pass 0 sends 21 and each later pass sends 20.
-                    int stepCount = GetInterlacedStepCount(); // mended: was Points - 1, which sent 0 points with one step
+                    int stepCount = GetInterlacedStepCount(); // one point fewer, unless the sweep has only one
                     {
                         interlaced.vStep.Buffer.Points = interlaced.iStep.Buffer.Points = stepCount;
                     }
@@ -220,8 +220,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         protected override bool TestSettingStillness()
         {
             // Stillness depends only on the caches of 'mcpws' and checks the step command that
-            // CommandsAddMcpws sends for the output mode (mended: VPulse and VoltageMonitorCurrent
-            // checked iStep, which is not sent for them, so the sweep never counted as still).
+            // CommandsAddMcpws sends for the output mode: vStep for Voltage, VoltageMonitorCurrent and
+            // VPulse, iStep for the others.
             return outpMode == ServiceInterface.SmuOutputMode.Voltage || outpMode == ServiceInterface.SmuOutputMode.VoltageMonitorCurrent || outpMode == ServiceInterface.SmuOutputMode.VPulse ?
                 mcpws.trigContOn.Cached &&
                 mcpws.aac.Cached &&

@@ -233,7 +233,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 					//
 					// Optimization for interlaced sweep
 					//
-					int step = GetInterlacedStepCount(); // mended: was Points - 1, which sent 0 points with one step
+					int step = GetInterlacedStepCount(); // one point fewer, unless the sweep has only one
 					// Both points commands are kept alike so either output mode sees the reduced
 					// count.
 					this.interlaced.vStep.Buffer.Points = step;

@@ -16,8 +16,8 @@ namespace TracerTest.Stubs
   /// A simulated frame. It keeps per channel (slot; 0 for the frame itself) the last value of every header it
   /// knows, runs a channel's programmed sweep into the load resistor when the channel is triggered (with
   /// :SENS:SAMP:STAT ON also recording the channel's level against time during the step), and answers *OPC?,
-  /// :SYST:ERR?, :FETC:ARR:VOLT|CURR? (@n) and :FETC:ARR:SAMP:VOLT|CURR? (@n). A header it does not know is queued
-  /// as an error.
+  /// :SYST:ERR?, :SYST:LFR?, :FETC:ARR:VOLT|CURR? (@n) and :FETC:ARR:SAMP:VOLT|CURR? (@n). A header it does not
+  /// know is queued as an error.
   /// </summary>
   public class Frame : IBus
   {
@@ -63,6 +63,9 @@ namespace TracerTest.Stubs
         {
           case "*OPC?":
             if (waiting.Count == 0) replies.Enqueue("1");
+            break;
+          case ":SYST:LFR?":
+            replies.Enqueue(mainframe.LineFrequency.ToString(CultureInfo.InvariantCulture));
             break;
           case ":SYST:ERR?":
             replies.Enqueue(errors.Count > 0 ? errors.Dequeue() : "0,\"No error\"");

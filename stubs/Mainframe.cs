@@ -22,6 +22,11 @@ namespace TracerTest.Stubs
     /// </summary>
     public double LoadResistance { get; set; } = 1000;
 
+    /// <summary>
+    /// The mains frequency the instrument runs on, in Hz, answered to :SYST:LFR?.
+    /// </summary>
+    public double LineFrequency { get; set; } = 50;
+
     internal void FireDioLine()
     {
       foreach (Frame x in Frames) x.ReceiveDioLine();

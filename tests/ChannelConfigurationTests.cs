@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Agilent.B1500.DataModels;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
+using Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 using Agilent.B1500.Test.Methods.TracerTest.TelbeTo;
 using Agilent.B1500.Transport;
@@ -91,9 +92,11 @@ namespace TracerTest.Tests
     }
 
     [Fact]
-    public void UnitAssignedAlreadyIsRefused()
+    public void UnitAssignedAlreadyOrNoUnitIsRefused()
     {
       Assert.Throws<ArgumentException>(() => channels.Insert(3, Instrument.Unit(1), "V", "I", SmuOutputMode.Voltage, SmuOutputFunction.Vforce));
+      Assert.Throws<ArgumentException>(() => channels.Insert(3, SmuDescriptor.CreateVirtual(), "V", "I", SmuOutputMode.Voltage, SmuOutputFunction.Vforce));
+      Assert.Equal(3, configuration.Count);
       Assert.Throws<ArgumentException>(() => channels[2].Unit = Instrument.Unit(2));
       Assert.Equal("SMU3", channels[2].Unit.Name);
       Assert.Equal(new object[] { "SMU3" }, Bias());

@@ -108,6 +108,11 @@ namespace TracerTest.Tests
       Assert.Equal(0.02, step.StepTime.Value, 9);
       step.StepTime = Q(0.01);
       Assert.Equal(200, step.ApertureTime.Value);
+      // On a 60 Hz supply the same aperture is shorter.
+      instrument.Mainframe.LineFrequency = 60;
+      step = (ISmuStepCommonSetting)new SmuCommonSetting(instrument.Context).Measurement;
+      step.ApertureTime = Q(400);
+      Assert.Equal(0.016667, step.StepTime.Value, 9);
 
       ISmuPulseCommonSetting pulse = common.Pulse;
       SmuPulseChannelSetting channel = new SmuPulseChannelSetting(instrument.Context, instrument.Smu(1), new NullSmuPulseOutputSetting(), common.Pulse);

@@ -16,6 +16,8 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives
   /// </summary>
   public class ControlUnitIO : IControlUnitIO
   {
+    private const int LineFrequencyQueryTimeoutMs = 10000;
+
     private readonly IBus bus;
     private readonly object context = new object();
 
@@ -24,8 +26,13 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives
       this.bus = bus;
     }
 
-    // The stand-in's mains frequency (Hz), a stated choice.
-    public double LineFrequency { get { return 50; } }
+    /// <summary>
+    /// The instrument's power-line frequency in Hz (:SYST:LFR?); offline, with no instrument to ask, 50 Hz.
+    /// </summary>
+    public double LineFrequency
+    {
+      get { return bus == null ? 50 : double.Parse(QueryAsString(new SystLfrQ(), LineFrequencyQueryTimeoutMs), CultureInfo.InvariantCulture); }
+    }
 
     public void AssertOnline()
     {

@@ -9,8 +9,8 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives
   /// <summary>
   /// The ranges of the one SMU kind installed: voltage 0.2 V to 200 V, current 10 nA to 1 A by decades;
   /// each range reaches 1.05 times its nominal value with a resolution of a 20,000th of it.
-  /// Measure ranges are the source ranges; pulses use them too. The limits below are stated choices for the
-  /// stand-in, not data-sheet figures.
+  /// Measure ranges are the source ranges; pulses use them too. The limits below are stated choices, not
+  /// data-sheet figures.
   /// </summary>
   public class SmuTraits
   {
