@@ -96,11 +96,15 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             this.rvFixed = x.rvFixed.Clone();
             this.rvVmRange = x.rvVmRange.Clone();
             this.sampling = x.sampling;
-            this.polarityFilter = x.polarityFilter;
-            // The copy shares trigCond's command instances, the polarity filter and the sampling
-            // switch with the source, so later changes to trigger counts, the polarity limit or
-            // sampling show up in both settings; only the range and filter commands are cloned.
-            this.trigCond = x.trigCond;
+            this.polarityFilter = new PolarityFilter { LimitationByPolarity = x.polarityFilter.LimitationByPolarity };
+            // The copy shares only the sampling switch with the source; its commands and polarity
+            // filter are its own, so a change to one setting's trigger counts, unit or polarity
+            // limit leaves the other as it was.
+            this.trigCond.trigContOn = x.trigCond.trigContOn.Clone();
+            this.trigCond.aac = x.trigCond.aac.Clone();
+            this.trigCond.atc = x.trigCond.atc.Clone();
+            this.trigCond.tac = x.trigCond.tac.Clone();
+            this.trigCond.ttc = x.trigCond.ttc.Clone();
             this.bMeasVIFlag = x.bMeasVIFlag;
         }
 

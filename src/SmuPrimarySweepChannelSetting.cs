@@ -53,9 +53,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         }
 
         /// <summary>
-        /// The copy constructor clones the command buffers, but it shares the sweep predicate, the
-        /// sampler pair and the polarity filter with the source. A polarity change through either
-        /// copy affects both.
+        /// The copy constructor clones the command buffers and the polarity filter, and shares the
+        /// sweep predicate and the sampler pair with the source. A polarity change through either
+        /// copy leaves the other as it was.
         /// </summary>
         protected SmuPrimarySweepChannelSetting(SmuPrimarySweepChannelSetting x)
             : base(x)
@@ -70,7 +70,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
             this.sampling = x.sampling;
 
-            this.polarityFilter = x.polarityFilter;
+            this.polarityFilter = new PolarityFilter { LimitationByPolarity = x.polarityFilter.LimitationByPolarity };
             this.bMeasVIFlag = x.bMeasVIFlag;
         }
 

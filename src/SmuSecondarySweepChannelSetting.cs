@@ -49,9 +49,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
         protected
         SmuSecondarySweepChannelSetting(SmuSecondarySweepChannelSetting x) : base(x) {
             stepping = x.stepping;
-            // The copy shares the same PolarityFilter instance, so changing the polarity limit on
-            // either copy affects both.
-            polarityFilter = x.polarityFilter;
+            // The copy gets its own PolarityFilter with the same limit, so changing the polarity
+            // limit on either copy leaves the other as it was.
+            polarityFilter = new PolarityFilter { LimitationByPolarity = x.polarityFilter.LimitationByPolarity };
         }
 
         public
