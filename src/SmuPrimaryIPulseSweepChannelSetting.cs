@@ -268,10 +268,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
                 {
                     interlaced.outputMode = new Command<I.SourFuncModeCurr>(pwnxI.outputMode.ClearCache());
                     interlaced.shapePulse = new Command<I.SourFuncShapPuls>(pwnxI.shapePulse.ClearCache());
-                    // modeSweep is re-cached rather than cleared, unlike its neighbours, so the
-                    // interlaced copy takes it as cached. The other interlaced copies are built
-                    // from cleared commands.
-                    interlaced.modeSweep = new Command<I.SourCurrModeSwe>(pwnxI.modeSweep.Cache());
+                    interlaced.modeSweep = new Command<I.SourCurrModeSwe>(pwnxI.modeSweep.ClearCache());
                     interlaced.srcRanging = new Command<I.SourCurrRangAuto>(pwnxI.srcRanging.ClearCache());
                     interlaced.srcRangingLlim = new Command<I.SourCurrRangAutoLlimMin>();
                     interlaced.srcRangingLlim.Buffer.Channel = pwnxI.srcRangingLlim.Buffer.Channel;

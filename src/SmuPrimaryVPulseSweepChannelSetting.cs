@@ -233,9 +233,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 				if (!PwnxParamBufferEquals(pwnxV, interlaced)) {
 					interlaced.outputMode = new Command<Intr.SourFuncModeVolt>(pwnxV.outputMode.ClearCache());
 					interlaced.shapePulse = new Command<Intr.SourFuncShapPuls>(pwnxV.shapePulse.ClearCache());
-					// modeSweep is cached here, not cleared, unlike the other commands, so the
-					// interlaced copy treats the sweep mode as already sent.
-					interlaced.modeSweep = new Command<Intr.SourVoltModeSwe>(pwnxV.modeSweep.Cache());
+					interlaced.modeSweep = new Command<Intr.SourVoltModeSwe>(pwnxV.modeSweep.ClearCache());
 					interlaced.srcRanging = new Command<Intr.SourVoltRangAuto>(pwnxV.srcRanging.ClearCache());
 					interlaced.srcRangingLlim = new Command<Intr.SourVoltRangAutoLlimMin>();
 					interlaced.srcRangingLlim.Buffer.Channel = pwnxV.srcRangingLlim.Buffer.Channel;

@@ -171,11 +171,11 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             {
                 if (!this.WnxParamBufferEquals(this.wnxV, this.interlaced))
                 {
-                    // The modeSweep copy is built from Cache() while the others use ClearCache(),
-                    // so modeSweep keeps a different cache state from the rest.
+                    // ClearCache is called on each base command before copying, so both the base
+                    // and interlaced copies are marked as needing to be sent again.
                     this.interlaced.outputMode = new Command<SourFuncModeVolt>(this.wnxV.outputMode.ClearCache());
                     this.interlaced.shapeDC = new Command<SourFuncShapDC>(this.wnxV.shapeDC.ClearCache());
-                    this.interlaced.modeSweep = new Command<SourVoltModeSwe>(this.wnxV.modeSweep.Cache());
+                    this.interlaced.modeSweep = new Command<SourVoltModeSwe>(this.wnxV.modeSweep.ClearCache());
                     this.interlaced.srcRanging = new Command<SourVoltRangAuto>(this.wnxV.srcRanging.ClearCache());
                     this.interlaced.srcRangingLlim = new Command<SourVoltRangAutoLlimMin>();
                     this.interlaced.srcRangingLlim.Buffer.Channel = this.wnxV.srcRangingLlim.Buffer.Channel;

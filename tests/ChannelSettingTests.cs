@@ -169,6 +169,11 @@ namespace TracerTest.Tests
       Assert.Empty(Frame(0).Lines);
       Assert.All(Frame(1).Lines, x => Assert.Matches("^:[A-Z]+[12]:", x));
       Assert.Equal(new[] { "PULS", "PULS" }, new[] { 1, 2 }.Select(x => Frame(1).Setting(x, ":SOUR:FUNC:SHAP")));
+      // Moved once more after it was set up, the sweep's updates still set the new channel's sweep mode.
+      sweep.Channel.Assign(Instrument.Unit(1));
+      List<ICommandCache> updates = new List<ICommandCache>();
+      sweep.CollectUpdates(updates);
+      Assert.Contains(":SOUR1:VOLT:MODE SWE", updates.Select(x => x.Cache().Text));
     }
 
     [Fact]
