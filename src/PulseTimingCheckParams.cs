@@ -167,6 +167,26 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			pulseTimingChkPrms[index] = swappedParam;
 		}
 
+		/// <summary>
+		/// A constant channel moved to another frame and slot keeps its entry, its place and its values under the new
+		/// frame and slot.
+		/// </summary>
+		public void MoveConstCh(int iFrame, int iSlot, int iNewFrame, int iNewSlot)
+		{
+			int index;
+			PulseTimingCheck pulseTime;
+			int slotCode;
+
+			slotCode = CheckFrameAndSlot(iFrame, iSlot);
+			if (slotCode < 0) return;
+
+			if ((index = pulseTimingChkPrms.FindLastIndex(x => x.slotCode == slotCode)) <= (int)ch.VAR2) return;
+
+			pulseTime = pulseTimingChkPrms[index];
+			pulseTime.slotCode = CheckFrameAndSlot(iNewFrame, iNewSlot);
+			pulseTimingChkPrms[index] = pulseTime;
+		}
+
 		public void RemoveVarCh(int iIndex)
 		{
 			if (!chNumCheck(iIndex)) return;

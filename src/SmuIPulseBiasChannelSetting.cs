@@ -182,6 +182,10 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			ConformPulseBaseToPulsePeak();
 			ConformComplianceToPulseBase();
 			ConformComplianceToPulsePeak();
+			// The clipped values are published under the new unit's frame and slot.
+			this.iFrameIndex = unit.Channel.FrameIndex;
+			this.iSlotNum = unit.Channel.SlotNumber;
+			SetPluseTimingCheckParams();
 			OnPulseSet(params0);
 		}
 		protected override void ConformToPower(double power)
@@ -193,11 +197,11 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 				(Math.Abs(PulseBaseSetting) < Math.Abs(PulsePeakSetting)) ? 
 				PulsePeakSetting : PulseBaseSetting, 
 				ref compliance);
-			// The limit may only shrink here, never grow.
+			// The limit may only shrink here, never grow; it is set as SetCompliance sets a limit, so
+			// the timing checks and PulseSet subscribers see it.
 			if(Math.Abs(compliance) < Math.Abs(ComplianceSetting))
 			{
-				ComplianceSetting = compliance;
-				SetVmRange(ComplianceSetting);
+				SetCompliance(Traits.CreateAutoRangingVsValue(compliance));
 			}
 		}
 		protected override int GetOutputOrder()

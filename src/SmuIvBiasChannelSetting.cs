@@ -151,8 +151,11 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
       protected override void ConformToUnit (SmuDescriptor unit)
       {
-         // Both parts get the same new SMU so that bias and pulse never refer to different units.
+         // Both parts get the same new SMU so that bias and pulse never refer to different units;
+         // the channel's entry in the pulse-timing check moves with them to the new frame and slot.
          var smu = SecureSmu (unit);
+         Channel released = this.function.GetChNumInfo();
+         PulseTimingCheckParams.Inst().MoveConstCh(released.FrameIndex, released.SlotNumber, smu.Channel.FrameIndex, smu.Channel.SlotNumber);
          this.function.Assign(smu);
          this.pulse.Assign(smu);
       }

@@ -651,8 +651,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             ConformStartToCompliance();
             ConformStopToCompliance();
 
-            // Only compliance is pushed to the shared timing checks here. Start, stop and base are
-            // pushed by SetPulseTimingCheckSource.
+            // The shared timing checks get the compliance and the start, stop and base it may have
+            // clipped.
+            SetPulseTimingCheckSource();
             PulseTimingCheckParams.Inst().SetPulseComplianceValue(0, ComplianceSetting);
             OnPulseSet(interlaced);
         }

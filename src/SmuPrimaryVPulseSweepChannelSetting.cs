@@ -472,8 +472,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 			ConformStartToCompliance();
 			ConformStopToCompliance();
 			
-			// Only compliance is pushed to the timing checker here. Any start, stop or base
-			// clipped by compliance is not re-sent.
+			// The timing checker gets the compliance and the start, stop and base it may have
+			// clipped.
+			SetPulseTimingCheckSource();
 			PulseTimingCheckParams.Inst().SetPulseComplianceValue(0, ComplianceSetting);
 
 			OnPulseSet(pulseSet);

@@ -195,6 +195,10 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			this.ConformPulseBaseToPulsePeak();
 			this.ConformComplianceToPulseBase();
 			this.ConformComplianceToPulsePeak();
+			// The clipped values are published under the new unit's frame and slot.
+			this.iFrameIndex = unit.Channel.FrameIndex;
+			this.iSlotNum = unit.Channel.SlotNumber;
+			this.SetPluseTimingCheckParams();
 			this.OnPulseSet(x);
 		}
 
@@ -204,11 +208,11 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			// Power is checked against whichever of base and peak has the larger magnitude, since
 			// that is the worst case.
 			this.ConformToPower(power, Math.Abs(this.PulseBaseSetting) < Math.Abs(this.PulsePeakSetting) ? this.PulsePeakSetting : this.PulseBaseSetting, ref temporary);
-			// The result can only lower the current limit, never raise it.
+			// The result can only lower the current limit, never raise it; it is set as SetCompliance
+			// sets a limit, so the timing checks and PulseSet subscribers see it.
 			if (Math.Abs(temporary) < Math.Abs(this.ComplianceSetting))
 			{
-				this.ComplianceSetting = temporary;
-				this.SetImRange(this.ComplianceSetting);
+				this.SetCompliance(this.Traits.CreateAutoRangingPulsedIsValue(temporary));
 			}
 		}
 

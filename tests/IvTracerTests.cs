@@ -36,6 +36,11 @@ namespace TracerTest.Tests
       return tracer;
     }
 
+    private static double PulsePeriod(IIvTracer<double, double> tracer)
+    {
+      return ((ISmuPulseCommonSetting)((SmuCommonSetting)tracer.Common).Pulse).PulsePeriod.Value;
+    }
+
     private static double[] X(ITrace<double, double> trace)
     {
       return trace.Samples.Select(x => Math.Round(x.X, 9)).ToArray();
@@ -162,7 +167,33 @@ namespace TracerTest.Tests
       tracer.ChannelConfiguration[2].OutputMode = SmuOutputMode.VPulse;
       tracer.PrimarySweep.Channel.Function.Compliance = Q(0.5);
       tracer.PrimarySweep.Channel.Function.Stop = Q(10);
-      Assert.Equal(0.04, ((ISmuPulseCommonSetting)((SmuCommonSetting)tracer.Common).Pulse).PulsePeriod.Value, 9);
+      Assert.Equal(0.04, PulsePeriod(tracer), 9);
+    }
+
+    [Fact]
+    public void PulsedBiasMovedToAnotherUnitGetsTheLongerPulsePeriodAtHighPower()
+    {
+      IIvTracer<double, double> tracer = Tracer();
+      tracer.ChannelConfiguration[2].OutputMode = SmuOutputMode.VPulse;
+      tracer.ChannelConfiguration[2].Unit = Instrument.Unit(4);
+      tracer.Bias[0].Function.Compliance = Q(0.5);
+      tracer.Bias[0].Function.Source = Q(10);
+      Assert.Equal(0.04, PulsePeriod(tracer), 9);
+    }
+
+    // A compliance that pulls the pulse base down onto the 2 W DC limit leaves no pulse above 2 W.
+    [Theory]
+    [InlineData(SmuOutputMode.VPulse, 20, 1e-3, 0.5)]  // the base falls from 20 V to 4 V
+    [InlineData(SmuOutputMode.IPulse, 1, 1, 4)]        // the base falls from 1 A to 0.5 A
+    public void ComplianceThatClipsThePulseBaseKeepsTheShortPulsePeriod(SmuOutputMode mode, double pulseBase, double compliance, double raised)
+    {
+      IIvTracer<double, double> tracer = Tracer();
+      tracer.ChannelConfiguration[0].OutputMode = mode;
+      ISmuPrimarySweepChannelSetting function = tracer.PrimarySweep.Channel.Function;
+      function.Compliance = Q(compliance);
+      ((ISmuPulseBaseSetting)function).PulseBase = Q(pulseBase);
+      function.Compliance = Q(raised);
+      Assert.Equal(0.005, PulsePeriod(tracer), 9);
     }
 
     [Fact]
