@@ -492,14 +492,14 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 		{
 			double actualPeriod = Round(PeriodSetting, 1e-6);
 			if (ApertureTimeSettingInSeconds > actualPeriod)
-				SetApertureTimeInRange(Math.Ceiling(actualPeriod / 5e-5));
+				SetApertureTimeInRange(Math.Floor(Math.Round(actualPeriod / 5e-5, 6)));
 		}
 
 		private void ConformApertureTimeToFirstPeakEnd()
 		{
 			double firstPeakEnd = PredicateFirstPeakEnd();
 			if (ApertureTimeSettingInSeconds > firstPeakEnd)
-				SetApertureTimeInRange(Math.Ceiling(firstPeakEnd / 5e-5));
+				SetApertureTimeInRange(Math.Floor(Math.Round(firstPeakEnd / 5e-5, 6)));
 		}
 
 		private double PredicateMinPeriod()

@@ -386,10 +386,11 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 			var last = InstrumentalSetting.Round(this.StepTimeSetting - 0.0, 1.0E-06);
 
 			if(ApertureTimeSettingInSeconds > last) {
-				// The coefficient is the step time divided by 50 µs, rounded up. For example, a 5
-				// ms step gives a coefficient of 100. The result is then clipped to the range
-				// 1..40000.
-				SetApertureTimeInRange(Math.Ceiling(last / (5 * 1.0E-05)));
+				// The coefficient is the step time divided by 50 µs, rounded down once the
+				// division's rounding error is taken off, so the aperture fits inside the step. For
+				// example, a 5 ms step gives a coefficient of 100, a 10.025 ms step 200. The result
+				// is then clipped to the range 1..40000.
+				SetApertureTimeInRange(Math.Floor(Math.Round(last / (5 * 1.0E-05), 6)));
 			}
 		}
 

@@ -108,6 +108,9 @@ namespace TracerTest.Tests
       Assert.Equal(0.02, step.StepTime.Value, 9);
       step.StepTime = Q(0.01);
       Assert.Equal(200, step.ApertureTime.Value);
+      step.ApertureTime = Q(400);
+      step.StepTime = Q(0.010025);  // not a whole number of 50 µs units: the aperture is rounded down into it
+      Assert.Equal(200, step.ApertureTime.Value);
       // On a 60 Hz supply the same aperture is shorter.
       instrument.Mainframe.LineFrequency = 60;
       step = (ISmuStepCommonSetting)new SmuCommonSetting(instrument.Context).Measurement;
@@ -125,6 +128,9 @@ namespace TracerTest.Tests
       Assert.Equal(0.015, pulse.ActualApertureDelay.Value, 9);
       pulse.ApertureDelay = Q(0.018);
       Assert.Equal(0.015, pulse.ApertureDelay.Value, 9);
+      ((ISmuPulseChannelSetting)channel).Duration = Q(0.010025);
+      pulse.ApertureTime = Q(1000);
+      Assert.Equal(200, pulse.ApertureTime.Value);
     }
 
     [Fact]
