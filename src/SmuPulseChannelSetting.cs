@@ -208,14 +208,15 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             this.surrogate.PulseBase = element.Read(new QualifiedDoubleValueParser());
 
             element = null;
-            set.Get(xfer.Entry.PulseDelay.ToString(), ref element);
+            set.Get(xfer.Entry.PulseWidth.ToString(), ref element);
             // Loaded values go through the normal setters, so out-of-range saved values are
-            // clipped rather than kept.
-            this.SetPulseDelay(element.Read(new QualifiedDoubleValueParser()));
+            // clipped rather than kept. The width goes first, so the delay is capped against the
+            // loaded width, not the one held before.
+            this.SetDuration(element.Read(new QualifiedDoubleValueParser()));
 
             element = null;
-            set.Get(xfer.Entry.PulseWidth.ToString(), ref element);
-            this.SetDuration(element.Read(new QualifiedDoubleValueParser()));
+            set.Get(xfer.Entry.PulseDelay.ToString(), ref element);
+            this.SetPulseDelay(element.Read(new QualifiedDoubleValueParser()));
         }
 
         public void Write(
