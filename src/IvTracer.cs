@@ -1215,11 +1215,11 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
                     operands.Add(new KeyValuePair<string, IArithmeticOperand>(channel.Key.IName, new ArithmeticVariableSequence<double>(indexer, new SmuCurrentSampleAccessor(channel.Value.Buffer))));
                 }
 
-                IList<KeyValuePair<ArithmeticBinomialOperation, ArithmeticSamplerBuffer>> arithmerics = this.arithmetics.ResetSamplers(delay, duration);
+                IList<KeyValuePair<ArithmeticBinomialOperation, ArithmeticSamplerBuffer>> samplers = this.arithmetics.ResetSamplers(delay, duration);
 
-                for (int count = 0; count < arithmerics.Count; count++)
+                for (int count = 0; count < samplers.Count; count++)
                 {
-                    KeyValuePair<ArithmeticBinomialOperation, ArithmeticSamplerBuffer> sampler = arithmerics[count];
+                    KeyValuePair<ArithmeticBinomialOperation, ArithmeticSamplerBuffer> sampler = samplers[count];
 
                     operands.Add(new KeyValuePair<string, IArithmeticOperand>(sampler.Key.ID, new ArithmeticVariableSequence<double>(indexer, sampler.Value)));
                 }
@@ -1274,10 +1274,10 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
                 ((scoping.Minimum.X + scoping.Maximum.X) / 2d) : 
                 scoping.Minimum.X;
             double xmax = scoping.Maximum.X;
-            double ymin = scoping.Maximum.Y * 0.1;
+            double ynoise = scoping.Maximum.Y * 0.1;
             // The curve rises with the secondary step index, plus up to 10 % of full scale in
             // noise. A StepCount of zero would divide by zero here.
-            double ymax = scoping.Maximum.Y * this.secondarySweep.StepIndex / this.secondarySweep.StepCount;
+            double ylevel = scoping.Maximum.Y * this.secondarySweep.StepIndex / this.secondarySweep.StepCount;
 
             samples = new List<ExtendedSample<IQualifiedDouble>>(count);
 
@@ -1285,7 +1285,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             {
                 // A single point sits at xmin to avoid interpolating over a zero span.
                 IQualifiedDouble x = new FullScaleQualifiedDouble(last == 0 ? xmin : LinearInterpolation.Interpolate(sequence, xmin, xmax, last));
-                IQualifiedDouble y = new FullScaleQualifiedDouble(ymax + ymin * this.random.NextDouble());
+                IQualifiedDouble y = new FullScaleQualifiedDouble(ylevel + ynoise * this.random.NextDouble());
                 
                 samples.Add(finder.Find(new ExtendedSample<IQualifiedDouble>(x, y)));
             }

@@ -97,8 +97,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 		private void applyAutomaticInternalTrigger(ChannelCollection bias, ChannelCollection monitor)
 		{
 			ArmTranSourAint setupOutputArmCmd = new ArmTranSourAint();
-			TrigTranSourTimer setupOutputTriggerCmdOff = new TrigTranSourTimer();
-			SourToutStatOff setupOutputTriggerStatCmdOn = new SourToutStatOff();
+			TrigTranSourTimer setupOutputTriggerTimerCmd = new TrigTranSourTimer();
+			SourToutStatOff setupOutputTriggerStatCmdOff = new SourToutStatOff();
 
 			// The three command objects are reused, so the Channel must be set before each set of
 			// writes.
@@ -106,26 +106,26 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			{
 				int nFrame = ch.FrameIndex;
 				// Auto 
-				setupOutputArmCmd.Channel = setupOutputTriggerCmdOff.Channel
-				= setupOutputTriggerStatCmdOn.Channel = ch;
+				setupOutputArmCmd.Channel = setupOutputTriggerTimerCmd.Channel
+				= setupOutputTriggerStatCmdOff.Channel = ch;
 				Context.Cuios[nFrame].Write(setupOutputArmCmd);
-				Context.Cuios[nFrame].Write(setupOutputTriggerCmdOff);
-				Context.Cuios[nFrame].Write(setupOutputTriggerStatCmdOn);
+				Context.Cuios[nFrame].Write(setupOutputTriggerTimerCmd);
+				Context.Cuios[nFrame].Write(setupOutputTriggerStatCmdOff);
 			}
 
 			ArmAcqSourAint setupInputArmCmd = new ArmAcqSourAint();
-			TrigAcqSourTimer setupInputTriggerCmdOff = new TrigAcqSourTimer();
-			SensToutStatOff setupInputTriggerStatCmdOn = new SensToutStatOff();
+			TrigAcqSourTimer setupInputTriggerTimerCmd = new TrigAcqSourTimer();
+			SensToutStatOff setupInputTriggerStatCmdOff = new SensToutStatOff();
 
 			foreach (Channel ch in monitor)
 			{
 				int nFrame = ch.FrameIndex;
 				// Auto
-				setupInputArmCmd.Channel = setupInputTriggerCmdOff.Channel
-				= setupInputTriggerStatCmdOn.Channel = ch;
+				setupInputArmCmd.Channel = setupInputTriggerTimerCmd.Channel
+				= setupInputTriggerStatCmdOff.Channel = ch;
 				Context.Cuios[nFrame].Write(setupInputArmCmd);
-				Context.Cuios[nFrame].Write(setupInputTriggerCmdOff);
-				Context.Cuios[nFrame].Write(setupInputTriggerStatCmdOn);
+				Context.Cuios[nFrame].Write(setupInputTriggerTimerCmd);
+				Context.Cuios[nFrame].Write(setupInputTriggerStatCmdOff);
 			}
 		}
 
@@ -136,31 +136,31 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 		private void applyDioTrigger(ChannelCollection bias, ChannelCollection monitor)
 		{
 			ArmTranSourDio2 setupOutputArmCmd = new ArmTranSourDio2();
-			TrigTranSourTimer setupOutputTriggerCmdOff = new TrigTranSourTimer();
-			SourToutStatOff setupOutputTriggerStatCmdOn = new SourToutStatOff();
+			TrigTranSourTimer setupOutputTriggerTimerCmd = new TrigTranSourTimer();
+			SourToutStatOff setupOutputTriggerStatCmdOff = new SourToutStatOff();
 
 			foreach (Channel ch in bias)
 			{
 				int nFrame = ch.FrameIndex;
-				setupOutputArmCmd.Channel = setupOutputTriggerCmdOff.Channel
-				= setupOutputTriggerStatCmdOn.Channel = ch;
+				setupOutputArmCmd.Channel = setupOutputTriggerTimerCmd.Channel
+				= setupOutputTriggerStatCmdOff.Channel = ch;
 				Context.Cuios[nFrame].Write(setupOutputArmCmd);
-				Context.Cuios[nFrame].Write(setupOutputTriggerCmdOff);
-				Context.Cuios[nFrame].Write(setupOutputTriggerStatCmdOn);
+				Context.Cuios[nFrame].Write(setupOutputTriggerTimerCmd);
+				Context.Cuios[nFrame].Write(setupOutputTriggerStatCmdOff);
 			}
 
 			ArmAcqSourDio2 setupInputArmCmd = new ArmAcqSourDio2();
-			TrigAcqSourTimer setupInputTriggerCmdOff = new TrigAcqSourTimer();
-			SensToutStatOff setupInputTriggerStatCmdOn = new SensToutStatOff(); 
+			TrigAcqSourTimer setupInputTriggerTimerCmd = new TrigAcqSourTimer();
+			SensToutStatOff setupInputTriggerStatCmdOff = new SensToutStatOff(); 
 
 			foreach (Channel ch in monitor)
 			{
 				int nFrame = ch.FrameIndex;
-				setupInputArmCmd.Channel = setupInputTriggerCmdOff.Channel
-				= setupInputTriggerStatCmdOn.Channel = ch;
+				setupInputArmCmd.Channel = setupInputTriggerTimerCmd.Channel
+				= setupInputTriggerStatCmdOff.Channel = ch;
 				Context.Cuios[nFrame].Write(setupInputArmCmd);
-				Context.Cuios[nFrame].Write(setupInputTriggerCmdOff);
-				Context.Cuios[nFrame].Write(setupInputTriggerStatCmdOn);
+				Context.Cuios[nFrame].Write(setupInputTriggerTimerCmd);
+				Context.Cuios[nFrame].Write(setupInputTriggerStatCmdOff);
 			}
 
 			// Main Trig settings

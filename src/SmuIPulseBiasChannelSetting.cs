@@ -49,7 +49,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			this.iSlotNum = smu.Channel.SlotNumber;
 			// Publishes the initial base, peak and limit for this frame and slot so pulse timing
 			// checks see values before any setter runs.
-			SetPluseTimingCheckParams();
+			SetPulseTimingCheckParams();
 			// The event starts with a fallback handler, so OnPulseSet can invoke it without a null
 			// check as long as no remove call empties it.
 			this.pulseSet = InstrumentalSetting.Fallback;
@@ -80,7 +80,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			this.pwnxI.comp.Buffer.Protection = 1;
 			this.iFrameIndex = GetUnit(x).Channel.FrameIndex;
 			this.iSlotNum = GetUnit(x).Channel.SlotNumber;
-			SetPluseTimingCheckParams();
+			SetPulseTimingCheckParams();
 			this.pulseSet = InstrumentalSetting.Fallback;
 			// Adoption runs after the commands exist and are bound to the copied unit's channel.
 			Adopt(this, x);
@@ -185,7 +185,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			// The clipped values are published under the new unit's frame and slot.
 			this.iFrameIndex = unit.Channel.FrameIndex;
 			this.iSlotNum = unit.Channel.SlotNumber;
-			SetPluseTimingCheckParams();
+			SetPulseTimingCheckParams();
 			OnPulseSet(params0);
 		}
 		protected override void ConformToPower(double power)
@@ -247,7 +247,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			ConformComplianceToPulsePeak();
 			// Timing parameters are republished only after all conforming steps, so they hold the
 			// final clipped values.
-			SetPluseTimingCheckParams();
+			SetPulseTimingCheckParams();
 			OnPulseSet(params0);
 		}
 		protected override IQualifiedDouble[] GetSources()
@@ -286,7 +286,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			SetComplianceInRange(value.Value);
 			ConformPulseBaseToCompliance();
 			ConformPulsePeakToCompliance();
-			SetPluseTimingCheckParams();
+			SetPulseTimingCheckParams();
 			OnPulseSet(params0);
 		}
 		protected override IQualifiedDouble[] GetCompliances()
@@ -315,7 +315,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			// and its sign is made to match the peak.
 			ConformPulseBaseToPulsePeak();
 			ConformComplianceToPulseBase();
-			SetPluseTimingCheckParams();
+			SetPulseTimingCheckParams();
 			OnPulseSet(params0);
 		}
 		protected override SmuIsRanging CreateRangePredicate()
@@ -437,7 +437,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 				return (Math.Abs(pwnxI.comp.Buffer.Protection) > 42);
 			}
 		}
-		private void SetPluseTimingCheckParams()
+		private void SetPulseTimingCheckParams()
 		{
 			// Values are stored per frame and slot in a shared instance, so two settings on the
 			// same channel overwrite each other.

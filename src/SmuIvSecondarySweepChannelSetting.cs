@@ -1,5 +1,5 @@
 using System;
-using IO = Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
+using Primitives = Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives;
 using Service = Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.ServiceInterface;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 using Agilent.B1500.Transport;
@@ -17,13 +17,13 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
         private ISmuPulseTimingConformable pulseTiming;
 
         public SmuIvSecondarySweepChannelSetting(
-            IO.ISetupContext context, IStepSetting stepping, ISmuPulseTimingConformable pulseTiming
+            Primitives.ISetupContext context, IStepSetting stepping, ISmuPulseTimingConformable pulseTiming
         ) :
-            this(context, IO.ServiceInterface.SmuDescriptor.CreateVirtual(), SmuOutputMode.Voltage, stepping, pulseTiming) {
+            this(context, Primitives.ServiceInterface.SmuDescriptor.CreateVirtual(), SmuOutputMode.Voltage, stepping, pulseTiming) {
         }
 
         public SmuIvSecondarySweepChannelSetting(
-            IO.ISetupContext context,
+            Primitives.ISetupContext context,
             Service.SmuDescriptor unit,
             SmuOutputMode mode,
             IStepSetting stepping, ISmuPulseTimingConformable pulseTiming) :
@@ -176,16 +176,16 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
         }
 
         protected override void ConformToUnit(Service.SmuDescriptor unit) {
-            var setcontrol = SecureSmu(unit);
+            var smu = SecureSmu(unit);
 
             //単位ユニットの切り替え中にパルスは未定義になり配信エラー(参照範囲外)になるので、一時的に値を取り込ませない
             this.pulse.SuspendAdjustment();
             try {
-                this.function.Assign(setcontrol);
+                this.function.Assign(smu);
             } finally {
                 this.pulse.ResumeAdjustment();
             }
-            this.pulse.Assign(setcontrol);
+            this.pulse.Assign(smu);
         }
 
         protected override void ConformToOutputOrder(int value) {
@@ -289,7 +289,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
             CreateForIPulse(Context, SecureSmu(Context, Unit), this.stepping, this.pulseTiming, this.function as SmuSecondaryISweepChannelSetting, out this.function, out this.pulse);
         }
 
-        private static void CreateFor(SmuOutputMode mode, IO.ISetupContext context, IO.Smu smu, IStepSetting stepping, ISmuPulseTimingConformable pulseTiming, out SmuSecondarySweepChannelSetting function, out SmuPulseChannelSetting pulse) {
+        private static void CreateFor(SmuOutputMode mode, Primitives.ISetupContext context, Primitives.Smu smu, IStepSetting stepping, ISmuPulseTimingConformable pulseTiming, out SmuSecondarySweepChannelSetting function, out SmuPulseChannelSetting pulse) {
             switch (mode) {
             case SmuOutputMode.Voltage:
                 CreateForVStaircase(context, smu, stepping, null, out function, out pulse);
@@ -308,19 +308,19 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
             }
         }
 
-        private static void CreateForVStaircase(IO.ISetupContext context, IO.Smu smu, IStepSetting stepping, SmuSecondaryVSweepChannelSetting vSetting, out SmuSecondarySweepChannelSetting function, out SmuPulseChannelSetting pulse) {
+        private static void CreateForVStaircase(Primitives.ISetupContext context, Primitives.Smu smu, IStepSetting stepping, SmuSecondaryVSweepChannelSetting vSetting, out SmuSecondarySweepChannelSetting function, out SmuPulseChannelSetting pulse) {
             function = (null == vSetting) ? new SmuSecondaryVStaircaseSweepChannelSetting(context, smu, stepping) : new SmuSecondaryVStaircaseSweepChannelSetting(vSetting);
             // Staircase modes still get a pulse setting so that the pulse field is never null.
             // GetPulse and ConformToUnit use it in every mode.
             pulse = new SmuPulseChannelSetting(context, smu);
         }
 
-        private static void CreateForIStaircase(IO.ISetupContext context, IO.Smu smu, IStepSetting stepping, SmuSecondaryISweepChannelSetting iSetting, out SmuSecondarySweepChannelSetting function, out SmuPulseChannelSetting pulse) {
+        private static void CreateForIStaircase(Primitives.ISetupContext context, Primitives.Smu smu, IStepSetting stepping, SmuSecondaryISweepChannelSetting iSetting, out SmuSecondarySweepChannelSetting function, out SmuPulseChannelSetting pulse) {
             function = (null == iSetting) ? new SmuSecondaryIStaircaseSweepChannelSetting(context, smu, stepping) : new SmuSecondaryIStaircaseSweepChannelSetting(iSetting);
             pulse = new SmuPulseChannelSetting(context, smu);
         }
 
-        private static void CreateForVPulse(IO.ISetupContext context, IO.Smu smu, IStepSetting stepping, ISmuPulseTimingConformable pulseTiming, SmuSecondaryVSweepChannelSetting vSetting, out SmuSecondarySweepChannelSetting function, out SmuPulseChannelSetting pulse) {
+        private static void CreateForVPulse(Primitives.ISetupContext context, Primitives.Smu smu, IStepSetting stepping, ISmuPulseTimingConformable pulseTiming, SmuSecondaryVSweepChannelSetting vSetting, out SmuSecondarySweepChannelSetting function, out SmuPulseChannelSetting pulse) {
             var work = (null == vSetting) ? new SmuSecondaryVPulseSweepChannelSetting(context, smu, stepping) : new SmuSecondaryVPulseSweepChannelSetting(vSetting);
             function = work;
             // The pulse setting is bound to the same sweep object that becomes the function, so
@@ -329,7 +329,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
             pulse = new SmuPulseChannelSetting(context, smu, work, pulseTiming);
         }
 
-        private static void CreateForIPulse(IO.ISetupContext context, IO.Smu smu, IStepSetting stepping, ISmuPulseTimingConformable pulseTiming, SmuSecondaryISweepChannelSetting iSetting, out SmuSecondarySweepChannelSetting function, out SmuPulseChannelSetting pulse) {
+        private static void CreateForIPulse(Primitives.ISetupContext context, Primitives.Smu smu, IStepSetting stepping, ISmuPulseTimingConformable pulseTiming, SmuSecondaryISweepChannelSetting iSetting, out SmuSecondarySweepChannelSetting function, out SmuPulseChannelSetting pulse) {
             var work = (null == iSetting) ? new SmuSecondaryIPulseSweepChannelSetting(context, smu, stepping) : new SmuSecondaryIPulseSweepChannelSetting(iSetting);
             function = work;
             pulse = new SmuPulseChannelSetting(context, smu, work, pulseTiming);

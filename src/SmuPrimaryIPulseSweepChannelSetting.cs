@@ -386,18 +386,18 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             pwnxI.comp.Buffer.Channel = unit.Channel;
 
             // A snapshot is taken before conforming, so OnPulseSet fires only if conforming
-            // actually changed a buffer. The local deliberately shadows the field.
-            var interlaced = default(PwnxIParam);
-            interlaced.outputMode = new Command<I.SourFuncModeCurr>(pwnxI.outputMode);
-            interlaced.shapePulse = new Command<I.SourFuncShapPuls>(pwnxI.shapePulse);
-            interlaced.modeSweep = new Command<I.SourCurrModeSwe>(pwnxI.modeSweep);
-            interlaced.srcRanging = new Command<I.SourCurrRangAuto>(pwnxI.srcRanging);
-            interlaced.srcRangingLlim = new Command<I.SourCurrRangAutoLlimMin>();
-            interlaced.srcRangingLlim.Buffer.Channel = pwnxI.srcRangingLlim.Buffer.Channel;
-            interlaced.imm = new Command<I.SourCurrImm>(pwnxI.imm);
-            interlaced.start = new Command<I.SourCurrStar>(pwnxI.start);
-            interlaced.stop = new Command<I.SourCurrStop>(pwnxI.stop);
-            interlaced.comp = new Command<I.SensVoltProt>(pwnxI.comp);
+            // actually changed a buffer.
+            var snapshot = default(PwnxIParam);
+            snapshot.outputMode = new Command<I.SourFuncModeCurr>(pwnxI.outputMode);
+            snapshot.shapePulse = new Command<I.SourFuncShapPuls>(pwnxI.shapePulse);
+            snapshot.modeSweep = new Command<I.SourCurrModeSwe>(pwnxI.modeSweep);
+            snapshot.srcRanging = new Command<I.SourCurrRangAuto>(pwnxI.srcRanging);
+            snapshot.srcRangingLlim = new Command<I.SourCurrRangAutoLlimMin>();
+            snapshot.srcRangingLlim.Buffer.Channel = pwnxI.srcRangingLlim.Buffer.Channel;
+            snapshot.imm = new Command<I.SourCurrImm>(pwnxI.imm);
+            snapshot.start = new Command<I.SourCurrStar>(pwnxI.start);
+            snapshot.stop = new Command<I.SourCurrStop>(pwnxI.stop);
+            snapshot.comp = new Command<I.SensVoltProt>(pwnxI.comp);
 
             // Limits are applied in this order: compliance first, then peaks, then polarity. The
             // pulse base and compliance are then conformed to each peak, so that every value stays
@@ -415,7 +415,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             ConformComplianceToStart();
             ConformComplianceToStop();
 
-            OnPulseSet(interlaced);
+            OnPulseSet(snapshot);
         }
 
         #endregion
@@ -485,17 +485,17 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             // The snapshot is taken before the change, so the event is raised only when the new
             // start alters a buffer. Every setter in this region follows the same pattern.
             var pwnxI = this.pwnxI;
-            var interlaced = default(PwnxIParam);
-            interlaced.outputMode = new Command<I.SourFuncModeCurr>(pwnxI.outputMode);
-            interlaced.shapePulse = new Command<I.SourFuncShapPuls>(pwnxI.shapePulse);
-            interlaced.modeSweep = new Command<I.SourCurrModeSwe>(pwnxI.modeSweep);
-            interlaced.srcRanging = new Command<I.SourCurrRangAuto>(pwnxI.srcRanging);
-            interlaced.srcRangingLlim = new Command<I.SourCurrRangAutoLlimMin>();
-            interlaced.srcRangingLlim.Buffer.Channel = pwnxI.srcRangingLlim.Buffer.Channel;
-            interlaced.imm = new Command<I.SourCurrImm>(pwnxI.imm);
-            interlaced.start = new Command<I.SourCurrStar>(pwnxI.start);
-            interlaced.stop = new Command<I.SourCurrStop>(pwnxI.stop);
-            interlaced.comp = new Command<I.SensVoltProt>(pwnxI.comp);
+            var snapshot = default(PwnxIParam);
+            snapshot.outputMode = new Command<I.SourFuncModeCurr>(pwnxI.outputMode);
+            snapshot.shapePulse = new Command<I.SourFuncShapPuls>(pwnxI.shapePulse);
+            snapshot.modeSweep = new Command<I.SourCurrModeSwe>(pwnxI.modeSweep);
+            snapshot.srcRanging = new Command<I.SourCurrRangAuto>(pwnxI.srcRanging);
+            snapshot.srcRangingLlim = new Command<I.SourCurrRangAutoLlimMin>();
+            snapshot.srcRangingLlim.Buffer.Channel = pwnxI.srcRangingLlim.Buffer.Channel;
+            snapshot.imm = new Command<I.SourCurrImm>(pwnxI.imm);
+            snapshot.start = new Command<I.SourCurrStar>(pwnxI.start);
+            snapshot.stop = new Command<I.SourCurrStop>(pwnxI.stop);
+            snapshot.comp = new Command<I.SensVoltProt>(pwnxI.comp);
 
             SetStartInRange(value.Value);
             // Start and stop must not have opposite signs. ArrangePulsePeakPolarity zeroes the
@@ -507,7 +507,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             ConformComplianceToStart();
 
             SetPulseTimingCheckSource();
-            OnPulseSet(interlaced);
+            OnPulseSet(snapshot);
         }
 
         /// <summary>
@@ -537,17 +537,17 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         protected override void SetStop(DataModels.IQualifiedDouble value)
         {
             var pwnxI = this.pwnxI;
-            var interlaced = default(PwnxIParam);
-            interlaced.outputMode = new Command<I.SourFuncModeCurr>(pwnxI.outputMode);
-            interlaced.shapePulse = new Command<I.SourFuncShapPuls>(pwnxI.shapePulse);
-            interlaced.modeSweep = new Command<I.SourCurrModeSwe>(pwnxI.modeSweep);
-            interlaced.srcRanging = new Command<I.SourCurrRangAuto>(pwnxI.srcRanging);
-            interlaced.srcRangingLlim = new Command<I.SourCurrRangAutoLlimMin>();
-            interlaced.srcRangingLlim.Buffer.Channel = pwnxI.srcRangingLlim.Buffer.Channel;
-            interlaced.imm = new Command<I.SourCurrImm>(pwnxI.imm);
-            interlaced.start = new Command<I.SourCurrStar>(pwnxI.start);
-            interlaced.stop = new Command<I.SourCurrStop>(pwnxI.stop);
-            interlaced.comp = new Command<I.SensVoltProt>(pwnxI.comp);
+            var snapshot = default(PwnxIParam);
+            snapshot.outputMode = new Command<I.SourFuncModeCurr>(pwnxI.outputMode);
+            snapshot.shapePulse = new Command<I.SourFuncShapPuls>(pwnxI.shapePulse);
+            snapshot.modeSweep = new Command<I.SourCurrModeSwe>(pwnxI.modeSweep);
+            snapshot.srcRanging = new Command<I.SourCurrRangAuto>(pwnxI.srcRanging);
+            snapshot.srcRangingLlim = new Command<I.SourCurrRangAutoLlimMin>();
+            snapshot.srcRangingLlim.Buffer.Channel = pwnxI.srcRangingLlim.Buffer.Channel;
+            snapshot.imm = new Command<I.SourCurrImm>(pwnxI.imm);
+            snapshot.start = new Command<I.SourCurrStar>(pwnxI.start);
+            snapshot.stop = new Command<I.SourCurrStop>(pwnxI.stop);
+            snapshot.comp = new Command<I.SensVoltProt>(pwnxI.comp);
 
             SetStopInRange(value.Value);
             ArrangePulsePeakPolarity();
@@ -557,7 +557,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             ConformComplianceToStop();
 
             SetPulseTimingCheckSource();
-            OnPulseSet(interlaced);
+            OnPulseSet(snapshot);
         }
 
         /// <summary>
@@ -634,17 +634,17 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         protected override void SetCompliance(DataModels.IQualifiedDouble value)
         {
             var pwnxI = this.pwnxI;
-            var interlaced = default(PwnxIParam);
-            interlaced.outputMode = new Command<I.SourFuncModeCurr>(pwnxI.outputMode);
-            interlaced.shapePulse = new Command<I.SourFuncShapPuls>(pwnxI.shapePulse);
-            interlaced.modeSweep = new Command<I.SourCurrModeSwe>(pwnxI.modeSweep);
-            interlaced.srcRanging = new Command<I.SourCurrRangAuto>(pwnxI.srcRanging);
-            interlaced.srcRangingLlim = new Command<I.SourCurrRangAutoLlimMin>();
-            interlaced.srcRangingLlim.Buffer.Channel = pwnxI.srcRangingLlim.Buffer.Channel;
-            interlaced.imm = new Command<I.SourCurrImm>(pwnxI.imm);
-            interlaced.start = new Command<I.SourCurrStar>(pwnxI.start);
-            interlaced.stop = new Command<I.SourCurrStop>(pwnxI.stop);
-            interlaced.comp = new Command<I.SensVoltProt>(pwnxI.comp);
+            var snapshot = default(PwnxIParam);
+            snapshot.outputMode = new Command<I.SourFuncModeCurr>(pwnxI.outputMode);
+            snapshot.shapePulse = new Command<I.SourFuncShapPuls>(pwnxI.shapePulse);
+            snapshot.modeSweep = new Command<I.SourCurrModeSwe>(pwnxI.modeSweep);
+            snapshot.srcRanging = new Command<I.SourCurrRangAuto>(pwnxI.srcRanging);
+            snapshot.srcRangingLlim = new Command<I.SourCurrRangAutoLlimMin>();
+            snapshot.srcRangingLlim.Buffer.Channel = pwnxI.srcRangingLlim.Buffer.Channel;
+            snapshot.imm = new Command<I.SourCurrImm>(pwnxI.imm);
+            snapshot.start = new Command<I.SourCurrStar>(pwnxI.start);
+            snapshot.stop = new Command<I.SourCurrStop>(pwnxI.stop);
+            snapshot.comp = new Command<I.SensVoltProt>(pwnxI.comp);
 
             SetComplianceInRange(value.Value);            
             ConformPulseBaseToCompliance();
@@ -655,7 +655,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             // clipped.
             SetPulseTimingCheckSource();
             PulseTimingCheckParams.Inst().SetPulseComplianceValue(0, ComplianceSetting);
-            OnPulseSet(interlaced);
+            OnPulseSet(snapshot);
         }
 
         /// <summary>
@@ -720,17 +720,17 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         protected void SetPulseBase(DataModels.IQualifiedDouble value)
         {
             var pwnxI = this.pwnxI;
-            var interlaced = default(PwnxIParam);
-            interlaced.outputMode = new Command<I.SourFuncModeCurr>(pwnxI.outputMode);
-            interlaced.shapePulse = new Command<I.SourFuncShapPuls>(pwnxI.shapePulse);
-            interlaced.modeSweep = new Command<I.SourCurrModeSwe>(pwnxI.modeSweep);
-            interlaced.srcRanging = new Command<I.SourCurrRangAuto>(pwnxI.srcRanging);
-            interlaced.srcRangingLlim = new Command<I.SourCurrRangAutoLlimMin>();
-            interlaced.srcRangingLlim.Buffer.Channel = pwnxI.srcRangingLlim.Buffer.Channel;
-            interlaced.imm = new Command<I.SourCurrImm>(pwnxI.imm);
-            interlaced.start = new Command<I.SourCurrStar>(pwnxI.start);
-            interlaced.stop = new Command<I.SourCurrStop>(pwnxI.stop);
-            interlaced.comp = new Command<I.SensVoltProt>(pwnxI.comp);
+            var snapshot = default(PwnxIParam);
+            snapshot.outputMode = new Command<I.SourFuncModeCurr>(pwnxI.outputMode);
+            snapshot.shapePulse = new Command<I.SourFuncShapPuls>(pwnxI.shapePulse);
+            snapshot.modeSweep = new Command<I.SourCurrModeSwe>(pwnxI.modeSweep);
+            snapshot.srcRanging = new Command<I.SourCurrRangAuto>(pwnxI.srcRanging);
+            snapshot.srcRangingLlim = new Command<I.SourCurrRangAutoLlimMin>();
+            snapshot.srcRangingLlim.Buffer.Channel = pwnxI.srcRangingLlim.Buffer.Channel;
+            snapshot.imm = new Command<I.SourCurrImm>(pwnxI.imm);
+            snapshot.start = new Command<I.SourCurrStar>(pwnxI.start);
+            snapshot.stop = new Command<I.SourCurrStop>(pwnxI.stop);
+            snapshot.comp = new Command<I.SensVoltProt>(pwnxI.comp);
             
             SetPulseBaseInRange(value.Value);
             ConformPulseBaseToStart();
@@ -738,7 +738,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             ConformComplianceToPulseBase();
 
             SetPulseTimingCheckSource();
-            OnPulseSet(interlaced);
+            OnPulseSet(snapshot);
         }
 
         /// <summary>

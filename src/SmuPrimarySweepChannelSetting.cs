@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using Agilent.B1500.Test.Methods.TracerTest.ServiceInterface;
 using DataModelsInterop = Agilent.B1500.DataModels;
-using AgB2900AInterop = Agilent.B1500.Instrumentation.Models.TelbeTo;
+using TelbeToInterop = Agilent.B1500.Instrumentation.Models.TelbeTo;
 using Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics;
 using SpaInterop = Agilent.B1500.Instrumentation.Models.Spa;
 
 namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 {
     public abstract class SmuPrimarySweepChannelSetting
-        : ChannelSetting<AgB2900AInterop.Primitives.Smu>,
+        : ChannelSetting<TelbeToInterop.Primitives.Smu>,
           ISmuPrimarySweepChannelSetting,
           ISmuOperationRangePredicate,
           IOutputOrderPredicate,
@@ -17,28 +17,28 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
           ISmuDirectSampling,
           IPolarityFilter
     {
-        private Command<AgB2900AInterop.Intrinsics.OutpFiltLpasStatOff> flOff;
-        private Command<AgB2900AInterop.Intrinsics.SensCurrRangAutoOff> riFixed;
-        private Command<AgB2900AInterop.Intrinsics.SensCurrRangUpp> riImRange;
-        private Command<AgB2900AInterop.Intrinsics.SensVoltRangAutoOff> rvFixed;
-        private Command<AgB2900AInterop.Intrinsics.SensVoltRangUpp> rvVmRange;
+        private Command<TelbeToInterop.Intrinsics.OutpFiltLpasStatOff> flOff;
+        private Command<TelbeToInterop.Intrinsics.SensCurrRangAutoOff> riFixed;
+        private Command<TelbeToInterop.Intrinsics.SensCurrRangUpp> riImRange;
+        private Command<TelbeToInterop.Intrinsics.SensVoltRangAutoOff> rvFixed;
+        private Command<TelbeToInterop.Intrinsics.SensVoltRangUpp> rvVmRange;
         protected readonly ISmuSweepPredicate stepping;
         private KeyValuePair<ISmuDirectSamplerFactory, SmuDirectSamplingSwitch> sampling;
         private PolarityFilter polarityFilter;
         private Boolean bMeasVIFlag;
 
-        protected SmuPrimarySweepChannelSetting(AgB2900AInterop.Primitives.ISetupContext context, AgB2900AInterop.Primitives.Smu smu, ISmuSweepPredicate stepping, ISmuDirectSamplerFactory samplerFactory)
+        protected SmuPrimarySweepChannelSetting(TelbeToInterop.Primitives.ISetupContext context, TelbeToInterop.Primitives.Smu smu, ISmuSweepPredicate stepping, ISmuDirectSamplerFactory samplerFactory)
             : base(context, smu)
         {
-            flOff = new Command<AgB2900AInterop.Intrinsics.OutpFiltLpasStatOff>();
+            flOff = new Command<TelbeToInterop.Intrinsics.OutpFiltLpasStatOff>();
             flOff.Buffer.Channel = smu.Channel;
 
-            riFixed = new Command<AgB2900AInterop.Intrinsics.SensCurrRangAutoOff>();
-            riImRange = new Command<AgB2900AInterop.Intrinsics.SensCurrRangUpp>();
+            riFixed = new Command<TelbeToInterop.Intrinsics.SensCurrRangAutoOff>();
+            riImRange = new Command<TelbeToInterop.Intrinsics.SensCurrRangUpp>();
             riFixed.Buffer.Channel = riImRange.Buffer.Channel = smu.Channel;
 
-            rvFixed = new Command<AgB2900AInterop.Intrinsics.SensVoltRangAutoOff>();
-            rvVmRange = new Command<AgB2900AInterop.Intrinsics.SensVoltRangUpp>();
+            rvFixed = new Command<TelbeToInterop.Intrinsics.SensVoltRangAutoOff>();
+            rvVmRange = new Command<TelbeToInterop.Intrinsics.SensVoltRangUpp>();
             rvFixed.Buffer.Channel = rvVmRange.Buffer.Channel = smu.Channel;
 
             this.stepping = Typesafe.ThrowForNull(stepping);
@@ -332,7 +332,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         /// <summary>
         /// The channel is taken from the filter command, which ConformToUnit keeps current.
         /// </summary>
-        public AgB2900AInterop.Intrinsics.Channel GetChNumInfo()
+        public TelbeToInterop.Intrinsics.Channel GetChNumInfo()
         {
             return flOff.Buffer.Channel;
         }
@@ -390,9 +390,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             ConformSweepRangeToSweepMode();
         }
 
-        protected virtual AgB2900AInterop.Primitives.SmuTraits Traits { get { return unit.Traits; } }
+        protected virtual TelbeToInterop.Primitives.SmuTraits Traits { get { return unit.Traits; } }
 
-        public void SelectVI(DataModelsInterop.DatumDescriptor vDatum, DataModelsInterop.DatumDescriptor iDatum, out AgB2900AInterop.Intrinsics.Channel channel, out AgB2900AInterop.Primitives.ChannelDataDecoder[] decoders, out SpaInterop.Primitives.ChannelDataGenerator generator)
+        public void SelectVI(DataModelsInterop.DatumDescriptor vDatum, DataModelsInterop.DatumDescriptor iDatum, out TelbeToInterop.Intrinsics.Channel channel, out TelbeToInterop.Primitives.ChannelDataDecoder[] decoders, out SpaInterop.Primitives.ChannelDataGenerator generator)
         {
             Typesafe.ThrowForNull(vDatum);
             Typesafe.ThrowForNull(iDatum);
@@ -401,17 +401,17 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             decoders = CreateDecoders(vDatum, iDatum, out generator);
         }
 
-        public void SelectV(DataModelsInterop.DatumDescriptor vDatum, out AgB2900AInterop.Intrinsics.Channel channel, out AgB2900AInterop.Primitives.ChannelDataDecoder[] decoders, out SpaInterop.Primitives.ChannelDataGenerator generator)
+        public void SelectV(DataModelsInterop.DatumDescriptor vDatum, out TelbeToInterop.Intrinsics.Channel channel, out TelbeToInterop.Primitives.ChannelDataDecoder[] decoders, out SpaInterop.Primitives.ChannelDataGenerator generator)
         {
             channel = Unit.Channel;
-            decoders = new AgB2900AInterop.Primitives.ChannelDataDecoder[] { CreateVmDataDecoder(Typesafe.ThrowForNull(vDatum)) };
+            decoders = new TelbeToInterop.Primitives.ChannelDataDecoder[] { CreateVmDataDecoder(Typesafe.ThrowForNull(vDatum)) };
             generator = null;
         }
 
-        public void SelectI(DataModelsInterop.DatumDescriptor iDatum, out AgB2900AInterop.Intrinsics.Channel channel, out AgB2900AInterop.Primitives.ChannelDataDecoder[] decoders, out SpaInterop.Primitives.ChannelDataGenerator generator)
+        public void SelectI(DataModelsInterop.DatumDescriptor iDatum, out TelbeToInterop.Intrinsics.Channel channel, out TelbeToInterop.Primitives.ChannelDataDecoder[] decoders, out SpaInterop.Primitives.ChannelDataGenerator generator)
         {
             channel = Unit.Channel;
-            decoders = new AgB2900AInterop.Primitives.ChannelDataDecoder[] { CreateImDataDecoder(Typesafe.ThrowForNull(iDatum)) };
+            decoders = new TelbeToInterop.Primitives.ChannelDataDecoder[] { CreateImDataDecoder(Typesafe.ThrowForNull(iDatum)) };
             generator = null;
         }
 
@@ -565,7 +565,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         protected DataModelsInterop.IQualifiedDouble GetStep()
         {
             ISweepSetting value = stepping.PredicateSweepSetting();
-            if (value.Mode is AgB2900AInterop.Intrinsics.LinearSweepMode)
+            if (value.Mode is TelbeToInterop.Intrinsics.LinearSweepMode)
             {
                 DataModelsInterop.IQualifiedDouble step = CreateAutoRangingStep();
                 step.Value = InstrumentalSetting.GetLinearStep(GetStart().Value, GetStop().Value, value.StepCount);
@@ -574,12 +574,12 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             return InstrumentalSetting.CreateInvalidQualifiedDouble();
         }
 
-        protected AgB2900AInterop.Primitives.ChannelDataDecoder CreateVmDataDecoder(DataModelsInterop.DatumDescriptor vDatum)
+        protected TelbeToInterop.Primitives.ChannelDataDecoder CreateVmDataDecoder(DataModelsInterop.DatumDescriptor vDatum)
         {
             return Unit.CreateVmDataDecoder(vDatum);
         }
 
-        protected AgB2900AInterop.Primitives.ChannelDataDecoder CreateImDataDecoder(DataModelsInterop.DatumDescriptor iDatum)
+        protected TelbeToInterop.Primitives.ChannelDataDecoder CreateImDataDecoder(DataModelsInterop.DatumDescriptor iDatum)
         {
             return Unit.CreateImDataDecoder(iDatum);
         }
@@ -592,7 +592,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             Double start, stop;
             PredicateInterlacedSweepRange(out start, out stop);
             ISweepSetting value = stepping.PredicateSweepSetting();
-            return new AgB2900AInterop.Primitives.SmuSweepDataGenerator(datum, value.Mode, value.InterlacedStepCount, start, stop);
+            return new TelbeToInterop.Primitives.SmuSweepDataGenerator(datum, value.Mode, value.InterlacedStepCount, start, stop);
         }
 
         /// <summary>
@@ -602,7 +602,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         protected void PredicateInterlacedRange(ref Double start, ref Double stop)
         {
             ISweepSetting value = stepping.PredicateSweepSetting();
-            if (value.Mode is AgB2900AInterop.Intrinsics.LogSweepMode)
+            if (value.Mode is TelbeToInterop.Intrinsics.LogSweepMode)
             {
                 ExponentialInterlacedSweepRangePredicate predicate = new ExponentialInterlacedSweepRangePredicate();
                 predicate.Predicate(value.StepCount, value.Interlacing, ref start, ref stop);
@@ -654,9 +654,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         /// The filter command is rebuilt for the new unit, while the range commands only get their
         /// channel updated. The sampler is reassigned so its commands target the same unit.
         /// </summary>
-        protected override void ConformToUnit(AgB2900AInterop.Primitives.Smu unit)
+        protected override void ConformToUnit(TelbeToInterop.Primitives.Smu unit)
         {
-            flOff = new Command<AgB2900AInterop.Intrinsics.OutpFiltLpasStatOff>();
+            flOff = new Command<TelbeToInterop.Intrinsics.OutpFiltLpasStatOff>();
             flOff.Buffer.Channel = unit.Channel;
             riFixed.Buffer.Channel = riImRange.Buffer.Channel = unit.Channel;
             rvFixed.Buffer.Channel = rvVmRange.Buffer.Channel = unit.Channel;
@@ -746,7 +746,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         private void ConformSweepRangeToSweepMode(DataModelsInterop.IQualifiedDouble pivot)
         {
             ISweepSetting value = stepping.PredicateSweepSetting();
-            if ((value.Mode is AgB2900AInterop.Intrinsics.LogSweepMode) == false)
+            if ((value.Mode is TelbeToInterop.Intrinsics.LogSweepMode) == false)
             {
                 return;
             }

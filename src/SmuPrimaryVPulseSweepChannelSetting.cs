@@ -292,13 +292,13 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 			}
 		}
 		protected override void PredicateInterlacedSweepRange(out double start, out double stop) {
-			ISweepSetting wnx = stepping.PredicateSweepSetting();
-			double gain = wnx.Gain;
+			ISweepSetting setting = stepping.PredicateSweepSetting();
+			double gain = setting.Gain;
 			start = gain * pwnxV.start.Buffer.Start;
 			stop = gain * pwnxV.stop.Buffer.Stop;
 			// Only passes after the first are range-limited and rounded. The first pass returns
 			// the raw gain-scaled values.
-			if (wnx.Interlacing.Index > 0) {
+			if (setting.Interlacing.Index > 0) {
 				PredicateInterlacedRange(ref start, ref stop);
 				double interlacedImm = pwnxV.imm.Buffer.Source;
 				start = InstrumentalSetting.Qualify(start, PredicateVsRange(interlacedImm, start).Resolution).Value;
@@ -323,17 +323,17 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 			pwnxV.stop.Buffer.Channel =
 			pwnxV.comp.Buffer.Channel = unit.Channel;
 			//
-			PwnxVParam pulseSet = new PwnxVParam();
-			pulseSet.outputMode = new Command<Intr.SourFuncModeVolt>(pwnxV.outputMode);
-			pulseSet.shapePulse = new Command<Intr.SourFuncShapPuls>(pwnxV.shapePulse);
-			pulseSet.modeSweep = new Command<Intr.SourVoltModeSwe>(pwnxV.modeSweep);
-			pulseSet.srcRanging = new Command<Intr.SourVoltRangAuto>(pwnxV.srcRanging);
-			pulseSet.srcRangingLlim = new Command<Intr.SourVoltRangAutoLlimMin>();
-			pulseSet.srcRangingLlim.Buffer.Channel = pwnxV.srcRangingLlim.Buffer.Channel;
-			pulseSet.imm = new Command<Intr.SourVoltImm>(pwnxV.imm);
-			pulseSet.start = new Command<Intr.SourVoltStar>(pwnxV.start);
-			pulseSet.stop = new Command<Intr.SourVoltStop>(pwnxV.stop);
-			pulseSet.comp = new Command<Intr.SensCurrProt>(pwnxV.comp);
+			PwnxVParam snapshot = new PwnxVParam();
+			snapshot.outputMode = new Command<Intr.SourFuncModeVolt>(pwnxV.outputMode);
+			snapshot.shapePulse = new Command<Intr.SourFuncShapPuls>(pwnxV.shapePulse);
+			snapshot.modeSweep = new Command<Intr.SourVoltModeSwe>(pwnxV.modeSweep);
+			snapshot.srcRanging = new Command<Intr.SourVoltRangAuto>(pwnxV.srcRanging);
+			snapshot.srcRangingLlim = new Command<Intr.SourVoltRangAutoLlimMin>();
+			snapshot.srcRangingLlim.Buffer.Channel = pwnxV.srcRangingLlim.Buffer.Channel;
+			snapshot.imm = new Command<Intr.SourVoltImm>(pwnxV.imm);
+			snapshot.start = new Command<Intr.SourVoltStar>(pwnxV.start);
+			snapshot.stop = new Command<Intr.SourVoltStop>(pwnxV.stop);
+			snapshot.comp = new Command<Intr.SensCurrProt>(pwnxV.comp);
 			//
 			SetPowerComplianceInRange(PowerComplianceSetting);
 			SetComplianceInRange(ComplianceSetting);
@@ -346,7 +346,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 			ConformComplianceToStart();
 			ConformComplianceToStop();
 			//
-			OnPulseSet(pulseSet);
+			OnPulseSet(snapshot);
 		}
 		#endregion
 		#region /* api */
@@ -372,17 +372,17 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 			// Snapshot of the current buffers. OnPulseSet compares it with the result after
 			// clamping and conforming, and the event is raised only on a real change. The snapshot
 			// has to be taken before any setter runs.
-			PwnxVParam pulseSet = new PwnxVParam();
-			pulseSet.outputMode = new Command<Intr.SourFuncModeVolt>(pwnxV.outputMode);
-			pulseSet.shapePulse = new Command<Intr.SourFuncShapPuls>(pwnxV.shapePulse);
-			pulseSet.modeSweep = new Command<Intr.SourVoltModeSwe>(pwnxV.modeSweep);
-			pulseSet.srcRanging = new Command<Intr.SourVoltRangAuto>(pwnxV.srcRanging);
-			pulseSet.srcRangingLlim = new Command<Intr.SourVoltRangAutoLlimMin>();
-			pulseSet.srcRangingLlim.Buffer.Channel = pwnxV.srcRangingLlim.Buffer.Channel;
-			pulseSet.imm = new Command<Intr.SourVoltImm>(pwnxV.imm);
-			pulseSet.start = new Command<Intr.SourVoltStar>(pwnxV.start);
-			pulseSet.stop = new Command<Intr.SourVoltStop>(pwnxV.stop);
-			pulseSet.comp = new Command<Intr.SensCurrProt>(pwnxV.comp);
+			PwnxVParam snapshot = new PwnxVParam();
+			snapshot.outputMode = new Command<Intr.SourFuncModeVolt>(pwnxV.outputMode);
+			snapshot.shapePulse = new Command<Intr.SourFuncShapPuls>(pwnxV.shapePulse);
+			snapshot.modeSweep = new Command<Intr.SourVoltModeSwe>(pwnxV.modeSweep);
+			snapshot.srcRanging = new Command<Intr.SourVoltRangAuto>(pwnxV.srcRanging);
+			snapshot.srcRangingLlim = new Command<Intr.SourVoltRangAutoLlimMin>();
+			snapshot.srcRangingLlim.Buffer.Channel = pwnxV.srcRangingLlim.Buffer.Channel;
+			snapshot.imm = new Command<Intr.SourVoltImm>(pwnxV.imm);
+			snapshot.start = new Command<Intr.SourVoltStar>(pwnxV.start);
+			snapshot.stop = new Command<Intr.SourVoltStop>(pwnxV.stop);
+			snapshot.comp = new Command<Intr.SensCurrProt>(pwnxV.comp);
 			//
 			SetStartInRange(value.Value);
 			ArrangePulsePeakPolarity();
@@ -393,7 +393,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 
 			SetPulseTimingCheckSource();
 
-			OnPulseSet(pulseSet);
+			OnPulseSet(snapshot);
 		}
 		protected override IQualifiedDouble[] GetStarts() {
 			return Traits.GetTypicalVPulsePeaks();
@@ -403,17 +403,17 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 				PredicateVsRange(PulseBaseSetting, StopSetting).Resolution);
 		}
 		protected override void SetStop(IQualifiedDouble value) {
-			PwnxVParam pulseSet = new PwnxVParam();
-			pulseSet.outputMode = new Command<Intr.SourFuncModeVolt>(pwnxV.outputMode);
-			pulseSet.shapePulse = new Command<Intr.SourFuncShapPuls>(pwnxV.shapePulse);
-			pulseSet.modeSweep = new Command<Intr.SourVoltModeSwe>(pwnxV.modeSweep);
-			pulseSet.srcRanging = new Command<Intr.SourVoltRangAuto>(pwnxV.srcRanging);
-			pulseSet.srcRangingLlim = new Command<Intr.SourVoltRangAutoLlimMin>();
-			pulseSet.srcRangingLlim.Buffer.Channel = pwnxV.srcRangingLlim.Buffer.Channel;
-			pulseSet.imm = new Command<Intr.SourVoltImm>(pwnxV.imm);
-			pulseSet.start = new Command<Intr.SourVoltStar>(pwnxV.start);
-			pulseSet.stop = new Command<Intr.SourVoltStop>(pwnxV.stop);
-			pulseSet.comp = new Command<Intr.SensCurrProt>(pwnxV.comp);
+			PwnxVParam snapshot = new PwnxVParam();
+			snapshot.outputMode = new Command<Intr.SourFuncModeVolt>(pwnxV.outputMode);
+			snapshot.shapePulse = new Command<Intr.SourFuncShapPuls>(pwnxV.shapePulse);
+			snapshot.modeSweep = new Command<Intr.SourVoltModeSwe>(pwnxV.modeSweep);
+			snapshot.srcRanging = new Command<Intr.SourVoltRangAuto>(pwnxV.srcRanging);
+			snapshot.srcRangingLlim = new Command<Intr.SourVoltRangAutoLlimMin>();
+			snapshot.srcRangingLlim.Buffer.Channel = pwnxV.srcRangingLlim.Buffer.Channel;
+			snapshot.imm = new Command<Intr.SourVoltImm>(pwnxV.imm);
+			snapshot.start = new Command<Intr.SourVoltStar>(pwnxV.start);
+			snapshot.stop = new Command<Intr.SourVoltStop>(pwnxV.stop);
+			snapshot.comp = new Command<Intr.SensCurrProt>(pwnxV.comp);
 			//
 			SetStopInRange(value.Value);
 			ArrangePulsePeakPolarity();
@@ -424,7 +424,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 			
 			SetPulseTimingCheckSource();
 			
-			OnPulseSet(pulseSet);
+			OnPulseSet(snapshot);
 		}
 		protected override IQualifiedDouble[] GetStops() {
 			return Traits.GetTypicalVPulsePeaks();
@@ -435,8 +435,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 		protected override IQualifiedDouble CreateSource(int count) {
 			// The step is the resolution of the current voltage range. For example, with
 			// resolution 0.001 and count 5, the source is 0.005.
-			double gain = PredicateVsRange(PulseBaseSetting, 0).Resolution;
-			return InstrumentalSetting.Qualify(gain * count, gain);
+			double resolution = PredicateVsRange(PulseBaseSetting, 0).Resolution;
+			return InstrumentalSetting.Qualify(resolution * count, resolution);
 		}
 		protected override IDescriptor GetComplianceRange() {
 			return Intr.SmuImRanging.ImAuto;
@@ -453,17 +453,17 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 			return Traits.CreateAutoRangingPulsedIsValue(ComplianceSetting);
 		}
 		protected override void SetCompliance(IQualifiedDouble value) {
-			PwnxVParam pulseSet = new PwnxVParam();
-			pulseSet.outputMode = new Command<Intr.SourFuncModeVolt>(pwnxV.outputMode);
-			pulseSet.shapePulse = new Command<Intr.SourFuncShapPuls>(pwnxV.shapePulse);
-			pulseSet.modeSweep = new Command<Intr.SourVoltModeSwe>(pwnxV.modeSweep);
-			pulseSet.srcRanging = new Command<Intr.SourVoltRangAuto>(pwnxV.srcRanging);
-			pulseSet.srcRangingLlim = new Command<Intr.SourVoltRangAutoLlimMin>();
-			pulseSet.srcRangingLlim.Buffer.Channel = pwnxV.srcRangingLlim.Buffer.Channel;
-			pulseSet.imm = new Command<Intr.SourVoltImm>(pwnxV.imm);
-			pulseSet.start = new Command<Intr.SourVoltStar>(pwnxV.start);
-			pulseSet.stop = new Command<Intr.SourVoltStop>(pwnxV.stop);
-			pulseSet.comp = new Command<Intr.SensCurrProt>(pwnxV.comp);
+			PwnxVParam snapshot = new PwnxVParam();
+			snapshot.outputMode = new Command<Intr.SourFuncModeVolt>(pwnxV.outputMode);
+			snapshot.shapePulse = new Command<Intr.SourFuncShapPuls>(pwnxV.shapePulse);
+			snapshot.modeSweep = new Command<Intr.SourVoltModeSwe>(pwnxV.modeSweep);
+			snapshot.srcRanging = new Command<Intr.SourVoltRangAuto>(pwnxV.srcRanging);
+			snapshot.srcRangingLlim = new Command<Intr.SourVoltRangAutoLlimMin>();
+			snapshot.srcRangingLlim.Buffer.Channel = pwnxV.srcRangingLlim.Buffer.Channel;
+			snapshot.imm = new Command<Intr.SourVoltImm>(pwnxV.imm);
+			snapshot.start = new Command<Intr.SourVoltStar>(pwnxV.start);
+			snapshot.stop = new Command<Intr.SourVoltStop>(pwnxV.stop);
+			snapshot.comp = new Command<Intr.SensCurrProt>(pwnxV.comp);
 			
 			// SetCompliance runs the other direction to SetStart: compliance is fixed first, then
 			// the base, start and stop are pulled inside the limits that compliance allows.
@@ -477,7 +477,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 			SetPulseTimingCheckSource();
 			PulseTimingCheckParams.Inst().SetPulseComplianceValue(0, ComplianceSetting);
 
-			OnPulseSet(pulseSet);
+			OnPulseSet(snapshot);
 		}
 		protected override IQualifiedDouble[] GetCompliances() {
 			return Traits.GetTypicalPulsedICompliances();
@@ -502,17 +502,17 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 						Math.Abs(StopSetting))).Resolution);
 		}
 		protected void SetPulseBase(IQualifiedDouble value) {
-			PwnxVParam pulseSet = new PwnxVParam();
-			pulseSet.outputMode = new Command<Intr.SourFuncModeVolt>(pwnxV.outputMode);
-			pulseSet.shapePulse = new Command<Intr.SourFuncShapPuls>(pwnxV.shapePulse);
-			pulseSet.modeSweep = new Command<Intr.SourVoltModeSwe>(pwnxV.modeSweep);
-			pulseSet.srcRanging = new Command<Intr.SourVoltRangAuto>(pwnxV.srcRanging);
-			pulseSet.srcRangingLlim = new Command<Intr.SourVoltRangAutoLlimMin>();
-			pulseSet.srcRangingLlim.Buffer.Channel = pwnxV.srcRangingLlim.Buffer.Channel;
-			pulseSet.imm = new Command<Intr.SourVoltImm>(pwnxV.imm);
-			pulseSet.start = new Command<Intr.SourVoltStar>(pwnxV.start);
-			pulseSet.stop = new Command<Intr.SourVoltStop>(pwnxV.stop);
-			pulseSet.comp = new Command<Intr.SensCurrProt>(pwnxV.comp);
+			PwnxVParam snapshot = new PwnxVParam();
+			snapshot.outputMode = new Command<Intr.SourFuncModeVolt>(pwnxV.outputMode);
+			snapshot.shapePulse = new Command<Intr.SourFuncShapPuls>(pwnxV.shapePulse);
+			snapshot.modeSweep = new Command<Intr.SourVoltModeSwe>(pwnxV.modeSweep);
+			snapshot.srcRanging = new Command<Intr.SourVoltRangAuto>(pwnxV.srcRanging);
+			snapshot.srcRangingLlim = new Command<Intr.SourVoltRangAutoLlimMin>();
+			snapshot.srcRangingLlim.Buffer.Channel = pwnxV.srcRangingLlim.Buffer.Channel;
+			snapshot.imm = new Command<Intr.SourVoltImm>(pwnxV.imm);
+			snapshot.start = new Command<Intr.SourVoltStar>(pwnxV.start);
+			snapshot.stop = new Command<Intr.SourVoltStop>(pwnxV.stop);
+			snapshot.comp = new Command<Intr.SensCurrProt>(pwnxV.comp);
 			//
 			SetPulseBaseInRange(value.Value);
 			ConformPulseBaseToStart();
@@ -521,7 +521,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 			
 			SetPulseTimingCheckSource();
 			
-			OnPulseSet(pulseSet);
+			OnPulseSet(snapshot);
 		}
 		protected override double GetStartSetting() { return StartSetting; }
 		protected override double GetStopSetting() { return StopSetting; }

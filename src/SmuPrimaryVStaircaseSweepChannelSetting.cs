@@ -831,25 +831,25 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         /// </summary>
         private static WnxVParam Magnify(WnxVParam wnx, double gain)
         {
-            WnxVParam srcWnx;
-            srcWnx = default(WnxVParam);
-            srcWnx.outputMode = new Command<SourFuncModeVolt>(wnx.outputMode);
-            srcWnx.shapeDC = new Command<SourFuncShapDC>(wnx.shapeDC);
-            srcWnx.modeSweep = new Command<SourVoltModeSwe>(wnx.modeSweep);
-            srcWnx.srcRanging = new Command<SourVoltRangAuto>(wnx.srcRanging);
+            WnxVParam magnified;
+            magnified = default(WnxVParam);
+            magnified.outputMode = new Command<SourFuncModeVolt>(wnx.outputMode);
+            magnified.shapeDC = new Command<SourFuncShapDC>(wnx.shapeDC);
+            magnified.modeSweep = new Command<SourVoltModeSwe>(wnx.modeSweep);
+            magnified.srcRanging = new Command<SourVoltRangAuto>(wnx.srcRanging);
             // The lower ranging limit is never copied from its source. It is a new command
             // carrying only the channel, the same as in the constructors and in CollectSetting.
-            srcWnx.srcRangingLlim = new Command<SourVoltRangAutoLlimMin>();
-            srcWnx.srcRangingLlim.Buffer.Channel = wnx.srcRangingLlim.Buffer.Channel;
-            srcWnx.imm = new Command<SourVoltImm>(wnx.imm).ClearCache();
-            srcWnx.start = new Command<SourVoltStar>(wnx.start).ClearCache();
-            srcWnx.stop = new Command<SourVoltStop>(wnx.stop).ClearCache();
-            srcWnx.comp = new Command<SensCurrProt>(wnx.comp);
+            magnified.srcRangingLlim = new Command<SourVoltRangAutoLlimMin>();
+            magnified.srcRangingLlim.Buffer.Channel = wnx.srcRangingLlim.Buffer.Channel;
+            magnified.imm = new Command<SourVoltImm>(wnx.imm).ClearCache();
+            magnified.start = new Command<SourVoltStar>(wnx.start).ClearCache();
+            magnified.stop = new Command<SourVoltStop>(wnx.stop).ClearCache();
+            magnified.comp = new Command<SensCurrProt>(wnx.comp);
 
             // Attention below the magnification is applied
-            srcWnx.start.Buffer.Start = srcWnx.imm.Buffer.Source = wnx.start.Buffer.Start * gain;
-            srcWnx.stop.Buffer.Stop = wnx.stop.Buffer.Stop * gain;
-            return srcWnx;
+            magnified.start.Buffer.Start = magnified.imm.Buffer.Source = wnx.start.Buffer.Start * gain;
+            magnified.stop.Buffer.Stop = wnx.stop.Buffer.Stop * gain;
+            return magnified;
         }
 
         /// <summary>

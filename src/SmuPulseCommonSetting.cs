@@ -260,9 +260,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			ISetWriter repo = null;
 			xfer.IO.Get(xfer.Entry.ToString(), ref repo);
 
-			IElementWriter<DataModels.IQualifiedDouble> measureTimeReader = null;
-			repo.Get<DataModels.IQualifiedDouble>(xfer.Entry.MeasurementTime.ToString(), ref measureTimeReader);
-			measureTimeReader.Write(new QualifiedDoubleValueTextizer(), GetApertureTime());
+			IElementWriter<DataModels.IQualifiedDouble> measureTimeWriter = null;
+			repo.Get<DataModels.IQualifiedDouble>(xfer.Entry.MeasurementTime.ToString(), ref measureTimeWriter);
+			measureTimeWriter.Write(new QualifiedDoubleValueTextizer(), GetApertureTime());
 
 			IElementWriter<DataModels.IQualifiedDouble> pulsePeriodWriter = null;
 			repo.Get<DataModels.IQualifiedDouble>(xfer.Entry.PulsePeriod.ToString(), ref pulsePeriodWriter);

@@ -537,14 +537,14 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
                 bias.Source     = Start.Source ;
                 bias.ComplyToPower(GetPowerCompliance().Value);
             } else {
-                var one_step_size = CreateAutoRangingStep();
+                var step_source = CreateAutoRangingStep();
                 // The source value for the current step index is sampled from the start to stop
                 // series.
-                one_step_size.Value = AgS::Primitives.LinearSeries.Sample(Start.Source.Value,
+                step_source.Value = AgS::Primitives.LinearSeries.Sample(Start.Source.Value,
                                                                  Stop.Source.Value,
                                                                  step_count, step_index);
                 bias.Compliance = GetCompliance();
-                bias.Source     = one_step_size;
+                bias.Source     = step_source;
                 bias.ComplyToPower(GetPowerCompliance().Value);
             }
             return bias;

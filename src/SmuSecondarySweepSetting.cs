@@ -219,14 +219,14 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 		public override void PredicateVRange( ref Double minimum , ref Double maximum )
 		{
 			Double start = GetStartSetting();
-			Double stopp = GetStopSetting();
+			Double stop = GetStopSetting();
 
 			// A product of zero or more means both ends have the same sign or one is zero. The
 			// range then spans from 0 to the signed nominal range of the larger-magnitude end. For
 			// example, start 2 V and stop 5 V map 0 to +R, where R is the range found for 5 V.
-			if( start * stopp >= 0.0 )
+			if( start * stop >= 0.0 )
 			{
-				Double eminent = AbsMax( start , stopp );
+				Double eminent = AbsMax( start , stop );
 
 				Double value = Math.Sign( eminent ) * SmuVsRangeNominalValueFinder.Find( this.Traits , eminent );
 
@@ -234,8 +234,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			}
 			else
 			{
-				Double aminent = AbsMin( start , stopp );
-				Double eminent = AbsMax( start , stopp );
+				Double aminent = AbsMin( start , stop );
+				Double eminent = AbsMax( start , stop );
 
 				Double value = SmuVsRangeNominalValueFinder.Find( this.Traits , eminent );
 

@@ -49,7 +49,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			this.iSlotNum = smu.Channel.SlotNumber;
 			// Publishes the starting values for pulse-timing checks. Frame index and slot number
 			// must be assigned first because they key the entry.
-			this.SetPluseTimingCheckParams();
+			this.SetPulseTimingCheckParams();
 			this.pulseSet = InstrumentalSetting.Fallback;
 		}
 
@@ -82,7 +82,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			// 펄스 타이밍 체크용 데이터 세팅
 			this.iFrameIndex = ChannelSetting<Smu>.GetUnit(x).Channel.FrameIndex;
 			this.iSlotNum = ChannelSetting<Smu>.GetUnit(x).Channel.SlotNumber;
-			this.SetPluseTimingCheckParams();
+			this.SetPulseTimingCheckParams();
 			this.pulseSet = InstrumentalSetting.Fallback;
 			// Adopting runs last, once every command already targets the source channel, so
 			// adopted values land in commands bound to the right channel.
@@ -198,21 +198,21 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			// The clipped values are published under the new unit's frame and slot.
 			this.iFrameIndex = unit.Channel.FrameIndex;
 			this.iSlotNum = unit.Channel.SlotNumber;
-			this.SetPluseTimingCheckParams();
+			this.SetPulseTimingCheckParams();
 			this.OnPulseSet(x);
 		}
 
 		protected override void ConformToPower(double power)
 		{
-			double temporary = this.ComplianceSetting;
+			double compliance = this.ComplianceSetting;
 			// Power is checked against whichever of base and peak has the larger magnitude, since
 			// that is the worst case.
-			this.ConformToPower(power, Math.Abs(this.PulseBaseSetting) < Math.Abs(this.PulsePeakSetting) ? this.PulsePeakSetting : this.PulseBaseSetting, ref temporary);
+			this.ConformToPower(power, Math.Abs(this.PulseBaseSetting) < Math.Abs(this.PulsePeakSetting) ? this.PulsePeakSetting : this.PulseBaseSetting, ref compliance);
 			// The result can only lower the current limit, never raise it; it is set as SetCompliance
 			// sets a limit, so the timing checks and PulseSet subscribers see it.
-			if (Math.Abs(temporary) < Math.Abs(this.ComplianceSetting))
+			if (Math.Abs(compliance) < Math.Abs(this.ComplianceSetting))
 			{
-				this.SetCompliance(this.Traits.CreateAutoRangingPulsedIsValue(temporary));
+				this.SetCompliance(this.Traits.CreateAutoRangingPulsedIsValue(compliance));
 			}
 		}
 
@@ -267,7 +267,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			this.ConformComplianceToPulseBase();
 			this.ConformComplianceToPulsePeak();
 			// 펄스 타이밍 체크용 데이터 세팅
-			this.SetPluseTimingCheckParams();
+			this.SetPulseTimingCheckParams();
 			this.OnPulseSet(x);
 		}
 
@@ -315,7 +315,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			this.ConformPulseBaseToCompliance();
 			this.ConformPulsePeakToCompliance();
 			// 펄스 타이밍 체크용 데이터 세팅
-			this.SetPluseTimingCheckParams();
+			this.SetPulseTimingCheckParams();
 			this.OnPulseSet(x);
 		}
 
@@ -349,7 +349,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			this.ConformPulseBaseToPulsePeak();
 			this.ConformComplianceToPulseBase();
 			// 펄스 타이밍 체크용 데이터 세팅
-			this.SetPluseTimingCheckParams();
+			this.SetPulseTimingCheckParams();
 			this.OnPulseSet(x);
 		}
 
@@ -488,7 +488,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 		// 펄스 타이밍 체크용 멤버 변수
 		private int iFrameIndex;
 		private int iSlotNum;
-		private void SetPluseTimingCheckParams()
+		private void SetPulseTimingCheckParams()
 		{
 			// Shared singleton keyed by frame and slot. Each call overwrites the previous values
 			// for this channel.

@@ -79,7 +79,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     /// <summary>
     /// False for a null list, a negative index, or an index at or past Count.
     /// </summary>
-    public static bool Indexiable<T>(int index, IList<T> list)
+    public static bool Indexable<T>(int index, IList<T> list)
     {
       return
         list != null &&

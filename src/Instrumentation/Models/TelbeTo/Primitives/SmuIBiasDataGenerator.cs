@@ -8,8 +8,8 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives
   /// </summary>
   public class SmuIBiasDataGenerator : SmuBiasDataGenerator
   {
-    public SmuIBiasDataGenerator(DatumDescriptor iDatum, SmuTraits traits, SmuIsRanging range, double source)
-      : base(iDatum, source, traits.GetIsRange(range, source).Resolution)
+    public SmuIBiasDataGenerator(DatumDescriptor iDatum, SmuTraits traits, SmuIsRanging ranging, double source)
+      : base(iDatum, source, traits.GetIsRange(ranging, source).Resolution)
     {
     }
   }

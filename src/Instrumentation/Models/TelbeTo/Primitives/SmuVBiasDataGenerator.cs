@@ -8,8 +8,8 @@ namespace Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives
   /// </summary>
   public class SmuVBiasDataGenerator : SmuBiasDataGenerator
   {
-    public SmuVBiasDataGenerator(DatumDescriptor vDatum, SmuTraits traits, SmuVsRanging range, double source)
-      : base(vDatum, source, traits.GetVsRange(range, source).Resolution)
+    public SmuVBiasDataGenerator(DatumDescriptor vDatum, SmuTraits traits, SmuVsRanging ranging, double source)
+      : base(vDatum, source, traits.GetVsRange(ranging, source).Resolution)
     {
     }
   }
