@@ -647,8 +647,8 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
                     // HoldTime is in seconds and the wait is split into 1500 ms slices so an abort
                     // is noticed within about 1.5 s. Example: HoldTime 4.0 s gives quotient 2
                     // (3000 ms) and remainder 1000 ms.
-                    int quotient = (int)(((double)this.common.Measurement.HoldTime.Value) * 1000d / 1500d);
-                    int remainder = ((int)(((double)this.common.Measurement.HoldTime.Value) * 1000d)) % 1500;
+                    int quotient = (int)(this.common.Measurement.HoldTime.Value * 1000d / 1500d);
+                    int remainder = ((int)(this.common.Measurement.HoldTime.Value * 1000d)) % 1500;
                     
                     // If an abort is seen during a slice, the trigger is aborted and the loop
                     // breaks before the remaining slices have slept.

@@ -116,7 +116,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             {
                 // Interface members take the sync lock; the matching public properties do not, so
                 // callers using those must synchronise themselves.
-                lock ((object)this.sync)
+                lock (this.sync)
                     return this.GetSourceRange();
             }
             set
@@ -134,7 +134,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             get
             {
-                lock ((object)this.sync)
+                lock (this.sync)
                     return this.GetSourceRanges();
             }
         }
@@ -145,12 +145,12 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             get
             {
-                lock ((object)this.sync)
+                lock (this.sync)
                     return this.GetSource();
             }
             set
             {
-                lock ((object)this.sync)
+                lock (this.sync)
                     this.SetSource(polarityFilter.Clip(Typesafe.ThrowForNull(value)));
             }
         }
@@ -169,7 +169,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             get
             {
-                lock ((object)this.sync)
+                lock (this.sync)
                     return this.polarityFilter.Clip(this.GetSources());
             }
         }
@@ -180,7 +180,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             get
             {
-                lock ((object)this.sync)
+                lock (this.sync)
                     return this.GetComplianceRange();
             }
             set
@@ -198,7 +198,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             get
             {
-                lock ((object)this.sync)
+                lock (this.sync)
                     return this.GetComplianceRanges();
             }
         }
@@ -209,7 +209,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             get
             {
-                lock ((object)this.sync)
+                lock (this.sync)
                     return this.GetCompliance();
             }
             set
@@ -233,7 +233,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             get
             {
-                lock ((object)this.sync)
+                lock (this.sync)
                     return this.GetCompliances();
             }
         }
@@ -244,12 +244,12 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             get
             {
-                lock ((object)this.sync)
+                lock (this.sync)
                     return this.GetOutputVoltageComparison();
             }
             set
             {
-                lock ((object)this.sync)
+                lock (this.sync)
                     this.SetOutputVoltageComparison(Typesafe.ThrowForNull(value));
             }
 
@@ -264,7 +264,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             get
             {
-                lock ((object)this.sync)
+                lock (this.sync)
                     return this.GetOutputVoltageComparisons();
             }
         }
@@ -282,7 +282,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             get
             {
-                lock ((object)this.sync)
+                lock (this.sync)
                     return this.sampling.Value.Operable;
             }
         }
@@ -290,12 +290,12 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             get
             {
-                lock ((object)this.sync)
+                lock (this.sync)
                     return this.sampling.Value.Enabled;
             }
             set
             {
-                lock ((object)this.sync)
+                lock (this.sync)
                     this.sampling.Value.Enabled = value;
             }
         }
@@ -440,7 +440,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
                 commands.Add(this.rvFixed);
                 commands.Add(this.rvVmRange);
             }
-            ((IInstrumentalSetting)this.sampling.Value.Sampler).Collect(commands);
+            this.sampling.Value.Sampler.Collect(commands);
 
             // Trigger commands go after the range and sampler commands, so they are applied once
             // the channel's measurement setup is in place.
@@ -553,12 +553,12 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             get
             {
-                lock ((object)this.sync)
+                lock (this.sync)
                     return this.GetLimitationByPolarity();
             }
             set
             {
-                lock ((object)this.sync)
+                lock (this.sync)
                     this.SetLimitationByPolarity(value);
             }
         }

@@ -83,7 +83,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 
                 for (int i = 0; i < this.channels.Count; i++) {
                     ISmuChannelUnitSetting channel = this.channels[i];
-                    units.Add((IDescriptor)channel.Unit);
+                    units.Add(channel.Unit);
                 }
 
                 return units;
@@ -97,7 +97,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
         public int IndexOf(SmuDescriptor unit) {
             for (int i = 0; i < this.channels.Count; i++) {
                 ISmuChannelUnitSetting channel = this.channels[i];
-                if (((object)channel.Unit).Equals((object)unit)) return i;
+                if (channel.Unit.Equals(unit)) return i;
             }
 
             return -1;
@@ -112,7 +112,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
             // The channel is registered with the pulse-timing check before the duplicate test
             // runs, so this registration still happens when the unit is already present and the
             // method throws.
-            PulseTimingCheckParams.Inst().AddConstCh(((ChannelUnit)SecureSmu(Context, unit)).Channel.FrameIndex, ((ChannelUnit)SecureSmu(Context, unit)).Channel.SlotNumber);
+            PulseTimingCheckParams.Inst().AddConstCh(SecureSmu(Context, unit).Channel.FrameIndex, SecureSmu(Context, unit).Channel.SlotNumber);
 
             if (Find(unit.ThrowForNull()) != null) throw new ArgumentException();
 
@@ -236,7 +236,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
         public SmuBiasSetting Associate(ISmuPulseTimingConformable timing) {
             // Applies only to channels created after this call, because existing channels keep the
             // timing they were constructed with.
-            this.pulseTiming = (timing == null ? (ISmuPulseTimingConformable)new NullSmuPulseTimingConformity() : timing);
+            this.pulseTiming = (timing == null ? new NullSmuPulseTimingConformity() : timing);
 
             return this;
         }
@@ -264,7 +264,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
                 for (int j = 0; j < buffer.Count; j++) {
                     var command = buffer[j].Cache();
                     {
-                        ((ICommandWriter)cuios[command.Channel.FrameIndex]).Write(command);
+                        cuios[command.Channel.FrameIndex].Write(command);
                     }
                 }
             }
@@ -277,7 +277,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
             for (int i = 0; i < this.channels.Count; i++) {
                 ISmuChannelUnitSetting channel = this.channels[i];
                 // Matches by name. IndexOf matches with Equals instead.
-                if (((ResourceDescriptor)channel.Unit).Name == name) return this.channels[i];
+                if (channel.Unit.Name == name) return this.channels[i];
             }
 
             return null;

@@ -54,7 +54,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     public bool Pulsed
     {
       get { return object.ReferenceEquals(measurement, pulse); }
-      set { measurement = value ? (ISmuMeasurementCommonSetting)pulse : step; }
+      set { measurement = value ? pulse : step; }
     }
 
     /// <summary>

@@ -259,7 +259,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
          // slot.
          PulseTimingCheckParams.Inst().SetIsPulse(smu.Channel.FrameIndex, smu.Channel.SlotNumber, false);
 
-         function = (vSetting == null)  ?  (SmuVStepBiasChannelSetting) new SmuVStepBiasChannelSetting (context, smu) : new SmuVStepBiasChannelSetting (vSetting);
+         function = (vSetting == null)  ?  new SmuVStepBiasChannelSetting (context, smu) : new SmuVStepBiasChannelSetting (vSetting);
          // Stepping still builds a pulse object so that pulse is never null for ConformToUnit or
          // GetPulse.
          pulse = new SmuPulseChannelSetting (context, smu);
@@ -268,7 +268,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
       {
          PulseTimingCheckParams.Inst().SetIsPulse(smu.Channel.FrameIndex, smu.Channel.SlotNumber, false);
 
-         function = (iSetting == null)  ?  (SmuIStepBiasChannelSetting) new SmuIStepBiasChannelSetting (context, smu) : new SmuIStepBiasChannelSetting (iSetting);
+         function = (iSetting == null)  ?  new SmuIStepBiasChannelSetting (context, smu) : new SmuIStepBiasChannelSetting (iSetting);
          pulse = new SmuPulseChannelSetting (context, smu);
       }
       private static void CreateForVPulse (ISetupContext context, Smu smu, ISmuPulseTimingConformable pulseTiming, SmuVBiasChannelSetting vSetting, out SmuBiasChannelSetting function, out SmuPulseChannelSetting pulse)
@@ -278,7 +278,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
          PulseTimingCheckParams.Inst().SetIsPulse(smu.Channel.FrameIndex, smu.Channel.SlotNumber, true);
          PulseTimingCheckParams.Inst().SetIsCurrent(smu.Channel.FrameIndex, smu.Channel.SlotNumber, false);
 
-         var setting = (vSetting == null)  ?  (SmuVPulseBiasChannelSetting) new SmuVPulseBiasChannelSetting (context, smu) : new SmuVPulseBiasChannelSetting (vSetting);
+         var setting = (vSetting == null)  ?  new SmuVPulseBiasChannelSetting (context, smu) : new SmuVPulseBiasChannelSetting (vSetting);
          function = setting;
          // The pulse part is bound to the same bias instance held in function, so pulse edits and
          // bias edits act on one object.
@@ -289,7 +289,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
          PulseTimingCheckParams.Inst().SetIsPulse(smu.Channel.FrameIndex, smu.Channel.SlotNumber, true);
          PulseTimingCheckParams.Inst().SetIsCurrent(smu.Channel.FrameIndex, smu.Channel.SlotNumber, true);
 
-         var setting = (iSetting == null)  ?  (SmuIPulseBiasChannelSetting) new SmuIPulseBiasChannelSetting (context, smu) : new SmuIPulseBiasChannelSetting (iSetting);
+         var setting = (iSetting == null)  ?  new SmuIPulseBiasChannelSetting (context, smu) : new SmuIPulseBiasChannelSetting (iSetting);
          function = setting;
          pulse = new SmuPulseChannelSetting (context, smu, setting, pulseTiming);
       }

@@ -299,9 +299,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 		private double ApertureTimeSettingInSeconds { get { return itHsManual.ToSeconds(); } }
 		private int ApertureTimeSetting
 		{
-			get { return ((IntegTime)itHsManual).Coeff; }
+			get { return itHsManual.Coeff; }
 			// The manual aperture command is refreshed from the coefficient so both always agree.
-			set { ((IntegTime)itHsManual).Coeff = value; aitHsMan.Buffer.Time = itHsManual.ToSeconds(); }
+			set { itHsManual.Coeff = value; aitHsMan.Buffer.Time = itHsManual.ToSeconds(); }
 		}
 		private double HoldTimeSetting
 		{

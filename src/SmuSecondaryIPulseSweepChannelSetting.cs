@@ -284,8 +284,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             PulseTimingCheckParams.Inst().SetPulseBaseValue(1, value);
 
-            this.StepPulseBase.PulseBase = (IQualifiedDouble)
-                InstrumentalSetting.Qualify(value, this.StepPulseBase.PulseBase.Resolution);
+            this.StepPulseBase.PulseBase = InstrumentalSetting.Qualify(value, this.StepPulseBase.PulseBase.Resolution);
 
             // Runs before the base is copied so the step source is conformed against the new base.
             this.ConformStepSourceToSweepRange();
@@ -346,8 +345,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             if (this.PredicateZeroPulseBaseCondition())
             {
-                return new IQualifiedDouble[] { (IQualifiedDouble)
-                    InstrumentalSetting.Qualify(0.0, 0.0) };
+                return new IQualifiedDouble[] { InstrumentalSetting.Qualify(0.0, 0.0) };
             }
             else
             {

@@ -263,29 +263,29 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
         /// Read-only property that determines wheter direct sampling is available.
         /// </summary>
         bool AKI::ISmuDirectSampling.Supporting {
-            get { return ((AKI::ISmuDirectSampling)DirectSampling).Supporting; }
+            get { return DirectSampling.Supporting; }
         }
 
         /// <summary>
         /// Property that determines wheter direct sampling is enabled.
         /// </summary>
         bool AKI::ISmuDirectSampling.Enabled {
-            get { return ((AKI::ISmuDirectSampling)DirectSampling).Enabled; }
-            set { ((AKI::ISmuDirectSampling)DirectSampling).Enabled = value; }
+            get { return DirectSampling.Enabled; }
+            set { DirectSampling.Enabled = value; }
         }
 
         /// <summary>
         /// Gets the instance of ISmuDirectSamplerSetting.
         /// </summary>
         AKI::ISmuDirectSamplerSetting AKI::ISmuDirectSampling.Setting {
-            get { return ((AKI::ISmuDirectSampling)DirectSampling).Setting; }
+            get { return DirectSampling.Setting; }
         }
 
         /// <summary>
         /// Gets the instance of ISmuDirectSamplerBuffer.
         /// </summary>
         AKI::ISmuDirectSamplerBuffer<double, double> AKI::ISmuDirectSampling.Buffer {
-            get { return ((AKI::ISmuDirectSampling)DirectSampling).Buffer; }
+            get { return DirectSampling.Buffer; }
         }
 
         /// <summary>

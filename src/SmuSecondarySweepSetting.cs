@@ -534,7 +534,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			// The step's base is qualified and conformed first, and the other three copy it
 			// afterwards. The order matters because all four must end with the same value that
 			// conforming the step source may have produced.
-			StepPulseBase.PulseBase = ( IQualifiedDouble )Qualify( value , StepPulseBase.PulseBase.Resolution );
+			StepPulseBase.PulseBase = Qualify( value , StepPulseBase.PulseBase.Resolution );
 			
 			ConformStepSourceToSweepRange();
 

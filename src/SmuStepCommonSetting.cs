@@ -286,9 +286,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 		/// Gets/Sets measurement aperture time coefficient.
 		/// </summary>
 		private int ApertureTimeSetting {
-			get { return ((Intrinsics.IntegTime)this.itHsManual).Coeff; }
+			get { return this.itHsManual.Coeff; }
 			set {
-				((Intrinsics.IntegTime)this.itHsManual).Coeff = value;
+				this.itHsManual.Coeff = value;
 				// The manual aperture command always carries the time in seconds that matches the
 				// current coefficient. This keeps the command in step with the coefficient.
 				this.aitHsMan.Buffer.Time = this.itHsManual.ToSeconds();
