@@ -164,8 +164,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
     /// </summary>
     public static void MapSweep(double start, double stop, double range, ref double minimum, ref double maximum)
     {
-      double eminent = AbsMax(start, stop);
-      Map(start * stop >= 0 ? 0 : Math.Sign(AbsMin(start, stop)) * range, Math.Sign(eminent) * range, ref minimum, ref maximum);
+      Map(start * stop >= 0 ? 0 : Math.Sign(AbsMin(start, stop)) * range, Math.Sign(AbsMax(start, stop)) * range, ref minimum, ref maximum);
     }
 
     /// <summary>

@@ -1380,8 +1380,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             {
                 // An operation-complete query on each control unit blocks until pending operations
                 // finish or the 10000 timeout passes.
-                var obj = uio.QueryAsString(new Instrumentation.Models.TelbeTo.Intrinsics.OpcQ(), 10000);
-                Instrumentation.Models.TelbeTo.Intrinsics.OpcQR.Parse(obj);
+                Instrumentation.Models.TelbeTo.Intrinsics.OpcQR.Parse(uio.QueryAsString(new Instrumentation.Models.TelbeTo.Intrinsics.OpcQ(), 10000));
             }
         }
 

@@ -520,11 +520,9 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
         protected IQualifiedDouble GetOutputVoltageComparison()
         {
-            SmuTraits traits = Unit.Traits;
             // Always reports an auto-ranging value of zero, so Write never stores a comparison
             // entry.
-            IQualifiedDouble ret = traits.CreateAutoRangingVsValue(0);
-            return ret;
+            return Unit.Traits.CreateAutoRangingVsValue(0);
         }
         protected void SetOutputVoltageComparison(IQualifiedDouble value)
         {

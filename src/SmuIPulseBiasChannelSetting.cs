@@ -104,8 +104,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			get
 			{
 				// Timing depends only on the pulse peak, not on the base or the limit.
-				var traits = Traits.GetPulseTimingForIPulsePeak(PulsePeakSetting);
-				return traits.Value;
+				return Traits.GetPulseTimingForIPulsePeak(PulsePeakSetting).Value;
 			}
 		}
 		public override void PredicateVRange(ref double minimum, ref double maximum)

@@ -185,8 +185,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             get
             {
-                double result = this.wnxI.imm.Buffer.Source;
-                return result;
+                return this.wnxI.imm.Buffer.Source;
             }
             set
             {
@@ -200,8 +199,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             get
             {
-                double result = this.wnxI.comp.Buffer.Protection;
-                return result;
+                return this.wnxI.comp.Buffer.Protection;
             }
             set
             {

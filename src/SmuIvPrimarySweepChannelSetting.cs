@@ -39,13 +39,11 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             ISmuPulseTimingConformable pulseTiming)
             :base(context, unit, mode)
         {
-            var outputMode = mode;
-            var ctx = context;
             var smu = InstrumentalSetting.SecureSmu(context, unit);
 
             this.stepping = Typesafe.ThrowForNull(stepping);
             var tim = this.pulseTiming = pulseTiming ?? new NullSmuPulseTimingConformity();
-            CreateFor(outputMode, ctx, smu, this.stepping, tim, out this.function, out this.pulse);
+            CreateFor(mode, context, smu, this.stepping, tim, out this.function, out this.pulse);
         }
 
         public ISmuPulseChannelTiming PulseTiming
@@ -67,8 +65,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             {
                 // Applicable only when the comparison value is exactly non-zero; any tiny non-zero
                 // value counts as set.
-                var applicable = this.function.OutputVoltageComparison.Value != 0d;
-                return applicable;
+                return this.function.OutputVoltageComparison.Value != 0d;
             }
         }
 

@@ -527,9 +527,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         /// </summary>
         protected Agilent.B1500.DataModels.IQualifiedDouble GetOutputVoltageComparison()
         {
-            Agilent.B1500.Instrumentation.Models.TelbeTo.Primitives.SmuTraits Traits = Unit.Traits;
-            DataModelsInterop.IQualifiedDouble value = Traits.CreateAutoRangingVsValue(0.0f);
-            return value;
+            return Unit.Traits.CreateAutoRangingVsValue(0.0f);
         }
 
         protected void SetOutputVoltageComparison(DataModelsInterop.IQualifiedDouble value)
@@ -554,8 +552,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
         protected DataModelsInterop.IQualifiedDouble[] GetOutputVoltageComparisons()
         {
-            DataModelsInterop.IQualifiedDouble[] value = new DataModelsInterop.IQualifiedDouble[0];
-            return value;
+            return new DataModelsInterop.IQualifiedDouble[0];
         }
 
         /// <summary>

@@ -417,7 +417,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 		}
 		private static dm.IQualifiedDouble[] GetHoldTimes()
 		{
-			var items = new dm.IQualifiedDouble[]
+			return new dm.IQualifiedDouble[]
 			{
 				new dm.FullScaleQualifiedDouble(0),
 				new dm.FullScaleQualifiedDouble(0.0100),
@@ -437,13 +437,11 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 				new dm.FullScaleQualifiedDouble(500.0000),
 				new dm.FullScaleQualifiedDouble(655.35)
 			};
-
-			return items;
 		}
 
 		private dm.IQualifiedDouble[] GetStepCounts()
 		{
-			var items = new dm.IQualifiedDouble[]
+			return new dm.IQualifiedDouble[]
 			{
 				new dm.IntegralQualifiedDouble(1),
 				new dm.IntegralQualifiedDouble(11),
@@ -454,8 +452,6 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 				new dm.IntegralQualifiedDouble(501),
 				new dm.IntegralQualifiedDouble(1001)
 			};
-
-			return items;
 		}
 
 		private void RenewInterlacing()

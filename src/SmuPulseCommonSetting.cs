@@ -555,7 +555,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
 		private static DataModels.IQualifiedDouble[] GetApertureTimes()
 		{
-			DataModels.IQualifiedDouble[] result = new DataModels.IQualifiedDouble[]
+			return new DataModels.IQualifiedDouble[]
 			{
 				new DataModels.FullScaleQualifiedDouble(1),
 				new DataModels.FullScaleQualifiedDouble(10),
@@ -572,7 +572,6 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 				new DataModels.FullScaleQualifiedDouble(35000),
 				new DataModels.FullScaleQualifiedDouble(40000),
 			};
-			return result;
 		}
 
 		private static IList<ISmuPulseChannelTiming> PredicateNoChannelTiming(bool enabled)

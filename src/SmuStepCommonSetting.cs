@@ -396,7 +396,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 
 		private static IQualifiedDouble [] GetApertureTimes() {
 			// These candidates are aperture coefficients, not seconds.
-			var candidates = new IQualifiedDouble [] {
+			return new IQualifiedDouble [] {
 				new FullScaleQualifiedDouble(1),
 				new FullScaleQualifiedDouble(10),
 				new FullScaleQualifiedDouble(50),
@@ -412,14 +412,12 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 				new FullScaleQualifiedDouble(35000),
 				new FullScaleQualifiedDouble(40000)
 			};
-
-			return candidates;
 		}
 
 		private static IQualifiedDouble [] GetStepTimes() {
 			// These candidates are step times in seconds. The first one equals the 5 ms minimum
 			// step time.
-			var candidates = new IQualifiedDouble [] {
+			return new IQualifiedDouble [] {
 				new FullScaleQualifiedDouble(5.0e-03),
 				new FullScaleQualifiedDouble(10.0e-03),
 				new FullScaleQualifiedDouble(20.0e-03),
@@ -431,8 +429,6 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo {
 				new FullScaleQualifiedDouble(2.0),
 				new FullScaleQualifiedDouble(5.0)
 			};
-
-			return candidates;
 		}
 		#endregion
 	}

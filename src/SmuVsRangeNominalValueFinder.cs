@@ -28,8 +28,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 				// 21 V maximum, asked for 20.5 V, retries at 21.5 V.
 				if (x.NominalValue < value)
 				{ // Described as Nominal__V. Let it be.
-					double delta = x.AbsMaxValue - x.NominalValue;
-					x = traits.GetVsRange(SmuVsRanging.VsAuto, value + delta);
+					x = traits.GetVsRange(SmuVsRanging.VsAuto, value + (x.AbsMaxValue - x.NominalValue));
 				}
 				return x.NominalValue;
 			} // try
