@@ -49,7 +49,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			Context.Cuios[0].Write(MainTrigOut2PinCmd);
 
 			//O[0], O[1], O[2], O[3] -> DIO No. 4(Trigger In)
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < a_cuios.Length; i++)
 			{
 				// Frames beyond the connected count are skipped, so fewer than four frames is
 				// fine.

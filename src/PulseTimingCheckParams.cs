@@ -398,7 +398,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 
 		public bool GetIsSecondaryPulse()
 		{
-			return pulseTimingChkPrms[1].bPulse;
+			return pulseTimingChkPrms[(int)ch.VAR2].bPulse;
 		}
 
 		public bool GetIsCurrent(int iIndex)

@@ -123,7 +123,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
             PulseTimingCheckParams.Inst().SetStartValue(0, 0.0);
             PulseTimingCheckParams.Inst().SetStopValue(0, 0.0);
             PulseTimingCheckParams.Inst().SetPulseComplianceValue(0, 1.0);
-            PulseTimingCheckParams.Inst().SetPulseBaseValue(0, 0.0);
+            PulseTimingCheckParams.Inst().SetPulseBaseValue(0, Default.PulseBase);
         }
 
         #endregion

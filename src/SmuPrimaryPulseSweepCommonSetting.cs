@@ -350,7 +350,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         {
             // The interlacing count is clipped to the range 1 to 100. Any value below 2 disables
             // the shortened interlaced path in CollectSetting.
-            indexer = SmuPrimarySweepCommonSetting.CreateIndexer(InstrumentalSetting.Clip(value, 1, 100));
+            indexer = SmuPrimarySweepCommonSetting.CreateIndexer(InstrumentalSetting.Clip(value, InterlacingCountTraits.MinValue, InterlacingCountTraits.MaxValue));
             duplex = SmuPrimarySweepCommonSetting.CreateDuplex(polarity);
             // preparation for a new sweep setting
             interlaced = new McpwsParam();

@@ -53,11 +53,11 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			// default value for IV sweep.
 			this.mcws.spacing.Buffer.Mode = Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics.SweepMode.LinearSingle;
 			// default value for IV sweep.
-			this.mcws.vStep.Buffer.Points = 101;
-			this.mcws.iStep.Buffer.Points = 101;
+			this.mcws.vStep.Buffer.Points = InterlacingCountTraits.DefaultStepCount;
+			this.mcws.iStep.Buffer.Points = InterlacingCountTraits.DefaultStepCount;
 			// Trigger counts start equal to the 101 points because a single-locus sweep takes one
 			// trigger per step.
-			this.mcws.tac.Buffer.Count = this.mcws.ttc.Buffer.Count = 101;
+			this.mcws.tac.Buffer.Count = this.mcws.ttc.Buffer.Count = InterlacingCountTraits.DefaultStepCount;
 			// TriggerAcq/TransientCount
 			this.interlaced = new SmuPrimaryStaircaseSweepCommonSetting.McwsParam();
 			this.interlaced.trigContOn = new Command<Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics.SourFuncTrigContOn
@@ -82,7 +82,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 			this.polarity = SweepPolarity.Single;
 			// One interlacing pass by default, so CollectSetting takes its first branch until the
 			// count is raised to 2 or more.
-			this.indexer = CreateIndexer(1);
+			this.indexer = CreateIndexer(InterlacingCountTraits.DefaultValue);
 			this.duplex = CreateDuplex(this.polarity);
 			// Checked last; a null surrogate throws only after the command sets are built.
 			this.surrogate = Typesafe.ThrowForNull<ISmuSweepModeSurrogate>(surrogate);
@@ -378,7 +378,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
 		{
 			// Pass count is clipped to 1..100; the indexer, duplex and interlaced set are rebuilt
 			// and caches cleared so the next collect sends everything.
-			this.indexer = CreateIndexer(InstrumentalSetting.Clip(value, 1, 100));
+			this.indexer = CreateIndexer(InstrumentalSetting.Clip(value, InterlacingCountTraits.MinValue, InterlacingCountTraits.MaxValue));
 			this.duplex = CreateDuplex(this.polarity);
 			this.interlaced = new SmuPrimaryStaircaseSweepCommonSetting.McwsParam();
 			this.interlaced.trigContOn = new Command<Agilent.B1500.Instrumentation.Models.TelbeTo.Intrinsics.SourFuncTrigContOn

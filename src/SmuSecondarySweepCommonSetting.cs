@@ -136,7 +136,7 @@ namespace Agilent.B1500.Test.Methods.TracerTest.TelbeTo
         public SmuSecondarySweepCommonSetting(ISetupContext context) : base(context)
         {
             this.holdTime = CreateDefaultHoldTime();
-            this.stepCount = 5;
+            this.stepCount = StepCountTraits.DefaultValue;
             // These are instrument-controlling contexts.
             this.issuedCount = -1;
             this.stepIndex = 0;
